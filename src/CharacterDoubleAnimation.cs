@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CharacterDoubleAnimation : MonoBehaviour {
+
+    public float speed;
+    float value;
+
+    Material mat;
+
+    /// <summary>
+    /// Material must use a shader with a float _State property.
+    /// </summary>
+    void Awake()
+    {
+        mat = GetComponent<Image>().material;
+    }
+
+    void Update()
+    {
+        value += Time.deltaTime * speed;
+        // _State cycles from 0 up to 1.5, then jumps back to 0.
+        if (value >= 1.5f)
+        {
+            value = 0f;
+        }
+        mat.SetFloat("_State", value);
+    }
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DynamicScrollView : MonoBehaviour
+{
+    public RectTransform scrollContent;
+    public Slider slider;
+    public ScrollRect scrRect;
+    public Scrollbar scrollBar;
+
+    public GridLayoutGroup gridLayout;
+
+    public void SetContentHeight()
+    {
+        int visibleItems = 0;
+
+        for (int i = 0; i < gridLayout.transform.childCount; i++)
+        {
+            if(gridLayout.transform.GetChild(i).gameObject.activeSelf)
+                visibleItems += 1;
+        }
+
+        // Columns = floor((width - cellX) / (cellX - |spacingX|)) + 1. Width 1000, cell 200 and
+        // spacing 10 give 5, so 12 visible items give 2.
+        float itemsPerRow = Mathf.Floor(visibleItems / (1 + Mathf.Floor((scrollContent.rect.width - gridLayout.cellSize.x) / (gridLayout.cellSize.x - Mathf.Abs(gridLayout.spacing.x)))));
+        float con_hei = (itemsPerRow - 1) * (gridLayout.cellSize.y - Mathf.Abs(gridLayout.spacing.y));
+        // A negative offsetMin.y extends the content downward by con_hei.
+        scrollContent.offsetMin = new Vector2(scrollContent.offsetMin.x, -con_hei);
+    }
+
+    void Update()
+    {
+         scrollBar.value = scrRect.verticalNormalizedPosition;
+    }
+
+    public void SliderChange()
+    {
+        scrRect.verticalNormalizedPosition = scrollBar.value;
+    }
+}

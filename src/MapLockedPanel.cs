@@ -1,0 +1,66 @@
+using UnityEngine;
+using System.Collections;
+
+public class MapLockedPanel : MonoBehaviour {
+	public SectionID type;
+	public float distanceForTrigger = 100f;
+
+	bool selected = false;
+
+	Animator anim;
+
+	void Start () {
+		anim = GetComponent<Animator> ();
+		StartCoroutine (CheckLocked ());
+	}
+
+	/// <summary>
+	/// Re-reads the section state every 0.1 s for about 1 s, so the panel follows map data that
+	/// loads after Start.
+	/// </summary>
+	IEnumerator CheckLocked () {
+		bool opened = false;
+		float time = 0;
+		while (time < 1f) {
+			foreach (SectionData data in SaveManager.Instance.GetMapData ().sectionDataList) {
+				if (data.id == type) {
+					opened = data.isOpened;
+				}
+			}
+
+			// Deactivating the object does not stop this coroutine, since it runs on the same
+			// object.
+			gameObject.SetActive (!opened);
+			time += .1f;
+			yield return new WaitForSeconds (.1f);
+		}
+
+		if (!gameObject.activeSelf) {
+			// Subscribes only when the panel ends inactive; the handler unsubscribes itself on its
+			// first call.
+			PluginManager.Instance.unlockedAllLevels += unlockedAllLevels;
+		}
+	}
+
+	void unlockedAllLevels () {
+		PluginManager.Instance.unlockedAllLevels -= unlockedAllLevels;
+		gameObject.SetActive (false);
+	}
+
+	void Update () {
+		Vector3 camPoint = Camera.main.transform.position;
+		// Only the horizontal distance to the camera is checked; the bool is set only when the
+		// state changes.
+		if (Mathf.Abs (camPoint.x - this.transform.position.x) <= distanceForTrigger) {
+			if (!selected) {
+				this.selected = true;
+				anim.SetBool ("CameraNearby", true);
+			}
+		} else {
+			if (selected) {
+				this.selected = false;
+				anim.SetBool ("CameraNearby", false);
+			}
+		}
+	}
+}
