@@ -1,0 +1,1 @@
+public enum ActivatorMoveDirection { up, down }

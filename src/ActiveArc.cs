@@ -1,0 +1,1 @@
+public enum ActiveArc { redActive, blueActive, bothActive }

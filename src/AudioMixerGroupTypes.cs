@@ -1,0 +1,1 @@
+public enum AudioMixerGroupTypes { Music, Ambient, Character, Trap, Gui }

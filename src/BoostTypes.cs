@@ -1,0 +1,1 @@
+public enum BoostTypes { Helmet, CandyMagnet, TripleJump, DoubleChars }

@@ -1,0 +1,1 @@
+public enum CandyType { Small, Normal, Big }

@@ -1,0 +1,1 @@
+public enum CharacterStates { NotMoving, Running, MakingDistance, ClosingUp }

@@ -1,0 +1,1 @@
+public enum CharacterTypes { Slim, Normal, Fat }

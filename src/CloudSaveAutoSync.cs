@@ -1,0 +1,1 @@
+public enum CloudSaveAutoSync { Off, On }

@@ -1,0 +1,1 @@
+public enum TrapActivator { activate, deactivate, flip }

@@ -1,0 +1,1 @@
+public enum TrapMoveDirection { up, down }

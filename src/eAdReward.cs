@@ -1,0 +1,1 @@
+public enum eAdReward { none, revive, randomgift, freecandy, customizationitem, coinpickupdoubler }
