@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using UMU.Messenger;
+using ALLETOR.Messenger;
 using System.Collections.Generic;
 
 /// <summary>

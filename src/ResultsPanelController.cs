@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using UMU.GuiManager;
+using ALLETOR.GuiManager;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -95,14 +95,14 @@ public class ResultsPanelController : GummyGuiPanel
     {
         Hashtable ht = new Hashtable();
         ht.Add("OpenPanel", "New Map Panel");
-        UMU.Messenger.Messenger.Instance.SendMessageToNextScene(ht);
+        ALLETOR.Messenger.Messenger.Instance.SendMessageToNextScene(ht);
 
         Hashtable ht2 = new Hashtable();
         ht2.Add("ScreenTransition", "GoFullBlack");
         
         // In endless mode no black transition message is sent before the menu loads.
         if (!PluginManager.endlessModeOn)
-            UMU.Messenger.Messenger.Instance.SendDefaultMessage("TransitionMessage", ht2);
+            ALLETOR.Messenger.Messenger.Instance.SendDefaultMessage("TransitionMessage", ht2);
 
         LevelLoader.LoadLevel("mainMenu");
     }

@@ -465,9 +465,11 @@ namespace UnityEngine.SceneManagement {
     public enum LoadSceneMode { Single, Additive }
 
     public struct Scene {
+        static int loads;
         readonly string sceneName;
-        readonly int index;
-        internal Scene(string name, int index) { sceneName = name; this.index = index; }
+        readonly int index, handleRef;
+        internal Scene(string name, int index) { sceneName = name; this.index = index; handleRef = ++loads; }
+        public int handle { get { return handleRef; } }
         public string name { get { return sceneName; } }
         public int buildIndex { get { return index; } }
         public bool isLoaded { get { return sceneName != null; } }

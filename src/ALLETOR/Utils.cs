@@ -1,0 +1,4 @@
+namespace ALLETOR.Utils
+{
+	// The game imports this namespace (src/IngamePanelController.cs); nothing in it is used.
+}
