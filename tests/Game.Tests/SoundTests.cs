@@ -1,0 +1,152 @@
+using Activator = System.Activator;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests {
+    public class SoundTests {
+        readonly AudioConfigDatabase db;
+
+        public SoundTests() {
+            Engine.Reset();
+            AudioListener.volume = 1f;
+            db = new GameObject("Audio Config").AddComponent<AudioConfigDatabase>();
+        }
+
+        static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false); }
+        static AudioSource[] Playing() { return UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).ToArray(); }
+
+        [Fact]
+        public void MenuMusicLoopsUntilStoppedByItsIdAndFadeLoopToSwapsIt() {
+            var menu = Clip("menu", 60f);
+            var level = Clip("level", 60f);
+            Engine.RegisterAsset("Music/menu", menu);
+            db.menuMusic = new CustomClipMemoryFriendly { audioClipPath = "Music/menu", volume = 0.8f };
+            new GameObject("Menu Music").AddComponent<MenuMusicManager>();
+            new GameObject("Menu Music again").AddComponent<MenuMusicManager>();
+            Engine.Step(0.05f);
+
+            var loop = Playing().Single();
+            Assert.Same(menu, loop.clip);
+            Assert.True(loop.loop);
+            Assert.Equal(0.8f, loop.volume);
+
+            SoundManager.Instance.FadeLoopTo(new CustomClip { audioClip = level, volume = 0.6f }, "MenuMusic", 1f);
+            Engine.Run(0.3f, 0.05f);
+            Assert.Same(menu, loop.clip);
+            Assert.InRange(loop.volume, 0.1f, 0.7f);
+            Engine.Run(0.8f, 0.05f);
+            Assert.Same(loop, Playing().Single());
+            Assert.Same(level, loop.clip);
+            Assert.Equal(0.6f, loop.volume, 3);
+
+            SoundManager.Instance.StopLoopedSound("MenuMusic");
+            Engine.Step(0.05f);
+            Assert.Empty(Playing());
+        }
+
+        [Fact]
+        public void ButtonClickPlaysItsGuiClipThroughTheGuiGroupUntilTheClipEnds() {
+            // Mixer groups are made in the editor; the stand-in has no public constructor for them.
+            var gui = (AudioMixerGroup)Activator.CreateInstance(typeof(AudioMixerGroup), true);
+            db.GUIAudioMixerGroup = gui;
+            new GameObject("Button Audio").AddComponent<ButtonAudioClipsManager>();
+            var click = Clip("click", 0.2f);
+            Engine.RegisterAsset("GUI Button Audio/click", click);
+            var button = new GameObject("Play", typeof(Button));
+            var audio = button.AddComponent<ButtonAudioClips>();
+            audio.audioClips = "click";
+            audio.clip = new CustomClip { audioMixerGroupType = AudioMixerGroupTypes.Gui, volume = 0.7f };
+            Engine.Step(0.05f);
+
+            button.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+            var shot = Playing().Single();
+            Assert.Equal(new[] { click }, shot.played);
+            Assert.Same(gui, shot.outputAudioMixerGroup);
+            Assert.Equal(0.7f, shot.volume);
+
+            Engine.Run(0.3f, 0.05f);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<AudioSource>());
+        }
+
+        [Fact]
+        public void MuteMusicToggleFlipsTheListenerVolume() {
+            var go = new GameObject("Mute", typeof(Toggle));
+            var mute = go.AddComponent<MuteMusic>();
+            var toggle = go.GetComponent<Toggle>();
+            toggle.onValueChanged.AddListener(on => mute.Mute());
+            Assert.False(toggle.isOn);
+
+            toggle.OnPointerClick(null);
+            Assert.Equal(0f, AudioListener.volume);
+            toggle.OnPointerClick(null);
+            Assert.Equal(1f, AudioListener.volume);
+        }
+
+        [Fact]
+        public void OneShotTakesVolumeAndPitchFromTheRandomRangesWhenAsked() {
+            SoundManager.Instance.CreateOneShot(new CustomClip {
+                audioClip = Clip("candy", 1f), volume = 0.9f, pitch = 1f,
+                randomizeVolume = true, randomizeVolumeBetween = new Vector2(0.2f, 0.3f),
+                randomizePitch = true, randomizePitchBetween = new Vector2(1.5f, 2f)
+            });
+            var shot = Playing().Single();
+            Assert.InRange(shot.volume, 0.2f, 0.3f);
+            Assert.InRange(shot.pitch, 1.5f, 2f);
+        }
+
+        [Fact]
+        public void StoppingOneIdLeavesTheOtherLoopsPlaying() {
+            var laser = new CustomClip { audioClip = Clip("laser", 5f) };
+            SoundManager.Instance.LoopUntilStopped(laser, "LaserSound1");
+            SoundManager.Instance.LoopUntilStopped(laser, "LaserSound2");
+            SoundManager.Instance.StopLoopedSound("LaserSound1");
+            Engine.Step(0.05f);
+            Assert.Equal("LaserSound2", Playing().Single().name);
+        }
+
+        [Fact]
+        public void ASceneChangeEndsTheLoopsButNotTheOneShots() {
+            Engine.AddScene("mainMenu", () => new GameObject("Audio Config").AddComponent<AudioConfigDatabase>());
+            Engine.AddScene("loadingScene", () => new GameObject("Audio Config").AddComponent<AudioConfigDatabase>());
+            SceneManager.LoadScene("mainMenu");
+            Engine.Step(0.05f);
+            var music = new CustomClip { audioClip = Clip("menu", 60f) };
+            SoundManager.Instance.LoopUntilStopped(music, "MenuMusic");
+            SoundManager.Instance.CreateOneShot(Clip("click", 1f), 1f, 1f, null);
+
+            SceneManager.LoadScene("loadingScene");
+            Engine.Step(0.05f);
+            Assert.Equal("OneShot", Playing().Single().name);
+
+            SoundManager.Instance.LoopUntilStopped(music, "MenuMusic");
+            Assert.Equal(2, Playing().Length);
+        }
+
+        [Fact]
+        public void AnEmptyMusicEntryGivesAClipWithoutAudio() {
+            db.bgMusicHardcore = new CustomClipMemoryFriendly();
+            Assert.Null(db.GetBackgroundMusicWithType(BackgroundMusicTypes.bgMusicHardcore).audioClip);
+        }
+
+        [Fact]
+        public void SoundActivatorLoadsItsSourceFromTheAssetPathUnderResources() {
+            using (Engine.CreatingAssets()) {
+                var hum = new GameObject("Laser Hum");
+                hum.AddComponent<AudioSource>();
+                Engine.RegisterAsset("Laser Hum", hum);
+            }
+            var trap = new GameObject("Laser");
+            trap.AddComponent<SoundActivatorIsVisible>().type = "Assets/Audio/Audio Settings/Resources/Laser Hum.prefab";
+            Engine.Step(0.05f);
+
+            var source = trap.GetComponentInChildren<AudioSource>();
+            Assert.True(source.loop);
+            Assert.False(source.playOnAwake);
+        }
+    }
+}
