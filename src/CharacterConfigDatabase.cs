@@ -157,8 +157,7 @@ public class CharacterConfigDatabase : MonoBehaviour {
 			fatCharacterSprites [i] = (SaveManager.Instance.GetGraphicsCollection ().characterStyles [selectedSkin].fatBodySprites [i].textureModType != TextureModificationType.NewTexture) ? fatCharacterSprites [i] : SaveManager.Instance.GetGraphicsCollection ().characterStyles [selectedSkin].fatBodySprites [i].sprite;
 		}
 
-        // The bound is the slim array's length, so the normal array must be at least that long.
-        for (int i = 0; i < slimCharacterSprites.Length; i++) {
+        for (int i = 0; i < normalCharacterSprites.Length; i++) {
             normalCharacterSprites[i] = (SaveManager.Instance.GetGraphicsCollection().characterStyles[selectedSkin].normalBodySprites[i].textureModType != TextureModificationType.NewTexture) ? normalCharacterSprites[i] : SaveManager.Instance.GetGraphicsCollection().characterStyles[selectedSkin].normalBodySprites[i].sprite;
         }
 

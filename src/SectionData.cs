@@ -7,10 +7,9 @@ using FullSerializer;
 public class SectionData {
 
     /// <summary>
-    /// The id is not serialized, so when a save is loaded the section matches only if its default
-    /// id equals the database id.
+    /// The id is serialized, so a loaded save's sections match the database's by id.
     /// </summary>
-    [fsIgnore] public SectionID id;
+    public SectionID id;
     public bool isOpened;
     public int starsRequiredToOpen;
     [fsIgnore] public Color eventHorizonColor = Color.blue;

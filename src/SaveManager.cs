@@ -1,0 +1,129 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using FullSerializer;
+
+/// <summary>
+/// Holds the player's save merged with the level and character databases. The save is read on
+/// first use from a file under Application.persistentDataPath and lives across scenes; a second
+/// SaveManager destroys itself.
+/// </summary>
+public class SaveManager : MonoBehaviour {
+
+    private static SaveManager instance;
+    public static SaveManager Instance {
+        get {
+            if (instance == null) {
+                instance = FindObjectOfType<SaveManager>();
+            }
+            return instance;
+        }
+    }
+
+    [Serializable]
+    class SaveData {
+        public PlayerData playerData = new PlayerData();
+        public MapData mapData;
+        public CharacterConfigDatabase.CharacterGraphicsCollection graphicsCollection;
+    }
+
+    SaveData save;
+    fsSerializer serializer = new fsSerializer();
+
+    string SavePath {
+        get { return Path.Combine(Application.persistentDataPath, "save.json"); }
+    }
+
+    void Awake() {
+        if (instance != null && instance != this) {
+            Destroy(gameObject);
+            return;
+        }
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    /// <summary>
+    /// Without a save file the game starts fresh and the databases stand in for the save. The
+    /// databases decide what exists; the save gives the progress.
+    /// </summary>
+    void Load() {
+        MapData databaseMap = LevelDataConfigDatabase.Instance.map;
+        CharacterConfigDatabase.CharacterGraphicsCollection databaseCollection = CharacterConfigDatabase.Instance.characterGraphicsCollection;
+
+        save = new SaveData { mapData = databaseMap, graphicsCollection = databaseCollection };
+        if (File.Exists(SavePath)) {
+            serializer.TryDeserialize(fsJsonParser.Parse(File.ReadAllText(SavePath)), ref save).AssertSuccessWithoutWarnings();
+        }
+
+        // The collection merge matches items by index, so items the database added after the
+        // save are padded in from the database.
+        PadFromDatabase(save.graphicsCollection.characterAccessories, databaseCollection.characterAccessories);
+        PadFromDatabase(save.graphicsCollection.characterGlasses, databaseCollection.characterGlasses);
+        PadFromDatabase(save.graphicsCollection.characterHeadwears, databaseCollection.characterHeadwears);
+        PadFromDatabase(save.graphicsCollection.characterStyles, databaseCollection.characterStyles);
+
+        save.mapData = MapData.MergeDatabaseAndSave(databaseMap, save.mapData);
+        save.graphicsCollection = CharacterConfigDatabase.CharacterGraphicsCollection.MergeDataBaseAndSave(databaseCollection, save.graphicsCollection);
+    }
+
+    static void PadFromDatabase<T>(List<T> saved, List<T> database) {
+        for (int i = saved.Count; i < database.Count; i++) {
+            saved.Add(database[i]);
+        }
+    }
+
+    SaveData GetSave() {
+        if (save == null) {
+            Load();
+        }
+        return save;
+    }
+
+    public PlayerData GetPlayerData() {
+        return GetSave().playerData;
+    }
+
+    public MapData GetMapData() {
+        return GetSave().mapData;
+    }
+
+    /// <summary>
+    /// The live level of the map, so changes to it are saved; null for an id the map does not hold.
+    /// </summary>
+    public LevelData GetLevelData(string levelId) {
+        return GetMapData().GetLevelDataWithLevelID(levelId);
+    }
+
+    public CharacterConfigDatabase.CharacterGraphicsCollection GetGraphicsCollection() {
+        return GetSave().graphicsCollection;
+    }
+
+    /// <summary>
+    /// The item with the id from the headwears, glasses or accessories, or null.
+    /// </summary>
+    public CharacterGraphicsData GetSavedCharacterGraphicsDataWithID(string id) {
+        CharacterConfigDatabase.CharacterGraphicsCollection collection = GetGraphicsCollection();
+        foreach (List<CharacterGraphicsData> items in new[] { collection.characterHeadwears, collection.characterGlasses, collection.characterAccessories }) {
+            foreach (CharacterGraphicsData data in items) {
+                if (data.id == id)
+                    return data;
+            }
+        }
+        return null;
+    }
+
+    public void Save() {
+        fsData data;
+        serializer.TrySerialize(GetSave(), out data).AssertSuccessWithoutWarnings();
+        File.WriteAllText(SavePath, fsJsonPrinter.PrettyJson(data));
+    }
+
+    /// <summary>
+    /// Cloud save comes with the platform services; until then a sync never succeeds.
+    /// </summary>
+    public void Syncronize(Action<bool> onDone) {
+        onDone(false);
+    }
+}
