@@ -1,0 +1,77 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Example {
+    /// <summary>
+    /// Unity's part: the game's scenes, the frame loop, the player's input and what the screen shows.
+    /// </summary>
+    public class Host {
+        public const float Frame = 1f / 30f;
+
+        /// <summary>Registers the scenes and prefabs and loads the first scene.</summary>
+        public void Start() {
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene("loadingScene");
+            Wait(0.5f);
+        }
+
+        /// <summary>Plays one command: tap, down, up, click NAME, back, wait SECONDS, quit.</summary>
+        public bool Command(string line) {
+            var parts = line.Split(new[] { ' ' }, 2);
+            switch (parts[0]) {
+                case "tap": Tap(); return true;
+                case "down": Engine.TouchDown(Center); Engine.Step(Frame); return true;
+                case "up": Engine.TouchUp(); Engine.Step(Frame); return true;
+                case "click": Click(parts.Length > 1 ? parts[1] : ""); return true;
+                case "back": Back(); return true;
+                case "wait": Wait(float.Parse(parts.Length > 1 ? parts[1] : "1", CultureInfo.InvariantCulture)); return true;
+                case "quit": return false;
+                default: Console.WriteLine("unknown command: " + line); return true;
+            }
+        }
+
+        static Vector2 Center { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
+
+        public void Wait(float seconds) { Engine.Run(seconds, Frame); }
+
+        public void Tap() {
+            Engine.TouchDown(Center); Engine.Step(Frame);
+            Engine.TouchUp(); Engine.Step(Frame);
+        }
+
+        public void Back() { Engine.KeyDown(KeyCode.Escape); Engine.Step(Frame); }
+
+        /// <summary>Clicks the active Button, Toggle or ToggleButton on the object named name.</summary>
+        public bool Click(string name) {
+            var target = Object.FindObjectsOfType<GameObject>().Where(go => go.name == name)
+                .Select(go => go.GetComponents<IPointerClickHandler>().FirstOrDefault()).FirstOrDefault(h => h != null);
+            if (target == null) { Console.WriteLine("nothing to click: " + name); return false; }
+            target.OnPointerClick(new PointerEventData(EventSystem.current));
+            Engine.Step(Frame);
+            return true;
+        }
+
+        /// <summary>The scene, the open panel, the top popup and the text of each active Text.</summary>
+        public string Screen() {
+            var sb = new StringBuilder();
+            sb.Append("scene: ").Append(SceneManager.GetActiveScene().name);
+            var panels = GummyPanelManager.Instance;
+            if (panels != null) {
+                sb.Append(" | panel: ").Append(panels.GetCurrentlyOpenPanelID());
+                sb.Append(" | popup: ").Append(panels.GetTopPopup() ?? "-");
+            }
+            sb.AppendLine();
+            foreach (var text in Object.FindObjectsOfType<Text>())
+                if (text.enabled && !string.IsNullOrEmpty(text.text))
+                    sb.Append("  ").Append(text.name).Append(": ").AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]+>", "").Replace("\n", " / "));
+            return sb.ToString().TrimEnd();
+        }
+    }
+}
