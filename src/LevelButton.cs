@@ -19,6 +19,7 @@ public class LevelButton : MonoBehaviour
     public Text levelNumber;
     public Material greyScaleMaterial;
     MapDiamond diamond;
+    bool hasSecret;
     Toggle[] starToggles;
     int numberOfActiveStars;
     public Image crown;
@@ -34,9 +35,8 @@ public class LevelButton : MonoBehaviour
         this.section = section;
         starToggles = GetComponentsInChildren<Toggle>();
         diamond = GetComponentInChildren<MapDiamond>();
-        // OrderBy returns a new sequence that is discarded, so starToggles keeps
-        // GetComponentsInChildren order.
-        starToggles.OrderBy(item => item.gameObject.transform.position.x);
+        // Stars are ordered left to right.
+        starToggles = starToggles.OrderBy(item => item.gameObject.transform.position.x).ToArray();
         SectionData currentSectionData = null;
         LevelData currentLevelData = null;
         try
@@ -93,6 +93,7 @@ public class LevelButton : MonoBehaviour
             {
                 starToggles[i].isOn = true;
             }
+            hasSecret = currentLevelData.hasSecret;
             diamond.Initialize(currentLevelData.hasSecret, currentLevelData.foundSecret);
             CheckCloverIcon();
         }
@@ -183,6 +184,7 @@ public class LevelButton : MonoBehaviour
         {
             starToggles[i].isOn = true;
         }
+        hasSecret = currentLevelData.hasSecret;
         diamond.Initialize(currentLevelData.hasSecret, currentLevelData.foundSecret);
         CheckCloverIcon();
         if (currentSectionData.isOpened)
@@ -299,7 +301,7 @@ public class LevelButton : MonoBehaviour
                 }
                 starToggles[0].transform.parent.gameObject.SetActive(true);
                 crown.gameObject.SetActive(false);
-                diamond.gameObject.SetActive(true);
+                diamond.gameObject.SetActive(hasSecret);
                 currentButtonMode = mode;
                 CheckCloverIcon();
                 break;
@@ -353,7 +355,7 @@ public class LevelButton : MonoBehaviour
                 break;
             case NewMapPanelController.MapMode.PvP:
                 crown.gameObject.SetActive(false);
-                diamond.gameObject.SetActive(true);
+                diamond.gameObject.SetActive(hasSecret);
                 if (SaveManager.Instance.GetPlayerData().tutorialCompleted || levelID == "simple_001")
                 {
                     if (SaveManager.Instance.GetMapData().GetSectionDataWithSectionID(section).isOpened && levelID != string.Empty)

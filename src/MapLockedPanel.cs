@@ -28,15 +28,14 @@ public class MapLockedPanel : MonoBehaviour {
 				}
 			}
 
-			// Deactivating the object does not stop this coroutine, since it runs on the same
-			// object.
+			// Deactivating the object stops this coroutine, so an opened section's panel ends here.
 			gameObject.SetActive (!opened);
 			time += .1f;
 			yield return new WaitForSeconds (.1f);
 		}
 
-		if (!gameObject.activeSelf) {
-			// Subscribes only when the panel ends inactive; the handler unsubscribes itself on its
+		if (gameObject.activeSelf) {
+			// A panel still locked waits for the unlock; the handler unsubscribes itself on its
 			// first call.
 			PluginManager.Instance.unlockedAllLevels += unlockedAllLevels;
 		}

@@ -625,7 +625,7 @@ public class NewMapPanelController : TransitionGuiPanel
 		totalDiamondText.text = SaveManager.Instance.GetPlayerData().totalDiamondPickedUp.ToString();
 		if (SaveManager.Instance.GetPlayerData().totalDiamondPickedUp > 0)
 		{
-			diamond.Initialize(isCollected: true, isMove: true);
+			diamond.Initialize(true, true);
 		}
 		bool sectionUnlocked = false;
 		SectionID sectionID = SectionID.simple;

@@ -49,9 +49,7 @@ public class TutorialHand : MonoBehaviour
 
         transform.position = Vector3.Lerp(transform.position, objectToFollow.transform.position + new Vector3(normalizedDirection.x, normalizedDirection.y, 0f) * 250f, Time.deltaTime * 2f);
 
-        // Screen.width / Screen.height is integer division here, unlike width / height on the left
-        // bound.
-        transform.position = new Vector3(Mathf.Clamp(transform.position.x, Camera.main.transform.position.x - (Camera.main.orthographicSize * (width / height) - 200f), Camera.main.transform.position.x + (Camera.main.orthographicSize * (Screen.width / Screen.height) * 2f - 400f)), transform.position.y, transform.position.z);
+        transform.position = new Vector3(Mathf.Clamp(transform.position.x, Camera.main.transform.position.x - (Camera.main.orthographicSize * (width / height) - 200f), Camera.main.transform.position.x + (Camera.main.orthographicSize * (width / height) * 2f - 400f)), transform.position.y, transform.position.z);
 
         transform.position = transform.position - ((objectToFollow.transform.position - transform.position).normalized * currentWobbling);
     }
