@@ -134,6 +134,7 @@ namespace UnityEngine {
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectRef = this;
+            if (c is MonoBehaviour) Cloner.FillSerialized(c, 0);
             components.Add(c);
             Engine.ComponentAdded(c);
             return c;
@@ -376,6 +377,24 @@ namespace UnityEngine {
             for (; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     yield return f;
+        }
+
+        /// <summary>As a scene or prefab gives them: serialized strings, arrays, lists and [Serializable] class fields are never null.</summary>
+        internal static void FillSerialized(object obj, int depth) {
+            if (depth > 7 || obj.GetType().Namespace?.StartsWith("UnityEngine") == true) return;
+            foreach (var f in Fields(obj.GetType())) {
+                if (!Serialized(f) || f.GetValue(obj) != null) continue;
+                var t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(obj, "");
+                else if (t.IsArray) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+                    && t.GetConstructor(Type.EmptyTypes) != null) {
+                    var v = Activator.CreateInstance(t);
+                    FillSerialized(v, depth + 1);
+                    f.SetValue(obj, v);
+                }
+            }
         }
 
         internal static void CopyFields(object src, object dst, Dictionary<Object, Object> map) {
