@@ -121,9 +121,25 @@ public class SaveManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Cloud save comes with the platform services; until then a sync never succeeds.
+    /// Syncs with the cloud save: a cloud copy with more stars than this save replaces it, then this
+    /// save is uploaded. Answers true when cloud save is supported and the upload succeeded.
     /// </summary>
     public void Syncronize(Action<bool> onDone) {
-        onDone(false);
+        if (!PluginManager.cloudSave.IsCloudSaveSupported()) {
+            onDone(false);
+            return;
+        }
+        string cloudText = PluginManager.cloudSave.Download("save.json");
+        if (cloudText != null) {
+            SaveData cloud = null;
+            serializer.TryDeserialize(fsJsonParser.Parse(cloudText), ref cloud).AssertSuccessWithoutWarnings();
+            if (cloud.playerData.totalStars > GetPlayerData().totalStars) {
+                // Read again on next use, merged with the databases as at start.
+                File.WriteAllText(SavePath, cloudText);
+                save = null;
+            }
+        }
+        Save();
+        onDone(PluginManager.cloudSave.Upload("save.json", File.ReadAllText(SavePath)));
     }
 }

@@ -22,6 +22,8 @@ namespace UnityEngine {
         internal static string pendingScene;
         internal static AsyncOperation pendingAsync;
         public static bool QuitRequested { get; internal set; }
+        /// <summary>What Application.internetReachability reports; the host may set it.</summary>
+        public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         /// <summary>Registers a scene under its name; its build index is the order of registration.</summary>
         public static void AddScene(string name, Action build) { scenes.Add((name, build)); }
@@ -385,7 +387,7 @@ namespace UnityEngine {
         public static bool runInBackground { get; set; }
         public static string version { get { return "1.0"; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
         public static void Quit() { Engine.QuitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
