@@ -1101,9 +1101,9 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
 
         // The old cards are gathered before equippedCards is replaced. ColorCard checks membership
         // in the new, empty dictionary, so each old card loses its selected colour.
-        foreach (KeyValuePair<int, CharacterCard> card in equippedCards)
+        foreach (KeyValuePair<int, CharacterCard> oldCard in equippedCards)
         {
-            cardsToColorize.Add(card.Value);
+            cardsToColorize.Add(oldCard.Value);
         }
 
         // This starts as an empty dictionary, not the three null slots Initialize adds. A slot
@@ -1111,9 +1111,9 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         // ContainsKey.
         equippedCards = new Dictionary<int, CharacterCard>();
 
-        foreach (CharacterCard card in cardsToColorize)
+        foreach (CharacterCard oldCard in cardsToColorize)
         {
-            ColorCard(card);
+            ColorCard(oldCard);
         }
         // The model is switched to the character at index before any sprite is set. SetItem writes
         // into the sprite renderers of whatever model is current.
@@ -1233,7 +1233,6 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         {
             case eIAP.allCustoms:
                 SaveManager.Instance.GetPlayerData().unlockedAllCustomizationItems = true;
-                UnlockAllCustomizationItems();
                 RefreshCategoryNotificationSigns();
                 // Instance is this panel or another found in the scene. The category whose items
                 // are marked seen belongs to that object.

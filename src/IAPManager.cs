@@ -140,6 +140,7 @@ public class IAPManager
 				break;
 			case eIAP.allCustoms:
 				data.unlockedAllCustomizationItems = true;
+				CharacterCustomizationPanelController.UnlockAllCustomizationItems();
 				break;
 			case eIAP.evilHeroes:
 				// Style 1 is the evil heroes, as the shop and the main menu check it.

@@ -26,6 +26,15 @@ public class SaveManager : MonoBehaviour {
         public PlayerData playerData = new PlayerData();
         public MapData mapData;
         public CharacterConfigDatabase.CharacterGraphicsCollection graphicsCollection;
+        // What each character wears, by character index: item ids, "" for an empty slot
+        public List<CharacterItemIds> characterItems = new List<CharacterItemIds>();
+    }
+
+    [Serializable]
+    class CharacterItemIds {
+        public string headwear = "";
+        public string glass = "";
+        public string accessory = "";
     }
 
     SaveData save;
@@ -112,6 +121,56 @@ public class SaveManager : MonoBehaviour {
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// The item the character wears in the category, from the saved collection; an empty item
+    /// (id "") when it wears none.
+    /// </summary>
+    public CharacterGraphicsData GetCharacterGraphicsData(int charIndex, CharacterCustomizationPanelController.CategoryType cat) {
+        List<CharacterItemIds> items = GetSave().characterItems;
+        string id = "";
+        if (charIndex < items.Count) {
+            switch (cat) {
+                case CharacterCustomizationPanelController.CategoryType.headwear:
+                    id = items[charIndex].headwear;
+                    break;
+                case CharacterCustomizationPanelController.CategoryType.glass:
+                    id = items[charIndex].glass;
+                    break;
+                case CharacterCustomizationPanelController.CategoryType.accessory:
+                    id = items[charIndex].accessory;
+                    break;
+            }
+        }
+        CharacterGraphicsData data = id == "" ? null : GetSavedCharacterGraphicsDataWithID(id);
+        return data ?? new CharacterGraphicsData();
+    }
+
+    /// <summary>
+    /// Puts the item on the character in the category, or empties the slot for null. A bought item
+    /// is marked bought in the saved collection too.
+    /// </summary>
+    public void SetCharacterItem(int charIndex, CharacterGraphicsData itemOrNull, CharacterCustomizationPanelController.CategoryType cat) {
+        List<CharacterItemIds> items = GetSave().characterItems;
+        while (items.Count <= charIndex) {
+            items.Add(new CharacterItemIds());
+        }
+        string id = itemOrNull != null ? itemOrNull.id : "";
+        switch (cat) {
+            case CharacterCustomizationPanelController.CategoryType.headwear:
+                items[charIndex].headwear = id;
+                break;
+            case CharacterCustomizationPanelController.CategoryType.glass:
+                items[charIndex].glass = id;
+                break;
+            case CharacterCustomizationPanelController.CategoryType.accessory:
+                items[charIndex].accessory = id;
+                break;
+        }
+        if (itemOrNull != null && itemOrNull.itemBought) {
+            GetSavedCharacterGraphicsDataWithID(itemOrNull.id).itemBought = true;
+        }
     }
 
     public void Save() {
