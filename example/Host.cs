@@ -37,7 +37,7 @@ namespace Example {
             }
         }
 
-        static Vector2 Center { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
+        static Vector2 Center { get { return new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f); } }
 
         public void Wait(float seconds) { Engine.Run(seconds, Frame); }
 
@@ -50,7 +50,7 @@ namespace Example {
 
         /// <summary>Clicks the active Button, Toggle or ToggleButton on the object named name.</summary>
         public bool Click(string name) {
-            var target = Object.FindObjectsOfType<GameObject>().Where(go => go.name == name)
+            var target = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.name == name)
                 .Select(go => go.GetComponents<IPointerClickHandler>().FirstOrDefault()).FirstOrDefault(h => h != null);
             if (target == null) { Console.WriteLine("nothing to click: " + name); return false; }
             target.OnPointerClick(new PointerEventData(EventSystem.current));
@@ -68,7 +68,10 @@ namespace Example {
                 sb.Append(" | popup: ").Append(panels.GetTopPopup() ?? "-");
             }
             sb.AppendLine();
-            foreach (var text in Object.FindObjectsOfType<Text>())
+            var buttons = UnityEngine.Object.FindObjectsOfType<Selectable>().Where(b => b.interactable).Select(b => b.name)
+                .Concat(UnityEngine.Object.FindObjectsOfType<ToggleButton>().Select(b => b.name)).Distinct().ToList();
+            if (buttons.Count > 0) sb.Append("  [buttons] ").AppendLine(string.Join(", ", buttons));
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
                 if (text.enabled && !string.IsNullOrEmpty(text.text))
                     sb.Append("  ").Append(text.name).Append(": ").AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]+>", "").Replace("\n", " / "));
             return sb.ToString().TrimEnd();

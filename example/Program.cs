@@ -9,7 +9,6 @@ namespace Example {
     public static class Program {
         public static void Main(string[] args) {
             UnityEngine.Engine.PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "runner-game");
-            UnityEngine.Debug.Output = null;
             var host = new Host();
             host.Start();
             Console.WriteLine(host.Screen());

@@ -104,14 +104,19 @@ namespace ALLETOR.GuiManager
 
 		private void OpenNextPanel()
 		{
-			currentPanel = GetPanel(nextPanelId);
+			GuiAnimatorControlledByPanel opening = GetPanel(nextPanelId);
+			currentPanel = opening;
 			System.Action onEnded = null;
 			onEnded = () =>
 			{
-				currentPanel.onAnmationEnded -= onEnded;
-				nextPanelId = null;
+				opening.onAnmationEnded -= onEnded;
+				// A later request may already be under way; only this open's own end clears it.
+				if (nextPanelId == opening.id && !closingPanel)
+				{
+					nextPanelId = null;
+				}
 			};
-			currentPanel.onAnmationEnded += onEnded;
+			opening.onAnmationEnded += onEnded;
 			currentPanel.Open(nextPanelMessages);
 		}
 

@@ -337,8 +337,9 @@ namespace UnityEngine {
                 if (!assets) Engine.Awaken(clone);
                 return original is GameObject ? clone : map[original];
             }
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, copy, null);
+            var copyCtor = original.GetType().GetConstructor(new[] { original.GetType() });
+            var copy = copyCtor != null ? (Object)copyCtor.Invoke(new object[] { original }) : (Object)Activator.CreateInstance(original.GetType(), true);
+            if (copyCtor == null) CopyFields(original, copy, null);
             copy.name = original.name + "(Clone)";
             return copy;
         }

@@ -29,6 +29,12 @@ namespace UnityEngine {
         public static void AddScene(string name, Action build) { scenes.Add((name, build)); }
         /// <summary>Registers an asset for Resources.Load.</summary>
         public static void RegisterAsset(string path, Object asset) { assets[path] = asset; }
+        /// <summary>A new asset (sprite, clip, mixer…) of the kind the editor makes, named.</summary>
+        public static T Asset<T>(string name) where T : Object {
+            var asset = (T)Activator.CreateInstance(typeof(T), true);
+            asset.name = name;
+            return asset;
+        }
         /// <summary>Objects created inside the scope are assets (prefabs): no lifecycle, not in any scene.</summary>
         public static IDisposable CreatingAssets() { creatingAssets++; return new Scope(() => creatingAssets--); }
         sealed class Scope : IDisposable { readonly Action end; public Scope(Action e) { end = e; } public void Dispose() { end(); } }
