@@ -118,7 +118,8 @@ namespace Example {
         }
 
         static CharacterGraphicsData Item(string id, CharacterGraphicsData.OverrideLayer layer, int cost, bool video = false, string unlockedOnLevel = "") {
-            return new CharacterGraphicsData { id = id, sprite = Build.Sprite(id), layer = layer, cost = cost, videoExclusiveItem = video, unlockedOnLevel = unlockedOnLevel };
+            // A free item is owned from the start; a video item is got by watching one.
+            return new CharacterGraphicsData { id = id, sprite = Build.Sprite(id), layer = layer, cost = cost, videoExclusiveItem = video, unlockedOnLevel = unlockedOnLevel, itemBought = cost == 0 && !video };
         }
 
         static CharacterSyleData Style(string name, bool acquired, TextureModificationType mod) {
@@ -132,6 +133,13 @@ namespace Example {
                 styleAcquired = acquired,
                 slimBodySprites = Entries("slim"), normalBodySprites = Entries("normal"), fatBodySprites = Entries("fat"),
                 head = One("head"), eyes = One("eyes"), mouth = One("mouth"), releasableHead = One("releasable head"),
+                // The customization carousel: a new style brings its own head, faces and bodies and a
+                // tint of its own; the first keeps the character's colour.
+                modellHead = new CharacterSyleData.ModellHeadEntry { textureModType = (CharacterSyleData.TextureModType)mod, sprite = Build.Sprite(name + " modell head") },
+                overrideOriginalFaces = mod == TextureModificationType.NewTexture, faces = CustomizationPanel.Faces(name),
+                overrideOriginalModelArray = mod == TextureModificationType.NewTexture, modellBodies = Build.Sprites(name + " modell body", 3),
+                allowColorDifference = mod == TextureModificationType.unchanged, colorAffectsBody = true, colorAffectsHead = true,
+                tintColor = mod == TextureModificationType.unchanged ? Color.white : new Color(0.4f, 0.2f, 0.5f, 1f),
             };
         }
 

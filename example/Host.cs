@@ -22,7 +22,7 @@ namespace Example {
             Wait(0.5f);
         }
 
-        /// <summary>Plays one command: tap, down, up, click NAME, back, wait SECONDS, quit.</summary>
+        /// <summary>Plays one command: tap, down, up, click NAME, drag NAME PIXELS, back, wait SECONDS, quit.</summary>
         public bool Command(string line) {
             var parts = line.Split(new[] { ' ' }, 2);
             switch (parts[0]) {
@@ -30,6 +30,12 @@ namespace Example {
                 case "down": Engine.TouchDown(Center); Engine.Step(Frame); return true;
                 case "up": Engine.TouchUp(); Engine.Step(Frame); return true;
                 case "click": Click(parts.Length > 1 ? parts[1] : ""); return true;
+                case "drag": {
+                    int split = parts.Length > 1 ? parts[1].LastIndexOf(' ') : -1;
+                    if (split < 0) { Console.WriteLine("drag NAME PIXELS"); return true; }
+                    Drag(parts[1].Substring(0, split), float.Parse(parts[1].Substring(split + 1), CultureInfo.InvariantCulture));
+                    return true;
+                }
                 case "back": Back(); return true;
                 case "wait": Wait(float.Parse(parts.Length > 1 ? parts[1] : "1", CultureInfo.InvariantCulture)); return true;
                 case "quit": return false;
@@ -54,6 +60,23 @@ namespace Example {
                 .Select(go => go.GetComponents<IPointerClickHandler>().FirstOrDefault()).FirstOrDefault(h => h != null);
             if (target == null) { Console.WriteLine("nothing to click: " + name); return false; }
             target.OnPointerClick(new PointerEventData(EventSystem.current));
+            Engine.Step(Frame);
+            return true;
+        }
+
+        /// <summary>Drags across the active object named name, by the given pixels to the right (left if negative), over a third of a second.</summary>
+        public bool Drag(string name, float pixels) {
+            var target = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.name == name)
+                .Select(go => go.GetComponents<IDragHandler>().FirstOrDefault()).FirstOrDefault(h => h != null);
+            if (target == null) { Console.WriteLine("nothing to drag: " + name); return false; }
+            const int frames = 10;
+            var down = new PointerEventData(EventSystem.current) { position = Center, pressPosition = Center };
+            (target as IPointerDownHandler)?.OnPointerDown(down);
+            for (int i = 0; i < frames; i++) {
+                target.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(pixels / frames, 0f) });
+                Engine.Step(Frame);
+            }
+            (target as IEndDragHandler)?.OnEndDrag(new PointerEventData(EventSystem.current));
             Engine.Step(Frame);
             return true;
         }

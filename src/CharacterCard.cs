@@ -56,6 +56,8 @@ public class CharacterCard : MonoBehaviour
         {
             controller.Save(GetCategoryType());
         }
+        // The buy or video button follows what is now worn in the category.
+        controller.RefreshShopButton();
     }
 
     public void EquipThisCard()

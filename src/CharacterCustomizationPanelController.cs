@@ -866,10 +866,10 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         PluginManager.ads.OnVideoFinished += OnVideoFinished;
         PluginManager.ads.OnVideoCancelled += OnVideoCancelled;
         base.OnOpened(messages);
-        // Opening with ShouldReturnToMap pushes the menu and map into history, so Back leads
-        // through them. The shouldReturnToMap field is never set here, so BackButton always takes
-        // the history branch.
-        if (messages != null && messages.ContainsKey("ShouldReturnToMap"))
+        // Opening with ShouldReturnToMap pushes the menu and map into history and makes BackButton
+        // go to the map, from which Back leads on to the menu.
+        shouldReturnToMap = messages != null && messages.ContainsKey("ShouldReturnToMap");
+        if (shouldReturnToMap)
         {
             GummyPanelManager.Instance.AddPanelHistory("Main Menu panel");
             GummyPanelManager.Instance.AddPanelHistory("New Map Panel");

@@ -61,12 +61,15 @@ public class LoadingScene : MonoBehaviour
                 levelToLoad = msg["LevelToLoad"].ToString();
             else if (msg.ContainsKey("OpenPanel"))
             {
-                // Panel requests are rewritten to the mode's panel and forwarded to the next
-                // scene.
-                if (PluginManager.endlessModeOn)
-                    msg["OpenPanel"] = "Main Menu panel";
-                else
-                    msg["OpenPanel"] = "New Map Panel";
+                // Requests for the menu or the map are rewritten to the mode's panel; every panel
+                // request is forwarded to the next scene.
+                if (msg["OpenPanel"].Equals("New Map Panel") || msg["OpenPanel"].Equals("Main Menu panel"))
+                {
+                    if (PluginManager.endlessModeOn)
+                        msg["OpenPanel"] = "Main Menu panel";
+                    else
+                        msg["OpenPanel"] = "New Map Panel";
+                }
 
                 Messenger.Instance.SendMessageToNextScene(msg);
             }

@@ -33,6 +33,7 @@ namespace Example {
 
             manager.initiallyOpen = MainMenuPanel(panels);
             MapPanel(panels);
+            CustomizationPanel.Build(panels);
             MessagePopup(popups);
             Example.Build.Panel<GummyGuiPopup>("Blocker Popup", popups);
         }
@@ -48,6 +49,7 @@ namespace Example {
             p.cloudSaveIndicator = Example.Build.Ui("CloudSaveIndicator", t).With<CloudSaveIndicator>(c => c.image = c.gameObject.With<Image>());
             Example.Build.Button("Play", t, () => Open("New Map Panel"));
             Example.Build.Button("PlayEndless", t, p.PlayEndless);
+            Example.Build.Button("Customization", t, () => Open("Character Customization Panel"));
             Example.Build.Button("MoreGames", t, p.OnMoreGames);
             return p;
         }
