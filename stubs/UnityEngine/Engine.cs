@@ -70,6 +70,7 @@ namespace UnityEngine {
             RunCoroutines(Coroutine.Phase.Frame);
             if (pendingAsync != null) pendingAsync.Tick();
             CallAll("LateUpdate");
+            Renderer.UpdateVisibility();
             RunCoroutines(Coroutine.Phase.EndOfFrame);
             foreach (var d in destroyQueue.ToList())
                 if (d.at <= Time.time) { destroyQueue.Remove(d); if (!d.obj.destroyed) DestroyNow(d.obj); }

@@ -9,6 +9,30 @@ namespace UnityEngine {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         Material shared;
+        static readonly List<Renderer> renderers = new List<Renderer>();
+        public Renderer() { renderers.Add(this); }
+        public bool isVisible { get; private set; }
+
+        /// <summary>After each frame: a renderer whose object comes within (or leaves) the main camera's view
+        /// sends OnBecameVisible (OnBecameInvisible) to its object's scripts.</summary>
+        internal static void UpdateVisibility() {
+            renderers.RemoveAll(r => r.destroyed);
+            var cam = Camera.main;
+            foreach (var r in renderers.ToArray()) {
+                if (r.gameObject.isAsset) continue;
+                bool visible = cam != null && r.enabled && r.gameObject.activeInHierarchy && InView(cam, r.transform);
+                if (visible == r.isVisible) continue;
+                r.isVisible = visible;
+                foreach (var mb in r.gameObject.GetComponents<MonoBehaviour>())
+                    if (mb.awoken) Messages.Call(mb, visible ? "OnBecameVisible" : "OnBecameInvisible", null, false);
+            }
+        }
+
+        static bool InView(Camera cam, Transform t) {
+            var c = cam.transform.position; var p = t.position; var s = t.lossyScale;
+            float halfH = cam.orthographicSize, halfW = halfH * cam.aspect;
+            return Mathf.Abs(p.x - c.x) <= halfW + Mathf.Abs(s.x) / 2 && Mathf.Abs(p.y - c.y) <= halfH + Mathf.Abs(s.y) / 2;
+        }
 
         public Material sharedMaterial { get { return shared; } set { shared = value; } }
         // The first read makes this renderer its own copy of the shared material.

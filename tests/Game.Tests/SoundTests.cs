@@ -134,19 +134,26 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void SoundActivatorLoadsItsSourceFromTheAssetPathUnderResources() {
+        public void SoundActivatorPlaysItsLoopWhileItsObjectIsInView() {
             using (Engine.CreatingAssets()) {
                 var hum = new GameObject("Laser Hum");
-                hum.AddComponent<AudioSource>();
+                hum.AddComponent<AudioSource>().clip = Engine.Asset<AudioClip>("hum");
                 Engine.RegisterAsset("Laser Hum", hum);
             }
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
             var trap = new GameObject("Laser");
+            trap.AddComponent<SpriteRenderer>();
             trap.AddComponent<SoundActivatorIsVisible>().type = "Assets/Audio/Audio Settings/Resources/Laser Hum.prefab";
+            Engine.Step(0.05f);
             Engine.Step(0.05f);
 
             var source = trap.GetComponentInChildren<AudioSource>();
             Assert.True(source.loop);
-            Assert.False(source.playOnAwake);
+            Assert.True(source.isPlaying);
+            trap.transform.position = new Vector3(100f, 0f, 0f);
+            Engine.Step(0.05f);
+            Assert.False(source.isPlaying);
         }
     }
 }
