@@ -68,8 +68,16 @@ namespace ALLETOR.GuiManager
 			gameObject.SetActive(false);
 		}
 
+		private Coroutine closing;
+
 		internal void Open(Dictionary<object, object> messages)
 		{
+			// Opened again before its close has ended: the close stops and the panel stays.
+			if (closing != null && gameObject.activeInHierarchy)
+			{
+				StopCoroutine(closing);
+			}
+			closing = null;
 			gameObject.SetActive(true);
 			OnOpened(messages);
 			StartOpenedAnimation();
@@ -77,7 +85,8 @@ namespace ALLETOR.GuiManager
 
 		internal Coroutine Close()
 		{
-			return StartCoroutine(CloseThis());
+			closing = StartCoroutine(CloseThis());
+			return closing;
 		}
 	}
 }

@@ -29,6 +29,17 @@ namespace Game.Tests {
             Assert.Equal("Gravity 101", NewMapPanelController.Instance.sectionText.text);
         }
 
+        [Fact]
+        public void APopupOpenedAgainWhileItClosesStaysOpen() {
+            Panels.OpenMessagePopup("first", MessagePopupController.CharacterImageType.Neutral);
+            Host.Wait(0.2f);
+            Panels.CloseTopPopup();
+            Panels.OpenMessagePopup("second", MessagePopupController.CharacterImageType.Neutral);
+            Host.Wait(0.5f);
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Assert.True(GameObject.Find("Message Popup").activeInHierarchy);
+        }
+
         void ReopenMap() {
             Host.Back();
             Host.Wait(2f);
