@@ -26,7 +26,10 @@ namespace Example {
         public static GameObject Create() {
             var root = Build.Go("Databases");
             Build.Go("ConfigDatabase", root.transform).With<ConfigDatabase>(Config);
-            Build.Go("LevelDataConfigDatabase", root.transform).With<LevelDataConfigDatabase>(db => db.map = Map());
+            Build.Go("LevelDataConfigDatabase", root.transform).With<LevelDataConfigDatabase>(db => {
+                db.map = Map();
+                db.bgTypes = new[] { new LevelDataConfigDatabase.BackgroundType { type = BackGroundTypes.Halloween, bgPrefab = LevelPrefabs.Background } };
+            });
             Build.Go("CharacterConfigDatabase", root.transform).With<CharacterConfigDatabase>(Characters);
             Build.Go("AudioConfigDatabase", root.transform).With<AudioConfigDatabase>(Audio);
             Build.Go("ApplicationConfigDatabase", root.transform).With<ApplicationConfigDatabase>();

@@ -22,6 +22,11 @@ public static class AchievementManager
 
 	public static int splashedHeroes;
 
+	/// <summary>
+	/// The last runner spawned at the start; null once it dies.
+	/// </summary>
+	public static CharacterMover starterCharacter;
+
 	private static string previousScene = string.Empty;
 
 	private static string sceneBeforeLoading = string.Empty;

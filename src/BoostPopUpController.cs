@@ -72,8 +72,9 @@ public class BoostPopUpController : MonoBehaviour
         GameStateController.Instance.OnGameStarting -= GameStarting;
     }
     /// <summary>
-    /// Runs once: the Update poll calls it as soon as characters exist, and Destroy at the end
-    /// stops further calls.
+    /// Runs once, from the start event or from the Update poll as soon as characters exist: it
+    /// switches this panel off before the Destroy at the end, so the poll does not charge again in
+    /// the same frame.
     /// </summary>
     private void GameStarting()
     {
@@ -116,6 +117,7 @@ public class BoostPopUpController : MonoBehaviour
             AchievementManager.ReportAchievement(eAchievement.boost10times);
         // Reset so the next panel counts its own presses from zero.
         AchievementManager.boosts = 0;
+        enabled = false;
         Destroy(gameObject);
     }
 

@@ -60,7 +60,8 @@ public class CameraFollowTarget : MonoBehaviour
         childCams = GetComponentsInChildren<Camera>();
         // Scales the default size so the visible width matches a 16:9 screen; narrower screens get
         // a larger size.
-        tarSize = ConfigDatabase.Instance.cameraDefaultSize * (16 / 9f / (width / height));
+        if (!(PluginManager.hardCoreModeOn || PluginManager.endlessModeOn))
+            tarSize = ConfigDatabase.Instance.cameraDefaultSize * (16 / 9f / (width / height));
         if (!PluginManager.endlessModeOn)
             waypointsTemp = FindObjectsOfType<WayPoint>().ToList();
     }
@@ -167,7 +168,7 @@ public class CameraFollowTarget : MonoBehaviour
                 switch (cameraState)
                 {
                     case CameraStates.Following:
-                        if (waypointsTemp.Count != 0)
+                        if (waypointsTemp.Count > 1)
                         {
                             TwoClosestWayPoints closestPoint = FindTwoClosestWaypoint(new Vector3(currentTargetMover.transform.position.x, currentTargetMover.transform.position.y, 0f));
                             targetY = Mathf.Lerp(closestPoint.closestWayPoint.transform.position.y, closestPoint.secondClosestWayPoint.transform.position.y, closestPoint.ratio);
@@ -179,7 +180,7 @@ public class CameraFollowTarget : MonoBehaviour
                         nextYPosition = Mathf.Lerp(transform.position.y, targetY, Time.deltaTime * vertDamp * (mainCam.WorldToViewportPoint(currentTarget.transform.position).y < 0 ? 5 : 1));
                         break;
                     case CameraStates.Spring:
-                        if (waypointsTemp.Count != 0)
+                        if (waypointsTemp.Count > 1)
                         {
                             TwoClosestWayPoints closestPoint = FindTwoClosestWaypoint(new Vector3(currentTargetMover.transform.position.x, currentTargetMover.transform.position.y, 0f));
                             targetY = Mathf.Lerp(closestPoint.closestWayPoint.transform.position.y, closestPoint.secondClosestWayPoint.transform.position.y, closestPoint.ratio);
@@ -261,11 +262,12 @@ public class CameraFollowTarget : MonoBehaviour
             float sqrDistance = (position - waypointsTemp[i].transform.position).sqrMagnitude;
             if (sqrDistance < sqrDistanceClosest)
             {
+                secondClosestWayPoint = closestWayPoint;
+                sqrDistanceSecond = sqrDistanceClosest;
                 closestWayPoint = waypointsTemp[i];
                 sqrDistanceClosest = sqrDistance;
             }
-
-            if (sqrDistance - sqrDistanceClosest < sqrDistanceSecond - sqrDistanceClosest)
+            else if (sqrDistance < sqrDistanceSecond)
             {
                 secondClosestWayPoint = waypointsTemp[i];
                 sqrDistanceSecond = sqrDistance;

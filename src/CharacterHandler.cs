@@ -271,13 +271,13 @@ public class CharacterHandler : MonoBehaviour
                 // Setup achievment stuff
                 AchievementManager.starterCharacter = spawnedChar.GetComponent<CharacterMover>();
                 PluginManager.moverForRecording = AchievementManager.starterCharacter;
-                // This runs once per spawned character, so OffsetScroller's direction is flipped
-                // once for each character. With an even numberOfCharacters, it ends up unchanged.
+                // Each character turns round, but OffsetScroller's direction is flipped only once.
                 if (startWithInversedDirection)
                 {
                     xDirectionMirrored = true;
                     spawnedChar.GetComponent<CharacterMover>().InverseRunningDirection();
-                    FindObjectOfType<OffsetScroller>().direction *= -1;
+                    if (i == 0)
+                        FindObjectOfType<OffsetScroller>().direction *= -1;
                 }
             }
         }

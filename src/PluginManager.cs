@@ -72,6 +72,11 @@ public class PluginManager : MonoBehaviour
 
 	public static List<Vector3> leadingCoordinates = new List<Vector3>();
 
+	/// <summary>
+	/// The runner whose path is recorded for the next try's route line: the leader, while any runs.
+	/// </summary>
+	public static CharacterMover moverForRecording;
+
 	public static IADAdapter ads;
 
 	public static IAPManager iap;

@@ -150,7 +150,7 @@ public class ArcKillCollider : UnityEngine.MonoBehaviour
         if (other.CompareTag("Player"))
         {
             other.GetComponent<CharacterMover>().Die(true, false, false, false, true);
-            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(killParticle, base.transform, instantiateInWorldSpace: true);
+            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(killParticle, base.transform, worldPositionStays: true);
             gameObject.transform.position = other.bounds.center;
             gameObject.gameObject.SetActive(value: true);
             // A kill overheats only this arc's kill box. Other arcs of the same trap stay lethal.

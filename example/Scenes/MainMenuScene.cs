@@ -128,7 +128,7 @@ namespace Example {
         }
 
         /// <summary>"Message Popup": one character image, button and icon for each of its types.</summary>
-        static void MessagePopup(Transform popups) {
+        internal static void MessagePopup(Transform popups) {
             var p = Example.Build.Panel<MessagePopupController>("Message Popup", popups);
             var t = p.transform;
             p.messageBox = Example.Build.Text("Message", t);

@@ -21,6 +21,7 @@ namespace Example {
                 hand.With<Image>();
                 hand.With<TutorialHand>();
                 Engine.RegisterAsset("tutorialHand", hand);
+                LevelPrefabs.Register();
             }
         }
     }

@@ -1,0 +1,281 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>Levels started from the map of example/, played through its level scene.</summary>
+    public class LevelTests : Boot {
+        bool? won;
+
+        static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
+        static LevelData Level { get { return SaveManager.Instance.GetLevelData(SceneManager.GetActiveScene().name); } }
+
+        /// <summary>Clicks the level on the map (the second section's levels after NextSection) and taps through the loading screen.</summary>
+        void Play(string section, int number) {
+            if (section != "simple" || number > 1) {
+                Player.tutorialCompleted = true;
+                foreach (var s in SaveManager.Instance.GetMapData().sectionDataList) s.isOpened = s.id != SectionID.continued;
+            }
+            if (section != "simple") {
+                Host.Click("NextSection");
+                Host.Wait(2f);
+            }
+            Host.Click(section + " - " + number + ". Level Button");
+            Host.Wait(1f);
+            Host.Tap();
+            Host.Wait(2f);
+            Assert.Equal(section + "_00" + number, SceneManager.GetActiveScene().name);
+            GameStateController.Instance.OnGameEnding += win => won = win;
+        }
+
+        /// <summary>Runs frames until the condition holds, at most the given time.</summary>
+        static void WaitUntil(System.Func<bool> condition, float seconds = 5f) {
+            for (float t = 0; t < seconds && !condition(); t += Host.Frame) Engine.Step(Host.Frame);
+            Assert.True(condition());
+        }
+
+        static float HighestWithin(CharacterMover runner, float seconds) {
+            float top = runner.transform.position.y;
+            for (float t = 0; t < seconds; t += Host.Frame) {
+                Engine.Step(Host.Frame);
+                top = Mathf.Max(top, runner.transform.position.y);
+            }
+            return top;
+        }
+
+        [Fact]
+        public void TheFirstTapSpawnsTheRunnersWhoRunAndCountsATry() {
+            Play("simple", 1);
+            Assert.Empty(Crowd.characters);
+            Host.Tap();
+            Assert.Equal(3, Crowd.characters.Count);
+            Assert.Equal(1, Level.tries);
+            float x = Crowd.leadingPlayer.transform.position.x;
+            Host.Wait(1f);
+            Assert.InRange(Crowd.leadingPlayer.transform.position.x - x, 4f, 6f);
+            Assert.All(Crowd.characters, c => Assert.True(c.isGrounded));
+        }
+
+        [Fact]
+        public void EveryRunnerReachingTheFinalPointIsSavedAndTheLastEndsTheLevelAsAWin() {
+            Play("simple", 1);
+            Host.Tap();
+            Host.Wait(10f);
+            Assert.Equal(3, GameStateController.savedPeople);
+            Assert.True(won);
+            Assert.Equal("Results Panel", Panels.GetCurrentlyOpenPanelID());
+        }
+
+        [Fact]
+        public void TheFollowersJumpWhereTheLeaderJumpedAndTheCrowdCrossesTheGap() {
+            Play("simple", 2);
+            Host.Tap();
+            var leader = Crowd.leadingPlayer;
+            WaitUntil(() => leader.physicalCollider.bounds.center.x >= LevelScene.GapFrom - 1.5f);
+            Host.Command("down");
+            float point = Crowd.lastPlayer.jumpingPoints.Single().pointPosition;
+            var jumpedAt = new Dictionary<CharacterMover, float>();
+            for (float t = 0; t < 2f; t += Host.Frame) {
+                if (t >= 0.2f && t < 0.2f + Host.Frame) Engine.TouchUp();
+                Engine.Step(Host.Frame);
+                foreach (var c in Crowd.characters.Where(c => c.jumped && !jumpedAt.ContainsKey(c))) jumpedAt[c] = c.physicalCollider.bounds.center.x;
+            }
+            Assert.Equal(3, jumpedAt.Count);
+            // Each runner jumps in the frame it passes the point: within one frame (two physics steps) of running at up to 1.5 times the speed.
+            Assert.All(jumpedAt.Values, x => Assert.InRange(x - point, 0f, 0.31f));
+            Host.Wait(8f);
+            Assert.Equal(3, GameStateController.savedPeople);
+            Assert.True(won);
+        }
+
+        [Fact]
+        public void HoldingTheTouchLongerJumpsHigher() {
+            Play("simple", 1);
+            Host.Tap();
+            Host.Wait(0.5f);
+            var leader = Crowd.leadingPlayer;
+            float ground = leader.transform.position.y;
+            Host.Tap();
+            float tapTop = HighestWithin(leader, 1.5f) - ground;
+            Host.Command("down");
+            Host.Wait(0.3f);
+            Host.Command("up");
+            float holdTop = HighestWithin(leader, 1.5f) - ground;
+            Assert.InRange(tapTop, 0.8f, 2.5f);
+            Assert.True(holdTop > tapTop + 2f);
+        }
+
+        [Fact]
+        public void ASecondTapInTheAirJumpsAgainAndAThirdIsRefusedWithoutTheTripleJumpBoost() {
+            Play("simple", 1);
+            Host.Tap();
+            Host.Wait(0.5f);
+            var leader = Crowd.leadingPlayer;
+            Host.Tap();
+            Host.Wait(0.15f);
+            Host.Tap();
+            Host.Wait(0.1f);
+            Assert.True(leader.doubleJumped);
+            float rising = leader.GetComponent<Rigidbody2D>().velocity.y;
+            Host.Tap();
+            Host.Wait(0.1f);
+            Assert.False(leader.tripleJumped);
+            Assert.Equal(1, Level.failedTripleJumps);
+            Assert.True(leader.GetComponent<Rigidbody2D>().velocity.y < rising);
+        }
+
+        void PlayWithBoosts(int candies) {
+            Player.introducedBoosts = true;
+            Player.totalCandies = candies;
+            Player.helmetIAP = 1;
+            Play("antigravity", 1);
+        }
+
+        [Fact]
+        public void TheChosenBoostsAreChargedInCandyOrOwnedStockAtTheStartAndSaved() {
+            PlayWithBoosts(200);
+            var total = GameObject.Find("TotalCost").GetComponent<UnityEngine.UI.Text>();
+            Host.Click("Helmet");
+            Assert.Equal("0", total.text);
+            Host.Click("CandyMagnet");
+            Host.Click("TripleJump");
+            Assert.Equal("150", total.text);
+            Host.Click("TripleJump");
+            Assert.Equal("75", total.text);
+            Host.Tap();
+            Assert.Equal(125, Player.totalCandies);
+            Assert.Equal(0, Player.helmetIAP);
+            Assert.All(Crowd.characters, c => Assert.True(c.wearingHelmet && !c.canTripleJump));
+
+            Host.Click("PauseButton");
+            Host.Click("Map");
+            string save = File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json"));
+            Assert.Contains("\"totalCandies\": 125", save);
+            Assert.Contains("\"helmetIAP\": 0", save);
+        }
+
+        [Fact]
+        public void ABoostTheCandyCannotCoverOpensThePopupAndStaysOff() {
+            PlayWithBoosts(60);
+            Host.Click("CandyMagnet");
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Assert.False(Crowd.boostData.magnetActiavetd);
+            Host.Click("Close");
+            Host.Tap();
+            Host.Tap();
+            Assert.Equal(60, Player.totalCandies);
+        }
+
+        [Fact]
+        public void ABoostChosenOnThePopUpIsChargedOnceWhenTheRunStarts() {
+            PlayWithBoosts(200);
+            Host.Click("PopUpCandyMagnet");
+            Host.Tap();
+            Host.Wait(0.5f);
+            Assert.Equal(125, Player.totalCandies);
+            Assert.True(Crowd.boostData.magnetActiavetd);
+            Assert.Null(GameObject.Find("Boost PopUp"));
+        }
+
+        [Fact]
+        public void TheTripleJumpBoostAllowsAThirdJumpInTheAir() {
+            PlayWithBoosts(200);
+            Host.Click("TripleJump");
+            Host.Tap();
+            Host.Wait(0.5f);
+            var leader = Crowd.leadingPlayer;
+            foreach (var pause in new[] { 0.15f, 0.15f, 0.1f }) {
+                Host.Tap();
+                Host.Wait(pause);
+            }
+            Assert.True(leader.tripleJumped);
+        }
+
+        [Fact]
+        public void RunnersFallingBehindTheCameraDieAndTheLastOneEndsTheLevelAsALoss() {
+            Play("simple", 2);
+            Host.Tap();
+            Host.Wait(3f);
+            Assert.Equal(3, Crowd.characters.Count);
+            Host.Wait(4f);
+            Assert.Empty(Crowd.characters);
+            Assert.False(won);
+            Assert.Equal("Results Panel", Panels.GetCurrentlyOpenPanelID());
+        }
+
+        [Fact]
+        public void ThePauseButtonStopsTimeUntilResumeAndBackPausesAndResumes() {
+            Play("simple", 1);
+            Host.Tap();
+            Host.Wait(0.5f);
+            var leader = Crowd.leadingPlayer;
+            Engine.TouchDown(IngameCanvas.PauseButtonPosition); Engine.Step(Host.Frame);
+            Engine.TouchUp(); Engine.Step(Host.Frame);
+            Assert.Equal("Pause Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(leader.jumped);
+            float x = leader.transform.position.x;
+            Host.Wait(1f);
+            Assert.Equal(x, leader.transform.position.x);
+
+            Host.Click("Resume");
+            Assert.Equal(1f, Time.timeScale);
+            Host.Wait(0.5f);
+            Assert.True(leader.transform.position.x > x + 2f);
+            Assert.Equal("Ingame Panel", Panels.GetCurrentlyOpenPanelID());
+
+            Host.Back();
+            Assert.Equal("Pause Panel", Panels.GetCurrentlyOpenPanelID());
+            Host.Back();
+            Assert.Equal("Ingame Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void RestartPlaysTheSameLevelAgainAndMapReturnsToTheMainMenusMap() {
+            Play("simple", 1);
+            Host.Tap();
+            Host.Click("PauseButton");
+            Host.Click("Restart");
+            Host.Wait(1f);
+            Host.Tap();
+            Host.Wait(1f);
+            Assert.Equal("simple_001", SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, Time.timeScale);
+            Host.Tap();
+            Assert.Equal(2, Level.tries);
+
+            Host.Click("PauseButton");
+            Host.Click("Map");
+            Host.Wait(3f);
+            Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal("New Map Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void TheCameraTakesItsHeightFromTheTwoWaypointsNearestTheLeader() {
+            Play("simple", 1);
+            var high = new GameObject("WayPoint").AddComponent<WayPoint>();
+            high.transform.position = new Vector3(10f, 8f, 0f);
+            CameraFollowTarget.Instance.SetWaypoints(new List<WayPoint> { high }, 0);
+            var two = CameraFollowTarget.Instance.FindTwoClosestWaypoint(new Vector3(9f, 0f, 0f));
+            Assert.Same(high, two.closestWayPoint);
+            Assert.Equal(new Vector3(-10f, 4f, 0f), two.secondClosestWayPoint.transform.position);
+        }
+
+        [Fact]
+        public void AnEvenCrowdStartingTurnedRoundTurnsTheBackgroundOnce() {
+            Play("simple", 1);
+            Crowd.numberOfCharacters = 2;
+            Crowd.startWithInversedDirection = true;
+            Host.Tap();
+            Assert.All(Crowd.characters, c => Assert.Equal(-1, c.runningDirection));
+            Assert.Equal(-1, Object.FindObjectOfType<OffsetScroller>().direction);
+        }
+    }
+}
