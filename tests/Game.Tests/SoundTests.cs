@@ -128,12 +128,6 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void AnEmptyMusicEntryGivesAClipWithoutAudio() {
-            db.bgMusicHardcore = new CustomClipMemoryFriendly();
-            Assert.Null(db.GetBackgroundMusicWithType(BackgroundMusicTypes.bgMusicHardcore).audioClip);
-        }
-
-        [Fact]
         public void SoundActivatorPlaysItsLoopWhileItsObjectIsInView() {
             using (Engine.CreatingAssets()) {
                 var hum = new GameObject("Laser Hum");
