@@ -22,7 +22,7 @@ namespace Example {
             Wait(0.5f);
         }
 
-        /// <summary>Plays one command: tap, down, up, click NAME, back, wait SECONDS, quit.</summary>
+        /// <summary>Plays one command: tap, down, up, click NAME, back, wait SECONDS, pause, resume (the app leaves and returns), offline, online, quit.</summary>
         public bool Command(string line) {
             var parts = line.Split(new[] { ' ' }, 2);
             switch (parts[0]) {
@@ -32,6 +32,10 @@ namespace Example {
                 case "click": Click(parts.Length > 1 ? parts[1] : ""); return true;
                 case "back": Back(); return true;
                 case "wait": Wait(float.Parse(parts.Length > 1 ? parts[1] : "1", CultureInfo.InvariantCulture)); return true;
+                case "pause": Engine.SetApplicationPaused(true); Engine.Step(Frame); return true;
+                case "resume": Engine.SetApplicationPaused(false); Engine.Step(Frame); return true;
+                case "offline": Engine.InternetReachability = NetworkReachability.NotReachable; return true;
+                case "online": Engine.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; return true;
                 case "quit": return false;
                 default: Console.WriteLine("unknown command: " + line); return true;
             }

@@ -141,7 +141,7 @@ public class MainMenuPanelController : GummyGuiPanel {
 
 		CloudSave ();
 		// Runs only after CloudSave, so the first-start path is not entered again on later opens.
-		PluginManager.firstStart = true;
+		PluginManager.firstStart = false;
 	}
 
 	IEnumerator CloudSaveSyncronize (bool blocker = false) {

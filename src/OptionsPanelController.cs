@@ -204,10 +204,14 @@ public class OptionsPanelController : GummyGuiPanel{
 	void OnGraphicsToggle(int state) {
 		if(state == 0)
 		{
+			SaveManager.Instance.GetPlayerData().highQuality = false;
+
             AnalyticsManager.LogEvent("QualitySetLow", null);
         }
 		else
 		{
+			SaveManager.Instance.GetPlayerData().highQuality = true;
+
             AnalyticsManager.LogEvent("QualitySetHigh", null);
         }
 	}

@@ -20,8 +20,8 @@ public class ToggleButton : MonoBehaviour, ISubmitHandler, IPointerClickHandler
 
 	private void Start ( ) {
 		if ( autoInitialize ) {
-			// Auto-initialization always starts at state 0 and ignores the startState field.
-			Initialize ( 0 );
+			// Auto-initialization starts at startState, so a state given before Start is kept.
+			Initialize ( startState );
 		}
 	}
 

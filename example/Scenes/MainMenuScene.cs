@@ -33,8 +33,10 @@ namespace Example {
 
             manager.initiallyOpen = MainMenuPanel(panels);
             MapPanel(panels);
+            OptionsPanel.Build(panels);
             MessagePopup(popups);
             Example.Build.Panel<GummyGuiPopup>("Blocker Popup", popups);
+            ReviewPopup.Build(popups);
         }
 
         static void Open(string panel) { GummyPanelManager.Instance.OpenPanel(panel, null); }
@@ -49,6 +51,7 @@ namespace Example {
             Example.Build.Button("Play", t, () => Open("New Map Panel"));
             Example.Build.Button("PlayEndless", t, p.PlayEndless);
             Example.Build.Button("MoreGames", t, p.OnMoreGames);
+            Example.Build.Button("Options", t, () => Open("Options Panel"));
             return p;
         }
 
@@ -146,8 +149,8 @@ namespace Example {
         /// <summary>What each popup button calls; the buttons that leave the popup close it first.</summary>
         static UnityEngine.Events.UnityAction PopupAction(MessagePopupController p, MessagePopupController.ButtonType type) {
             switch (type) {
-                case MessagePopupController.ButtonType.MenuCustomization: return p.OpenCustomizationScreen;
-                case MessagePopupController.ButtonType.Customization: return () => { GummyPanelManager.Instance.CloseTopPopup(); p.OpenCustomizationScreenWithoutAnyModifications(); };
+                case MessagePopupController.ButtonType.MenuCustomization: return () => { GummyPanelManager.Instance.CloseTopPopup(); p.OpenCustomizationScreenWithoutAnyModifications(); };
+                case MessagePopupController.ButtonType.Customization: return p.OpenCustomizationScreen;
                 case MessagePopupController.ButtonType.Exit: return p.ExitGame;
                 default: return () => GummyPanelManager.Instance.CloseTopPopup();
             }

@@ -1,0 +1,172 @@
+using System.IO;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests {
+    public class MenuTests : Boot {
+        public MenuTests() {
+            Engine.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            BillingService.AnswerPaidForTests(false);
+        }
+
+        static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+        static string Message { get { return Find<Text>("Message").text; } }
+
+        void OpenMainMenu() {
+            Host.Back();
+            Host.Wait(2f);
+        }
+
+        void ReopenMainMenu() {
+            Host.Click("Play");
+            Host.Wait(2f);
+            OpenMainMenu();
+        }
+
+        [Fact]
+        public void FirstStartWaitsForTheLanguageThenSyncsTheSaveToTheCloudUnderTheBlocker() {
+            PluginManager.languageSet = false;
+            OpenMainMenu();
+            var indicator = Find<CloudSaveIndicator>("CloudSaveIndicator");
+            Assert.Equal(Color.white, indicator.image.color);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "cloud", "save.json")));
+
+            PluginManager.languageSet = true;
+            Host.Wait(0.2f);
+            Assert.Equal(Color.green, indicator.image.color);
+            Assert.True(Player.autoSyncEnabled);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "cloud", "save.json")));
+            Assert.Null(Panels.GetTopPopup());
+            Assert.Equal("Best:\n0", Find<Text>("EndlessBest").text);
+        }
+
+        [Fact]
+        public void At35DiamondsALaterOpenUnlocksTheEvilHeroesAndKeepsItsMessageOpen() {
+            OpenMainMenu();
+            Host.Click("Play");
+            Host.Wait(2f);
+            Player.totalDiamondPickedUp = 35;
+            OpenMainMenu();
+            Assert.True(SaveManager.Instance.GetGraphicsCollection().characterStyles[1].styleAcquired);
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Assert.Equal("The evil heroes are unlocked!", Message);
+        }
+
+        [Fact]
+        public void ThreePlayedLevelsOpenTheReviewPopupOnceAndRateAsksTheStore() {
+            Player.levelsPlayedSinceLastRating = 3;
+            OpenMainMenu();
+            Assert.Equal("Review Popup", Panels.GetTopPopup());
+            Assert.Equal(0, Player.levelsPlayedSinceLastRating);
+
+            Host.Click("Rate");
+            Host.Wait(0.5f);
+            Assert.Null(Panels.GetTopPopup());
+            Assert.Equal(1, PluginManager.social.reviewRequests);
+            Assert.True(Player.rateItSuppressed);
+
+            Player.levelsPlayedSinceLastRating = 3;
+            ReopenMainMenu();
+            Assert.Null(Panels.GetTopPopup());
+        }
+
+        [Fact]
+        public void RateWithoutInternetSaysSoAndAsksAgainLater() {
+            Player.levelsPlayedSinceLastRating = 3;
+            OpenMainMenu();
+            Engine.InternetReachability = NetworkReachability.NotReachable;
+            Host.Click("Rate");
+            Host.Wait(0.5f);
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Assert.StartsWith("<color=#00DDFFFF>No internet connection.", Message);
+            Assert.Equal(0, PluginManager.social.reviewRequests);
+            Assert.False(Player.rateItSuppressed);
+        }
+
+        [Fact]
+        public void EndlessWaitsForTheFirstAntigravityLevelThenLoadsThroughTheLoadingScene() {
+            OpenMainMenu();
+            Host.Click("PlayEndless");
+            Host.Wait(0.5f);
+            Assert.Equal("Complete level 10 first.", Message);
+
+            Host.Click("Yes");
+            SaveManager.Instance.GetLevelData("antigravity_001").releasedCharacters = 1;
+            Host.Click("PlayEndless");
+            Assert.Equal("loadingScene", SceneManager.GetActiveScene().name);
+            Assert.True(PluginManager.endlessModeOn);
+        }
+
+        [Fact]
+        public void MoreGamesOpensThePanelWhenConnectedAndSaysNoInternetOtherwise() {
+            OpenMainMenu();
+            int shown = ZalderexMoreGames.MoreGamesPanelController.Instance.shown;
+            Host.Click("MoreGames");
+            Assert.Equal(shown + 1, ZalderexMoreGames.MoreGamesPanelController.Instance.shown);
+            Assert.Null(Panels.GetTopPopup());
+
+            Engine.InternetReachability = NetworkReachability.NotReachable;
+            Host.Click("MoreGames");
+            Assert.Equal(shown + 1, ZalderexMoreGames.MoreGamesPanelController.Instance.shown);
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Engine.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        [Fact]
+        public void OptionsTogglesAndLanguageAreSavedOnCloseAndKeptAfterARestart() {
+            OpenMainMenu();
+            Host.Click("Options");
+            Host.Wait(1f);
+            Host.Click("MusicToggle");
+            Host.Click("GraphicsToggle");
+            Host.Click("Language");
+            Assert.False(Player.musicEnabled);
+            float volume;
+            Assert.True(AudioConfigDatabase.Instance.audioMixer.GetFloat("MusicVolume", out volume));
+            Assert.Equal(-80f, volume);
+            Assert.Equal("Deutsch", Find<Text>("LanguageName").text);
+
+            Host.Click("OptionsBack");
+            Host.Wait(2f);
+            Assert.Equal("Bestwert:\n0", Find<Text>("EndlessBest").text);
+
+            Host.Start();
+            Host.Wait(2f);
+            Assert.False(Player.musicEnabled);
+            Assert.True(Player.soundEnabled);
+            Assert.False(Player.highQuality);
+            Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+        }
+
+        [Fact]
+        public void RestoreWithAnUnpaidStoreShowsTheFailMessage() {
+            OpenMainMenu();
+            Host.Click("Options");
+            Host.Wait(1f);
+            Host.Click("RestorePurchases");
+            Host.Wait(0.5f);
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Assert.StartsWith("<color=#ff0000ff>Restore failed.", Message);
+        }
+
+        [Fact]
+        public void TheExitQuestionClosesOnNoAndQuitsOnExit() {
+            OpenMainMenu();
+            Host.Back();
+            Host.Wait(0.5f);
+            Assert.Equal("Do you want to quit?", Message);
+            Host.Click("No");
+            Host.Wait(0.5f);
+            Assert.Null(Panels.GetTopPopup());
+            Assert.False(Engine.QuitRequested);
+
+            Host.Back();
+            Host.Wait(0.5f);
+            Host.Click("Exit");
+            Assert.True(Engine.QuitRequested);
+        }
+    }
+}
