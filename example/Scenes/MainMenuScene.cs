@@ -33,7 +33,9 @@ namespace Example {
 
             manager.initiallyOpen = MainMenuPanel(panels);
             MapPanel(panels);
+            CustomizationPanel.Build(panels);
             OptionsPanel.Build(panels);
+            ShareLooksPanel.Build(panels);
             MessagePopup(popups);
             Example.Build.Panel<GummyGuiPopup>("Blocker Popup", popups);
             ReviewPopup.Build(popups);
@@ -50,8 +52,10 @@ namespace Example {
             p.cloudSaveIndicator = Example.Build.Ui("CloudSaveIndicator", t).With<CloudSaveIndicator>(c => c.image = c.gameObject.With<Image>());
             Example.Build.Button("Play", t, () => Open("New Map Panel"));
             Example.Build.Button("PlayEndless", t, p.PlayEndless);
+            Example.Build.Button("Customization", t, () => Open("Character Customization Panel"));
             Example.Build.Button("MoreGames", t, p.OnMoreGames);
             Example.Build.Button("Options", t, () => Open("Options Panel"));
+            Example.Build.Button("ShareLooks", t, () => Open("Share Looks Panel"));
             return p;
         }
 

@@ -53,6 +53,12 @@ namespace Game.Tests {
             Assert.True(SaveManager.Instance.GetGraphicsCollection().characterStyles[1].styleAcquired);
             Assert.Equal("Message Popup", Panels.GetTopPopup());
             Assert.Equal("The evil heroes are unlocked!", Message);
+
+            Host.Click("MenuCustomization");
+            Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+            Host.Wait(2f);
+            Assert.Equal("Character Customization Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Null(Panels.GetTopPopup());
         }
 
         [Fact]
@@ -150,6 +156,49 @@ namespace Game.Tests {
             Host.Wait(0.5f);
             Assert.Equal("Message Popup", Panels.GetTopPopup());
             Assert.StartsWith("<color=#ff0000ff>Restore failed.", Message);
+        }
+
+        void OpenShareLooks() {
+            OpenMainMenu();
+            Host.Click("ShareLooks");
+            Host.Wait(1f);
+        }
+
+        void ShareAndComeBackAfter(float seconds) {
+            Host.Click("Share");
+            Engine.SetApplicationPaused(true);
+            Host.Wait(seconds);
+            Engine.SetApplicationPaused(false);
+            Host.Wait(0.5f);
+        }
+
+        [Fact]
+        public void ShareLooksShowsTheSavedOutfitsAndSharingPaysOnceIn24Hours() {
+            var cap = SaveManager.Instance.GetSavedCharacterGraphicsDataWithID("hat_cap");
+            SaveManager.Instance.SetCharacterItem(0, cap, CharacterCustomizationPanelController.CategoryType.headwear);
+            OpenShareLooks();
+            Assert.Same(cap.sprite, Find<UICharacter>("Look 1").headwear.sprite);
+            Assert.False(Find<UICharacter>("Look 2").headwear.gameObject.activeSelf);
+
+            ShareAndComeBackAfter(6f);
+            Assert.Single(PluginManager.social.shared);
+            Assert.Equal(15, Player.totalCandies);
+            Assert.Equal("Message Popup", Panels.GetTopPopup());
+            Assert.Contains("\"totalCandies\": 15,", File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
+
+            Host.Click("Yes");
+            Host.Wait(0.5f);
+            ShareAndComeBackAfter(6f);
+            Assert.Equal(2, PluginManager.social.shared.Count);
+            Assert.Equal(15, Player.totalCandies);
+        }
+
+        [Fact]
+        public void ComingBackWithin5SecondsOfAShareIsNoShare() {
+            OpenShareLooks();
+            ShareAndComeBackAfter(2f);
+            Assert.Equal(0, Player.totalCandies);
+            Assert.Null(Panels.GetTopPopup());
         }
 
         [Fact]
