@@ -66,6 +66,7 @@ namespace Example {
         static CharacterCustomizationPanelController.CategoryReference Category(CharacterCustomizationPanelController.CategoryType type, Image badge, string name, Transform lists, bool cards) {
             var list = Example.Build.Ui(name + "List", lists);
             var scroll = list.With<ScrollRect>(s => { s.vertical = false; s.content = Example.Build.Ui(name + "Content", list.transform).GetComponent<RectTransform>(); });
+            list.With<CustomizationPanelSetSlider>(s => { s.scrRect = scroll; s.slider = Example.Build.Ui(name + "Slider", lists).With<Slider>(b => b.interactable = false); });
             var category = Example.Build.Go(name + "Category", lists).With<Category>(c => {
                 c.scrollRect = scroll;
                 c.scrollRectSnap = list.With<ScrollRectSnap>(s => s.scroll = scroll);

@@ -34,8 +34,11 @@ namespace Example {
             manager.initiallyOpen = MainMenuPanel(panels);
             MapPanel(panels);
             CustomizationPanel.Build(panels);
+            OptionsPanel.Build(panels);
+            ShareLooksPanel.Build(panels);
             MessagePopup(popups);
             Example.Build.Panel<GummyGuiPopup>("Blocker Popup", popups);
+            ReviewPopup.Build(popups);
         }
 
         static void Open(string panel) { GummyPanelManager.Instance.OpenPanel(panel, null); }
@@ -51,6 +54,8 @@ namespace Example {
             Example.Build.Button("PlayEndless", t, p.PlayEndless);
             Example.Build.Button("Customization", t, () => Open("Character Customization Panel"));
             Example.Build.Button("MoreGames", t, p.OnMoreGames);
+            Example.Build.Button("Options", t, () => Open("Options Panel"));
+            Example.Build.Button("ShareLooks", t, () => Open("Share Looks Panel"));
             return p;
         }
 
@@ -148,8 +153,8 @@ namespace Example {
         /// <summary>What each popup button calls; the buttons that leave the popup close it first.</summary>
         static UnityEngine.Events.UnityAction PopupAction(MessagePopupController p, MessagePopupController.ButtonType type) {
             switch (type) {
-                case MessagePopupController.ButtonType.MenuCustomization: return p.OpenCustomizationScreen;
-                case MessagePopupController.ButtonType.Customization: return () => { GummyPanelManager.Instance.CloseTopPopup(); p.OpenCustomizationScreenWithoutAnyModifications(); };
+                case MessagePopupController.ButtonType.MenuCustomization: return () => { GummyPanelManager.Instance.CloseTopPopup(); p.OpenCustomizationScreenWithoutAnyModifications(); };
+                case MessagePopupController.ButtonType.Customization: return p.OpenCustomizationScreen;
                 case MessagePopupController.ButtonType.Exit: return p.ExitGame;
                 default: return () => GummyPanelManager.Instance.CloseTopPopup();
             }
