@@ -387,7 +387,8 @@ namespace UnityEngine {
     public static class Application {
         internal static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
         public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        /// <summary>The device the game ships for.</summary>
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;

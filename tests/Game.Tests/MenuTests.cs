@@ -129,6 +129,10 @@ namespace Game.Tests {
             Host.Click("MusicToggle");
             Host.Click("GraphicsToggle");
             Host.Click("Language");
+            Host.Click("SocialToggle");
+            Assert.True(PluginManager.social.IsLoggedIn());
+            Host.Click("SocialToggle");
+            Assert.False(PluginManager.social.IsLoggedIn());
             Assert.False(Player.musicEnabled);
             float volume;
             Assert.True(AudioConfigDatabase.Instance.audioMixer.GetFloat("MusicVolume", out volume));
