@@ -116,11 +116,18 @@ public class PluginManager : MonoBehaviour
 		callback(Application.internetReachability != NetworkReachability.NotReachable);
 	}
 
+	/// <summary>
+	/// The free-candy video pays its candy, then resumes whoever waits on it (the pause panel).
+	/// </summary>
 	private void OnVideoFinished(eAdReward reward)
 	{
-		if (reward == eAdReward.freecandy && freeCandyReward != null)
+		if (reward == eAdReward.freecandy)
 		{
-			freeCandyReward();
+			ShopPanelController.FreeCandyReward();
+			if (freeCandyReward != null)
+			{
+				freeCandyReward();
+			}
 		}
 	}
 

@@ -316,6 +316,7 @@ public class SpinPanelController : GummyGuiPanel
 		// The clover is spent before the result is chosen; the save happens only after the award
 		// in GiveRandomGift.
 		SaveManager.Instance.GetPlayerData ( ).totalClover -= 1;
+		SaveManager.Instance.GetPlayerData ( ).totalCloverUsed++;
 
 		AchievementManager.IncrementalAchievements ( 9 );
 

@@ -34,7 +34,9 @@ namespace Example {
             manager.initiallyOpen = MainMenuPanel(panels);
             MapPanel(panels);
             CustomizationPanel.Build(panels);
+            SpinPanel.Build(panels);
             MessagePopup(popups);
+            ShopPanel.Build(panels, popups);
             Example.Build.Panel<GummyGuiPopup>("Blocker Popup", popups);
         }
 
@@ -51,6 +53,8 @@ namespace Example {
             Example.Build.Button("PlayEndless", t, p.PlayEndless);
             Example.Build.Button("Customization", t, () => Open("Character Customization Panel"));
             Example.Build.Button("MoreGames", t, p.OnMoreGames);
+            Example.Build.Button("Shop", t, () => Open("Shop Panel"));
+            SpinPanel.MenuButtons(t);
             return p;
         }
 

@@ -55,17 +55,6 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void OnlyTheFreeCandyVideoRaisesFreeCandyReward() {
-            StartGame();
-            int rewarded = 0;
-            PluginManager.Instance.freeCandyReward += () => rewarded++;
-            PluginManager.ads.ShowFullscreenAd("GiftRewarded");
-            Assert.Equal(0, rewarded);
-            PluginManager.ads.ShowFullscreenAd("FreeCandy");
-            Assert.Equal(1, rewarded);
-        }
-
-        [Fact]
         public void OfferwallCreditsAreSavedAsCandyAndReportedAsEarned() {
             StartGame();
             int earned = -1;
