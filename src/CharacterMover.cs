@@ -1014,11 +1014,14 @@ public class CharacterMover : MonoBehaviour {
             wearingHelmet = true;
             helmet.SetActive (true);
             GetComponent<CharacterParts> ().head.gameObject.SetActive (false);
-            SetUIMaterial ();
+            if (PluginManager.endlessModeOn)
+                SetUIMaterial ();
         }
-        // Every pickup raises the counter, even when a helmet is already worn.
+        // Every pickup raises the counter, even when a helmet is already worn. Only endless mode
+        // shows it: Start finds the UI there alone.
         helmetPickupCount++;
-        uiHandler.actualPopulation.text = helmetPickupCount.ToString ();
+        if (PluginManager.endlessModeOn)
+            uiHandler.actualPopulation.text = helmetPickupCount.ToString ();
     }
     public int helmetPickupCount = 0;
     private UIHandler uiHandler;

@@ -43,6 +43,7 @@ public class DiamondPickUp : MonoBehaviour {
 		{
 			// The flag is set in memory only; saving is left to other code.
 			SaveManager.Instance.GetLevelData (SceneManager.GetActiveScene ().name).foundSecret = true;
+			SaveManager.Instance.GetPlayerData().totalDiamondPickedUp++;
 			AchievementManager.IncrementalAchievements (7);
 
 			AnalyticsManager.LogEvent("DiamondsCollectedTotal",new Dictionary<string, string>(){

@@ -200,6 +200,7 @@ public class GameStateController : MonoBehaviour {
 		for (int i = 0; i < cpDat.alreadyReleasedCharacterIDs.Count; i++) {
 			MapContainer.Instance.releasableCharacters[cpDat.alreadyReleasedCharacterIDs[i]].SetToReleased();
 		}
+		alreadyReleasedCharIDs = new List<int>(cpDat.alreadyReleasedCharacterIDs);
 		// Cost is skipped for video restarts and when free checkpoints were bought; nothing here
 		// stops candies from going below zero.
 		if (!cpDat.videoRestart && !SaveManager.Instance.GetPlayerData().freeCheckpointsPurchased) {

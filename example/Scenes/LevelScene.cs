@@ -43,6 +43,7 @@ namespace Example {
 
             Cameras();
             Ground(id);
+            LevelPickups.Build(id);
             Example.Build.Go("Background").With<BackGroundManager>();
         }
 
