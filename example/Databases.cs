@@ -59,7 +59,7 @@ namespace Example {
             };
         }
 
-        /// <summary>Every section with nine levels ("simple_001" first), and the closed "continued" page.</summary>
+        /// <summary>Every section with nine levels ("simple_001" first), and the closed "continued" page with the endless level.</summary>
         public static MapData Map() {
             var map = new MapData();
             int index = 0;
@@ -75,6 +75,13 @@ namespace Example {
                             bgType = BackGroundTypes.Halloween,
                             leaderboardID = (eLeaderboard)index,
                         });
+                else {
+                    // The endless run's level (its tries and failures, background and music) and the
+                    // colours of the wall that chases its runners.
+                    section.levelDataList.Add(new LevelData { id = EndlessScene.Id, bgType = BackGroundTypes.Halloween, leaderboardID = (eLeaderboard)index });
+                    section.eventHorizonColor = new Color(0.5f, 0.2f, 0.9f, 1f);
+                    section.eventHorizonClosingColor = Color.red;
+                }
                 map.sectionDataList.Add(section);
             }
             return map;

@@ -351,6 +351,8 @@ public class EndlessController : MonoBehaviour
 
     void Update()
     {
+        // The front runner changes when the one in front dies, so it is looked up every frame.
+        leadingPlayer = CharacterHandler.Instance.leadingPlayer;
         if (gameStarted && leadingPlayer!=null)
         {
             gravityInversed = leadingPlayer.gravityInversed;
@@ -598,7 +600,7 @@ public class EndlessController : MonoBehaviour
             currentTile.SetMirror(pickedupMirror);
             mirrorRandomed = true;
         }
-        if(currentTile.pickupTile == EndlessPrefab.pickupType.antigravityStart)
+        if(currentTile.pickupTile == EndlessPrefab.pickupType.antigravityStart || currentTile.pickupTile == EndlessPrefab.pickupType.antigravityEnd)
         {
             currentTile.ResetGamePlayModifier();
         }

@@ -64,20 +64,20 @@ public class GamePlayModifierPickUp : MonoBehaviour
 
         switch (type) {
             case GamePlayModifierPickUpTypes.AntiGravity: {
-                    Destroy(transform.GetChild(0).gameObject);
+                    RemoveSign();
                     StartCoroutine(ZeroBrightness());
                     GravityChangePoint gravityPoint = new GravityChangePoint(transform.position.x, false, runningDirection);
                     CharacterHandler.Instance.GravityChangePointAdded(gravityPoint);
                     break;
                 }
             case GamePlayModifierPickUpTypes.LightSpeed: {
-                    Destroy(transform.GetChild(0).gameObject);
+                    RemoveSign();
                     StartCoroutine(ZeroBrightness());
                     GameStateController.Instance.OnLightSpeedPickUp(false);
                     break;
                 }
             case GamePlayModifierPickUpTypes.JetPack: {
-                    Destroy(transform.GetChild(0).gameObject);
+                    RemoveSign();
                     StartCoroutine(ZeroBrightness());
                     GameStateController.Instance.OnJetPackPickUp(false);
                     break;
@@ -99,6 +99,18 @@ public class GamePlayModifierPickUp : MonoBehaviour
             if (pickUp.functionality == ModifierFunctionality.Notifier) {
                 Destroy(pickUp.gameObject);
             }
+        }
+    }
+
+    /// <summary>
+    /// Endless mode reuses the deactivator through ResetModifier, so its sign (the first child) is
+    /// hidden rather than destroyed.
+    /// </summary>
+    void RemoveSign() {
+        if (PluginManager.endlessModeOn) {
+            transform.GetChild(0).gameObject.SetActive(false);
+        } else {
+            Destroy(transform.GetChild(0).gameObject);
         }
     }
 
@@ -159,7 +171,15 @@ public class GamePlayModifierPickUp : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// An activator is shown again; a deactivator gets back the trigger and the sign that DeActivate
+    /// took. Notifiers are destroyed at the end and do not come back.
+    /// </summary>
     public void ResetModifier() {
         gameObject.SetActive(true);
+        if (functionality == ModifierFunctionality.Deactivator) {
+            GetComponent<BoxCollider2D>().enabled = true;
+            transform.GetChild(0).gameObject.SetActive(true);
+        }
     }
 }

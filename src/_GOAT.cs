@@ -713,6 +713,7 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
         if (playing && distanceChecker != null)
         {
             StopCoroutine(distanceChecker);
+            distanceChecker = null;
         }
     }
 

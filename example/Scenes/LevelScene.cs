@@ -48,7 +48,7 @@ namespace Example {
         }
 
         /// <summary>The main camera that follows the runners, its walkthrough and background cameras, and the GUI camera.</summary>
-        static void Cameras() {
+        public static void Cameras() {
             var cam = Example.Build.Camera("Main Camera", true);
             cam.transform.position = new Vector3(SpawnX + 8f, 4f, -100f);
             cam.gameObject.With<CameraFollowTarget>(f => { f.vertDamp = 2f; f.horDamp = 5f; f.jumpBeforeGate = 3f; f.stoppingDistance = 12f; });

@@ -8,6 +8,7 @@ namespace Example {
             Engine.AddScene("loadingScene", LoadingSceneBuilder.Build);
             Engine.AddScene("mainMenu", MainMenuScene.Build);
             foreach (var id in Databases.LevelIds()) Engine.AddScene(id, LevelScene.Build);
+            Engine.AddScene(EndlessScene.Id, EndlessScene.Build);
         }
     }
 }

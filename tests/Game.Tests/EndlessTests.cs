@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests {
+    /// <summary>Endless mode from "Play endless" on the main menu of example/, played in its "endless" scene.</summary>
+    public class EndlessTests : Boot, IDisposable {
+        /// <summary>Each tile as it was laid (shown or moved): where it starts and ends, where the leader was, and the seconds since the first tap.</summary>
+        readonly List<(EndlessPrefab tile, float x, float endX, float leaderX, float time)> laid = new List<(EndlessPrefab, float, float, float, float)>();
+        /// <summary>Whether a spike of the tile had gone off when the tile was last hidden.</summary>
+        readonly Dictionary<EndlessPrefab, bool> spikedWhenHidden = new Dictionary<EndlessPrefab, bool>();
+        float clock;
+
+        static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
+        static List<EndlessPrefab> Tiles { get { return EndlessController.instance.tiles; } }
+
+        /// <summary>Frees characters on antigravity_001, clicks "Play endless" and taps through the loading screen.</summary>
+        void Play() {
+            Player.tutorialCompleted = true;
+            Player.introducedBoosts = true;
+            SaveManager.Instance.GetLevelData("antigravity_001").releasedCharacters = 3;
+            Host.Back();
+            Host.Wait(2f);
+            Host.Click("PlayEndless");
+            Host.Wait(1f);
+            Host.Tap();
+            Host.Wait(2f);
+            Assert.Equal("endless", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>The first tap, with the debug cheat on so that traps don't end the run.</summary>
+        void StartInvincible() {
+            PluginManager.invincible = true;
+            Host.Tap();
+            Lay(Tiles.Single(t => t.gameObject.activeSelf));
+        }
+
+        void Lay(EndlessPrefab tile) {
+            var leader = Crowd.leadingPlayer;
+            laid.Add((tile, tile.transform.position.x, tile.endPoint.position.x, leader == null ? 0f : leader.transform.position.x, clock));
+        }
+
+        static bool Spiked(EndlessPrefab tile) {
+            return tile.GetComponentsInChildren<SpikeKillOnContact>().Any(s => !s.GetComponent<Collider2D>().enabled);
+        }
+
+        /// <summary>Runs frames until the condition holds, at most the given time, noting each tile laid; never more than three are shown.</summary>
+        void RunUntil(Func<bool> condition, float seconds) {
+            for (float t = 0; t < seconds && !condition(); t += Host.Frame) {
+                var shown = Tiles.Where(x => x.gameObject.activeSelf).ToDictionary(x => x, x => (x.transform.position, Spiked(x)));
+                Engine.Step(Host.Frame);
+                clock += Host.Frame;
+                foreach (var tile in Tiles) {
+                    if (tile.gameObject.activeSelf && (!shown.ContainsKey(tile) || shown[tile].position != tile.transform.position)) Lay(tile);
+                    else if (!tile.gameObject.activeSelf && shown.ContainsKey(tile)) spikedWhenHidden[tile] = shown[tile].Item2;
+                }
+                Assert.True(Tiles.Count(x => x.gameObject.activeSelf) <= 3);
+            }
+            Assert.True(condition());
+        }
+
+        public new void Dispose() {
+            PluginManager.invincible = false;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void TilesAreLaidEndToEndAheadOfTheLeaderAndAReusedTileHasItsSpikesBack() {
+            Play();
+            StartInvincible();
+            RunUntil(() => laid.Count > 1 && laid.Take(laid.Count - 1).Any(l => l.tile == laid.Last().tile) && laid.Last().tile.GetComponentInChildren<SpikeKillOnContact>() != null, 90f);
+            for (int i = 1; i < laid.Count; i++) {
+                Assert.Equal(laid[i - 1].endX, laid[i].x, 3);
+                Assert.True(laid[i].x > laid[i].leaderX);
+            }
+            var reused = laid.Last().tile;
+            Assert.True(spikedWhenHidden[reused]);
+            Assert.False(Spiked(reused));
+        }
+
+        /// <summary>A tile the weights picked from a pool above easy, not a forced antigravity temp or end tile.</summary>
+        static bool Harder((EndlessPrefab tile, float x, float endX, float leaderX, float time) l) {
+            return l.tile.difficulty != EndlessPrefab.Difficulty.easy && l.tile.type != EndlessPrefab.tileType.antigravityTemp && l.tile.pickupTile != EndlessPrefab.pickupType.antigravityEnd;
+        }
+
+        [Fact]
+        public void TheHudShowsTheDistanceTheSpeedRisesEveryFiveSecondsAndHarderTilesComeAfterTwenty() {
+            Play();
+            StartInvincible();
+            RunUntil(() => clock >= 10.1f, 11f);
+            float distance = EndlessController.instance.traveledDistance;
+            Assert.Equal("Distance: " + (int)distance, GameObject.Find("LevelText").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.InRange(distance, Crowd.leadingPlayer.transform.position.x - 1f, Crowd.leadingPlayer.transform.position.x + 1f);
+            Assert.Equal(1.3f, GameStateController.Instance.characterSpeedMultiplier, 3);
+
+            RunUntil(() => laid.Any(Harder), 90f);
+            Assert.InRange(laid.First(Harder).time, 20f, 90f);
+        }
+
+        [Fact]
+        public void NoShownTileIsLaidAgain() {
+            Play();
+            StartInvincible();
+            RunUntil(() => laid.Count >= 10, 90f);
+            for (int i = 1; i < laid.Count; i++)
+                Assert.DoesNotContain(laid[i].tile, laid.Skip(Math.Max(0, i - 3)).Take(Math.Min(i, 3)).Select(l => l.tile));
+        }
+
+        [Fact]
+        public void AnAntigravityStartIsFollowedByTheTempTileWhateverTheWeightsPick() {
+            Play();
+            // Light speed is off, so the other easy tiles, marked for a while as its end, are refused.
+            var others = Tiles.Where(t => t.difficulty == EndlessPrefab.Difficulty.easy && t.pickupTile == EndlessPrefab.pickupType.none).ToList();
+            others.ForEach(t => t.pickupTile = EndlessPrefab.pickupType.speedEnd);
+            StartInvincible();
+            RunUntil(() => laid.Count == 2, 5f);
+            Assert.Equal(EndlessPrefab.pickupType.antigravityStart, laid[1].tile.pickupTile);
+            others.ForEach(t => t.pickupTile = EndlessPrefab.pickupType.none);
+            RunUntil(() => laid.Count == 3, 10f);
+            Assert.Equal(EndlessPrefab.tileType.antigravityTemp, laid[2].tile.type);
+        }
+    }
+}
