@@ -687,8 +687,7 @@ public class ResultsPanelController : GummyGuiPanel
     }
 
     /// <summary>
-    /// product is shared by CheckIAP, BuyCheckpoint and BuyCandyDoublerIAP. After
-    /// BuyCandyDoublerIAP it names the candy doubler for all of them.
+    /// product is the checkpoint product that CheckIAP prices and BuyCheckpoint buys.
     /// </summary>
     eIAP product = eIAP.freeCheckpoint;
     public void BuyCheckpoint()
@@ -774,7 +773,7 @@ public class ResultsPanelController : GummyGuiPanel
         LevelData ld = mapData.GetLevelDataWithLevelID(SceneManager.GetActiveScene().name);
         SaveManager.Instance.GetPlayerData().levelsPlayedSinceLastRating++;
 
-        levelText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.Level"),ld.leaderboardID+1);
+        levelText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.Level"),(int)ld.leaderboardID+1);
 
         SetDiamond(ld.foundSecret);
 
@@ -836,6 +835,7 @@ public class ResultsPanelController : GummyGuiPanel
 
         if (PluginManager.ads != null && PluginManager.ads.IsFullscreenAdAvailable(eAdNetwork.SuperSonic))
         {
+            startedWatchingVid = true;
             PluginManager.ads.OnVideoFinished += OnVideoFinished;
             PluginManager.ads.OnVideoCancelled += OnVideoCancelled;
             PluginManager.ads.ShowFullscreenAd("CoinPickupDoubler");
@@ -860,7 +860,6 @@ public class ResultsPanelController : GummyGuiPanel
     public void BuyCandyDoublerIAP()
     {
         GummyPanelManager.Instance.CloseTopPopup();
-        product = eIAP.candyDoubler;
 
         PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
         PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
@@ -869,7 +868,7 @@ public class ResultsPanelController : GummyGuiPanel
         if (PluginManager.iap.IsAvailable())
         {
             GummyPanelManager.Instance.OpenPopup("Blocker Popup", null);
-            PluginManager.iap.PurchaseProduct(product);
+            PluginManager.iap.PurchaseProduct(eIAP.candyDoubler);
         }
         else
         {

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 namespace Example {
     /// <summary>
     /// A level's canvas: the HUD (UIHandler), the in-game panel manager with "Ingame Panel" (open from
-    /// the start), "Pause Panel", "Results Panel" and the message popup, and the boost panels shown
-    /// before the start. Its rect covers the screen, so its children's world corners are screen pixels.
+    /// the start), "Pause Panel", "Results Panel", the message and blocker popups, and the boost panels
+    /// shown before the start. Its rect covers the screen, so its children's world corners are screen pixels.
     /// </summary>
     public static class IngameCanvas {
         public static readonly Vector2 PauseButtonPosition = new Vector2(100f, 980f);
@@ -26,7 +26,7 @@ namespace Example {
             var popups = Example.Build.Ui("Popups", canvas.transform).transform;
             var ingame = IngamePanel(panels, canvas);
             PausePanel(panels);
-            Example.Build.Panel<GummyGuiPanel>("Results Panel", panels);
+            ResultsPanel.Build(panels, popups);
             MainMenuScene.MessagePopup(popups);
             // After the panels, as in the level scenes: the open panel has started before the manager opens it.
             canvas.With<GummyIngamePanelManager>(m => m.initiallyOpen = ingame);

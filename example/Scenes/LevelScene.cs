@@ -12,7 +12,7 @@ namespace Example {
     public static class LevelScene {
         public const float SpawnX = 0f;
         public const float GapFrom = 14f, GapTo = 16f;
-        public const float FinalX = 34f;
+        public const float FinalX = 40f;
 
         public static void Build() {
             string id = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
@@ -43,6 +43,7 @@ namespace Example {
 
             Cameras();
             Ground(id);
+            LevelModes.Build(id);
             Example.Build.Go("Background").With<BackGroundManager>();
         }
 

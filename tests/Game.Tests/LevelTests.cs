@@ -14,10 +14,10 @@ namespace Game.Tests {
         static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
         static LevelData Level { get { return SaveManager.Instance.GetLevelData(SceneManager.GetActiveScene().name); } }
 
-        /// <summary>Clicks the level on the map (the second section's levels after NextSection) and taps through the loading screen.</summary>
+        /// <summary>Clicks the level on the map (the second section's levels after NextSection) and taps through the loading screen; the tutorial is done, so the first level gives no hints.</summary>
         void Play(string section, int number) {
+            Player.tutorialCompleted = true;
             if (section != "simple" || number > 1) {
-                Player.tutorialCompleted = true;
                 foreach (var s in SaveManager.Instance.GetMapData().sectionDataList) s.isOpened = s.id != SectionID.continued;
             }
             if (section != "simple") {
