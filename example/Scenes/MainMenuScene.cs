@@ -36,7 +36,9 @@ namespace Example {
             CustomizationPanel.Build(panels);
             OptionsPanel.Build(panels);
             ShareLooksPanel.Build(panels);
+            SpinPanel.Build(panels);
             MessagePopup(popups);
+            ShopPanel.Build(panels, popups);
             Example.Build.Panel<GummyGuiPopup>("Blocker Popup", popups);
             ReviewPopup.Build(popups);
         }
@@ -56,6 +58,8 @@ namespace Example {
             Example.Build.Button("MoreGames", t, p.OnMoreGames);
             Example.Build.Button("Options", t, () => Open("Options Panel"));
             Example.Build.Button("ShareLooks", t, () => Open("Share Looks Panel"));
+            Example.Build.Button("Shop", t, () => Open("Shop Panel"));
+            SpinPanel.MenuButtons(t);
             return p;
         }
 
