@@ -101,7 +101,7 @@ namespace Example {
         }
 
         /// <summary>The captives, registered in the level's MapContainer in the order a checkpoint names them by.</summary>
-        static void Captives() {
+        internal static void Captives() {
             var map = Object.FindObjectOfType<MapContainer>();
             foreach (var x in CaptiveXs) {
                 var go = Trigger("Captive", null, x, 1f, new Vector2(1f, 2f));

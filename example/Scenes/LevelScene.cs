@@ -12,6 +12,7 @@ namespace Example {
     public static class LevelScene {
         public const float SpawnX = 0f;
         public const float GapFrom = 14f, GapTo = 16f;
+        /// <summary>Far enough that the first level's three jump hints (TutorialController) come before the camera stops for the finish.</summary>
         public const float FinalX = 40f;
 
         public static void Build() {
