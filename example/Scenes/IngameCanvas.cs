@@ -28,6 +28,7 @@ namespace Example {
             PausePanel(panels);
             ResultsPanel.Build(panels, popups);
             MainMenuScene.MessagePopup(popups);
+            ShopPanel.Build(panels, popups);
             // After the panels, as in the level scenes: the open panel has started before the manager opens it.
             canvas.With<GummyIngamePanelManager>(m => m.initiallyOpen = ingame);
         }
