@@ -89,7 +89,8 @@ namespace Example {
             db.hardcoreModeEyes = Build.Sprite("hardcore eyes");
             db.mouth = Build.Sprite("mouth");
             db.head = Build.Sprite("head");
-            db.springAnimationCurve = Build.Linear();
+            // A spring's arc, up and back down: TargetSpring tops it at 0.15 * (landing y - spring y + 40) * 0.75, about 4.4 on flat ground.
+            db.springAnimationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 0.15f), new Keyframe(1f, 0f));
             db.jumpSounds = new List<AudioClip> { Engine.Asset<AudioClip>("jump") };
             db.characters = new List<CharacterData> {
                 new CharacterData { color = new Color(1f, 0.3f, 0.3f, 1f) },

@@ -28,7 +28,7 @@ public class Spring : MonoBehaviour {
         // A character is counted once, however often its trigger re-enters.
         if (!alreadyUsed && other.CompareTag("Player") && !charactersStanding.Contains(other.gameObject)) {
             // The spring cannot be triggered by followers
-            if (charactersStanding.Count == 0 && other.gameObject != CharacterHandler.Instance.leadingPlayer) {
+            if (charactersStanding.Count == 0 && other.gameObject != CharacterHandler.Instance.leadingPlayer.gameObject) {
                 // A follower arriving first disables the spring for good, not just for this
                 // contact.
                 alreadyUsed = true;

@@ -713,6 +713,7 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
         if (playing && distanceChecker != null)
         {
             StopCoroutine(distanceChecker);
+            distanceChecker = null;
         }
     }
 
@@ -768,7 +769,8 @@ public class MineTrap : UnityEngine.MonoBehaviour
         if (!other.CompareTag("Player") || other.GetComponent<CharacterMover>().springing)
             return;
         StopCoroutine("Blink");
-        for (int i = 0; i < CharacterHandler.Instance.characters.Count; i++)
+        // Backwards, because Die removes the character from the list.
+        for (int i = CharacterHandler.Instance.characters.Count - 1; i >= 0; i--)
         {
             UnityEngine.Bounds bounds = boxColl.bounds;
             // Every character within 3 units of the mine centre dies, not only the one who stepped

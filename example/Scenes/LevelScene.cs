@@ -42,6 +42,7 @@ namespace Example {
             });
 
             Cameras();
+            LevelTraps.Build(id);
             Ground(id);
             Example.Build.Go("Background").With<BackGroundManager>();
         }

@@ -22,6 +22,7 @@ namespace Example {
                 hand.With<TutorialHand>();
                 Engine.RegisterAsset("tutorialHand", hand);
                 LevelPrefabs.Register();
+                TrapPrefabs.Register();
             }
         }
     }
