@@ -43,6 +43,7 @@ namespace Example {
             });
 
             Cameras();
+            LevelTraps.Build(id);
             Ground(id);
             LevelPickups.Build(id);
             LevelModes.Build(id);

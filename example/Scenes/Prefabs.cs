@@ -23,6 +23,7 @@ namespace Example {
                 Engine.RegisterAsset("tutorialHand", hand);
                 LevelPrefabs.Register();
                 SpinPanel.RegisterPrefabs();
+                TrapPrefabs.Register();
             }
         }
     }
