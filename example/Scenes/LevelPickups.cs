@@ -14,16 +14,14 @@ namespace Example {
         public const float MagnetCandyY = 12f;
         public const float ModifierFrom = 4f, ModifierTo = 11f;
         public const float LaserSwitchX = 5f;
-        static readonly string[] switchEffects = { "SwitchOffEffect", "SwitchOnEffect", "SwitchFlipEffect", "SwitchElectricEffect" };
 
         static GameObject pickUpEffect, floatingText, checkPointEffect, releaseEffect;
-        static GameObject[] switchEffectPrefabs;
 
         public static void Build(string id) {
             Prefabs();
             switch (id) {
                 case "antigravity_003": Candies(); Diamond(7f); break;
-                case "simple_004": Candy(CandyType.Normal, 5f, 1f); Captives(); LaserTrap(LaserSwitchX); CheckPoints(); break;
+                case "simple_004": Candy(CandyType.Normal, 5f, 1f); Captives(); LevelTraps.Laser(LaserSwitchX, LaserSwitchX + 1f, TrapActivator.deactivate, ActiveArc.bothActive); CheckPoints(); break;
                 case "simple_005": Helmet(4f); Spike(9f); break;
                 case "simple_006": Clovers(); break;
                 case "antigravity_002": Modifier(GamePlayModifierPickUp.GamePlayModifierPickUpTypes.AntiGravity); Floor("Ceiling", 8f); break;
@@ -33,20 +31,13 @@ namespace Example {
             }
         }
 
-        /// <summary>The effects the pickups spawn: made once as prefabs (again after the engine forgot them).</summary>
+        /// <summary>The effects the pickups spawn, made once as prefabs.</summary>
         static void Prefabs() {
             if (pickUpEffect == null) Create();
-            // The engine forgets what Resources holds at each start.
-            for (int i = 0; i < switchEffects.Length; i++) Engine.RegisterAsset("switcheffects/" + switchEffects[i], switchEffectPrefabs[i]);
         }
 
         static void Create() {
             using (Engine.CreatingAssets()) {
-                switchEffectPrefabs = new GameObject[switchEffects.Length];
-                for (int i = 0; i < switchEffects.Length; i++) {
-                    switchEffectPrefabs[i] = Example.Build.Go(switchEffects[i]);
-                    switchEffectPrefabs[i].With<ParticleSystem>();
-                }
                 pickUpEffect = Example.Build.Go("Candy PickUp Effect");
                 pickUpEffect.With<ParticleSystem>();
                 floatingText = Example.Build.Go("Floating Candy Text");
@@ -118,39 +109,6 @@ namespace Example {
                 Example.Build.Go("MinePosition", go.transform);
                 map.releasableCharacters.Add(go.GetComponent<ReleasableChar>());
             }
-        }
-
-        /// <summary>
-        /// A laser that the switch on the path turns off, registered in the MapContainer: the switch,
-        /// and above the path the trap with its red and blue arcs, each with its kill box (a trigger
-        /// that kills no one here), its end and its two bolts.
-        /// </summary>
-        static void LaserTrap(float x) {
-            var parent = Example.Build.Go("Laser Trap");
-            var trap = Example.Build.Go("Trap", parent.transform);
-            trap.transform.position = new Vector3(x + 1f, 6f, 0f);
-            trap.With<SpriteRenderer>();
-            trap.With<LaserTrapSound>();
-            foreach (var colour in new[] { "Red", "Blue" }) {
-                var arc = Example.Build.Go("electricArc" + colour, trap.transform);
-                Example.Build.Go(colour + "KillBox", arc.transform).With<BoxCollider2D>(b => b.isTrigger = true);
-                Example.Build.Go(colour + "LightningEnd", arc.transform).transform.localPosition = new Vector3(0f, -4f, 0f);
-                foreach (var side in new[] { "Left", "Right" })
-                    Example.Build.Go("SimpleLightningBoltPrefab" + side, arc.transform).With<DigitalRuby.LightningBolt.LightningBoltScript>();
-            }
-            var sw = Trigger("switch", parent.transform, x, 1f, new Vector2(0.6f, 2f));
-            sw.With<SpriteRenderer>();
-            sw.With<EventBasedPlayer>(e => e.soundEntries = new[] { new CustomClip { audioClip = Engine.Asset<AudioClip>("switch") } });
-            sw.With<global::LaserTrap>(l => {
-                l.activatorType = TrapActivator.deactivate;
-                l.activeArc = ActiveArc.bothActive;
-                l.switchOn = Example.Build.Sprite("switch on");
-                l.switchCenter = Example.Build.Sprite("switch center");
-                l.switchOff = Example.Build.Sprite("switch off");
-                l.traps = new System.Collections.Generic.List<GameObject>();
-                l.electricSpark = new System.Collections.Generic.List<UnityEngine.Sprite> { Example.Build.Sprite("spark") };
-            });
-            Object.FindObjectOfType<MapContainer>().laserTraps.Add(sw.GetComponent<global::LaserTrap>());
         }
 
         static void CheckPoints() {

@@ -118,7 +118,7 @@ namespace Example {
         /// at laserX: its red arc reaches down across the path, its blue arc up, each with its kill
         /// box, its end and its two bolts. The switch is registered in the level's MapContainer.
         /// </summary>
-        static void Laser(float switchX, float laserX, TrapActivator type, ActiveArc arcs) {
+        internal static void Laser(float switchX, float laserX, TrapActivator type, ActiveArc arcs) {
             var parent = Example.Build.Go("Laser " + type);
             var trap = Example.Build.Go("Laser", parent.transform);
             trap.transform.position = new Vector3(laserX, 6f, 0f);
