@@ -32,15 +32,6 @@ namespace Game.Tests {
             Assert.Equal("Character Customization Panel", Panels.GetCurrentlyOpenPanelID());
         }
 
-        /// <summary>The game started again on the same save folder.</summary>
-        void Restart() {
-            PluginManager.firstStart = true;
-            PluginManager.wait = true;
-            PluginManager.languageSet = false;
-            Host.Start();
-            Host.Wait(2f);
-        }
-
         [Fact]
         public void OpensWithACardPerItemTheSavedLookAndTheCandyAndBackReturnsToTheMenu() {
             Player.totalCandies = 120;

@@ -9,35 +9,6 @@ using Xunit;
 namespace Game.Tests {
     /// <summary>Levels started from the map of example/, played through its level scene.</summary>
     public class LevelTests : Boot {
-        bool? won;
-
-        static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
-        static LevelData Level { get { return SaveManager.Instance.GetLevelData(SceneManager.GetActiveScene().name); } }
-
-        /// <summary>Clicks the level on the map (the second section's levels after NextSection) and taps through the loading screen; the tutorial is done, so the first level gives no hints.</summary>
-        void Play(string section, int number) {
-            Player.tutorialCompleted = true;
-            if (section != "simple" || number > 1) {
-                foreach (var s in SaveManager.Instance.GetMapData().sectionDataList) s.isOpened = s.id != SectionID.continued;
-            }
-            if (section != "simple") {
-                Host.Click("NextSection");
-                Host.Wait(2f);
-            }
-            Host.Click(section + " - " + number + ". Level Button");
-            Host.Wait(1f);
-            Host.Tap();
-            Host.Wait(2f);
-            Assert.Equal(section + "_00" + number, SceneManager.GetActiveScene().name);
-            GameStateController.Instance.OnGameEnding += win => won = win;
-        }
-
-        /// <summary>Runs frames until the condition holds, at most the given time.</summary>
-        static void WaitUntil(System.Func<bool> condition, float seconds = 5f) {
-            for (float t = 0; t < seconds && !condition(); t += Host.Frame) Engine.Step(Host.Frame);
-            Assert.True(condition());
-        }
-
         static float HighestWithin(CharacterMover runner, float seconds) {
             float top = runner.transform.position.y;
             for (float t = 0; t < seconds; t += Host.Frame) {
@@ -49,7 +20,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TheFirstTapSpawnsTheRunnersWhoRunAndCountsATry() {
-            Play("simple", 1);
+            Play("simple_001");
             Assert.Empty(Crowd.characters);
             Host.Tap();
             Assert.Equal(3, Crowd.characters.Count);
@@ -62,7 +33,7 @@ namespace Game.Tests {
 
         [Fact]
         public void EveryRunnerReachingTheFinalPointIsSavedAndTheLastEndsTheLevelAsAWin() {
-            Play("simple", 1);
+            Play("simple_001");
             Host.Tap();
             Host.Wait(10f);
             Assert.Equal(3, GameStateController.savedPeople);
@@ -72,7 +43,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TheFollowersJumpWhereTheLeaderJumpedAndTheCrowdCrossesTheGap() {
-            Play("simple", 2);
+            Play("simple_002");
             Host.Tap();
             var leader = Crowd.leadingPlayer;
             WaitUntil(() => leader.physicalCollider.bounds.center.x >= LevelScene.GapFrom - 1.5f);
@@ -94,7 +65,7 @@ namespace Game.Tests {
 
         [Fact]
         public void HoldingTheTouchLongerJumpsHigher() {
-            Play("simple", 1);
+            Play("simple_001");
             Host.Tap();
             Host.Wait(0.5f);
             var leader = Crowd.leadingPlayer;
@@ -111,7 +82,7 @@ namespace Game.Tests {
 
         [Fact]
         public void ASecondTapInTheAirJumpsAgainAndAThirdIsRefusedWithoutTheTripleJumpBoost() {
-            Play("simple", 1);
+            Play("simple_001");
             Host.Tap();
             Host.Wait(0.5f);
             var leader = Crowd.leadingPlayer;
@@ -132,7 +103,7 @@ namespace Game.Tests {
             Player.introducedBoosts = true;
             Player.totalCandies = candies;
             Player.helmetIAP = 1;
-            Play("antigravity", 1);
+            Play("antigravity_001");
         }
 
         [Fact]
@@ -197,7 +168,7 @@ namespace Game.Tests {
 
         [Fact]
         public void RunnersFallingBehindTheCameraDieAndTheLastOneEndsTheLevelAsALoss() {
-            Play("simple", 2);
+            Play("simple_002");
             Host.Tap();
             Host.Wait(3f);
             Assert.Equal(3, Crowd.characters.Count);
@@ -209,7 +180,7 @@ namespace Game.Tests {
 
         [Fact]
         public void ThePauseButtonStopsTimeUntilResumeAndBackPausesAndResumes() {
-            Play("simple", 1);
+            Play("simple_001");
             Host.Tap();
             Host.Wait(0.5f);
             var leader = Crowd.leadingPlayer;
@@ -237,7 +208,7 @@ namespace Game.Tests {
 
         [Fact]
         public void RestartPlaysTheSameLevelAgainAndMapReturnsToTheMainMenusMap() {
-            Play("simple", 1);
+            Play("simple_001");
             Host.Tap();
             Host.Click("PauseButton");
             Host.Click("Restart");
@@ -259,7 +230,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TheCameraTakesItsHeightFromTheTwoWaypointsNearestTheLeader() {
-            Play("simple", 1);
+            Play("simple_001");
             var high = new GameObject("WayPoint").AddComponent<WayPoint>();
             high.transform.position = new Vector3(10f, 8f, 0f);
             CameraFollowTarget.Instance.SetWaypoints(new List<WayPoint> { high }, 0);
@@ -270,7 +241,7 @@ namespace Game.Tests {
 
         [Fact]
         public void AnEvenCrowdStartingTurnedRoundTurnsTheBackgroundOnce() {
-            Play("simple", 1);
+            Play("simple_001");
             Crowd.numberOfCharacters = 2;
             Crowd.startWithInversedDirection = true;
             Host.Tap();

@@ -12,7 +12,6 @@ namespace Game.Tests {
             BillingService.AnswerPaidForTests(false);
         }
 
-        static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
         static string Message { get { return Find<Text>("Message").text; } }
 
         void OpenMainMenu() {

@@ -7,33 +7,7 @@ using Xunit;
 namespace Game.Tests {
     /// <summary>Pickups, captives and checkpoints in the levels of example/ that hold them (see LevelPickups).</summary>
     public class PickupTests : Boot {
-        bool? won;
-
-        static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
-        static LevelData Level { get { return SaveManager.Instance.GetLevelData(SceneManager.GetActiveScene().name); } }
-
-        /// <summary>Opens every section, clicks the level on the map and taps through the loading screen.</summary>
-        void Play(string level) {
-            Player.tutorialCompleted = true;
-            Player.introducedBoosts = true;
-            foreach (var s in SaveManager.Instance.GetMapData().sectionDataList) s.isOpened = s.id != SectionID.continued;
-            var parts = level.Split('_');
-            for (int i = 0; Databases.Sections[i].id.ToString() != parts[0]; i++) {
-                Host.Click("NextSection");
-                Host.Wait(3f);
-            }
-            Host.Click(parts[0] + " - " + int.Parse(parts[1]) + ". Level Button");
-            Host.Wait(1f);
-            Host.Tap();
-            Host.Wait(2f);
-            Assert.Equal(level, SceneManager.GetActiveScene().name);
-            GameStateController.Instance.OnGameEnding += win => won = win;
-        }
-
-        static void WaitUntil(System.Func<bool> condition, float seconds = 5f) {
-            for (float t = 0; t < seconds && !condition(); t += Host.Frame) Engine.Step(Host.Frame);
-            Assert.True(condition());
-        }
+        public PickupTests() { Player.introducedBoosts = true; }
 
         static string Save() { return File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")); }
 

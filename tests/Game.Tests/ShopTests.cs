@@ -27,15 +27,6 @@ namespace Game.Tests {
             Host.Wait(1f);
         }
 
-        /// <summary>The game started again on the same save folder.</summary>
-        void Restart() {
-            PluginManager.firstStart = true;
-            PluginManager.wait = true;
-            PluginManager.languageSet = false;
-            Host.Start();
-            Host.Wait(2f);
-        }
-
         [Fact]
         public void TheShopShowsPricesAndABuyFailsUnpaidWhileAPaidOneAddsTheStockAndSavesIt() {
             int candy = Player.totalCandies;

@@ -7,39 +7,13 @@ using Xunit;
 namespace Game.Tests {
     /// <summary>The traps of the "moving" section's levels of example/ (see LevelTraps), played from the map.</summary>
     public class TrapTests : Boot {
-        bool? won;
-
-        static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
-
-        /// <summary>Opens the sections, goes to the "moving" page of the map, clicks the level and taps through the loading screen.</summary>
-        void Play(int number) {
-            Player.tutorialCompleted = true;
-            Player.introducedBoosts = true;
-            foreach (var s in SaveManager.Instance.GetMapData().sectionDataList) s.isOpened = s.id != SectionID.continued;
-            for (int i = 0; i < 6; i++) {
-                Host.Click("NextSection");
-                Host.Wait(3f);
-            }
-            Host.Click("moving - " + number + ". Level Button");
-            Host.Wait(1f);
-            Host.Tap();
-            Host.Wait(2f);
-            Assert.Equal("moving_00" + number, SceneManager.GetActiveScene().name);
-            GameStateController.Instance.OnGameEnding += win => won = win;
-        }
-
-        static void WaitUntil(System.Func<bool> condition, float seconds = 5f) {
-            for (float t = 0; t < seconds && !condition(); t += Host.Frame) Engine.Step(Host.Frame);
-            Assert.True(condition());
-        }
+        public TrapTests() { Player.introducedBoosts = true; }
 
         static bool AllPast(float x) { return Crowd.characters.All(c => c.transform.position.x > x); }
 
-        static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
-
         [Fact]
         public void TheSpikeAndTheBearTrapEachKillOneRunnerOnceAndTheMovingGearKillsTheLast() {
-            Play(1);
+            Play("moving_001");
             var spike = Find<Collider2D>("Spike");
             var bearTrap = Find<BoxCollider2D>("Bear Trap");
             var gear = GameObject.Find("Gear").transform;
@@ -63,7 +37,7 @@ namespace Game.Tests {
         [Fact]
         public void AHelmetSavesFromTheWheelButNotFromASawThatKillsEvenWithHelmets() {
             Player.helmetIAP = 1;
-            Play(2);
+            Play("moving_002");
             Host.Click("Helmet");
             Host.Tap();
             Assert.All(Crowd.characters, c => Assert.True(c.wearingHelmet));
@@ -77,7 +51,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TarWeakensTheJumpsOfTheRunnersNearItAndTheMineKillsThemAllAndShakesTheCamera() {
-            Play(3);
+            Play("moving_003");
             var tar = Find<SpriteRenderer>("Black Tar");
             Host.Tap();
             WaitUntil(() => !tar.enabled);
@@ -105,7 +79,7 @@ namespace Game.Tests {
 
         [Fact]
         public void ThePlatePullsItsSawUpAndTheSwitchTurnsOnALaserThatKillsTheLeaderThenOverheats() {
-            Play(4);
+            Play("moving_004");
             var saw = GameObject.Find("Pulled Saw");
             var laser = GameObject.Find("Laser activate");
             var arc = laser.transform.Find("Laser/electricArcRed").gameObject;
@@ -129,7 +103,7 @@ namespace Game.Tests {
 
         [Fact]
         public void ASwitchTurnsItsLaserOffAndAFlipSwitchSwapsTheArcThatCrossesThePath() {
-            Play(5);
+            Play("moving_005");
             var off = GameObject.Find("Laser deactivate").transform.Find("Laser");
             var flip = GameObject.Find("Laser flip").transform.Find("Laser");
             Assert.True(off.Find("electricArcRed").gameObject.activeSelf);
@@ -146,7 +120,7 @@ namespace Game.Tests {
 
         [Fact]
         public void SpringsThrowTheRunnersToTheirTargetAndThePlatformOverTheGapFallsWhenTouched() {
-            Play(6);
+            Play("moving_006");
             var platform = Find<Rigidbody2D>("Falling Platform");
             Host.Tap();
             var leader = Crowd.leadingPlayer;
