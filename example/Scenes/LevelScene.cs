@@ -12,7 +12,8 @@ namespace Example {
     public static class LevelScene {
         public const float SpawnX = 0f;
         public const float GapFrom = 14f, GapTo = 16f;
-        public const float FinalX = 34f;
+        /// <summary>Far enough that the first level's three jump hints (TutorialController) come before the camera stops for the finish.</summary>
+        public const float FinalX = 40f;
 
         public static void Build() {
             string id = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
@@ -42,8 +43,10 @@ namespace Example {
             });
 
             Cameras();
+            LevelTraps.Build(id);
             Ground(id);
             LevelPickups.Build(id);
+            LevelModes.Build(id);
             Example.Build.Go("Background").With<BackGroundManager>();
         }
 
