@@ -165,9 +165,14 @@ public class EndlessController : MonoBehaviour
     {
         GameStateController.Instance.FadeOutUnder(0.5f);
 
+        // A restart from pause ends the run: every runner dies, and the last death ends the game
+        // (without results, see IngamePanelController), so the first tile below is laid as at load.
         if (restartedFromPause)
         {
-            leadingPlayer.Die(false, true, false, false, false);
+            for (int i = CharacterHandler.Instance.characters.Count - 1; i >= 0; i--)
+            {
+                CharacterHandler.Instance.characters[i].Die(false, true, false, false, false);
+            }
         }
         CharacterHandler.Instance.lastCharacterAlreadyStartedDieing = false;
 

@@ -48,8 +48,6 @@ namespace Example {
             var endless = Example.Build.Go("Endless");
             endless.With<EndlessController>(e => { e.startingPoint = starting.transform; e.environmentContainer = startArea; });
             Tiles(endless.transform);
-            // Registers the switch effects that a laser loads.
-            LevelPickups.Build(Id);
             Example.Build.Go("Background").With<BackGroundManager>();
         }
 
@@ -75,11 +73,11 @@ namespace Example {
         }
 
         /// <summary>
-        /// Four tiles in each pool, so that one is always free of the three shown. Easy: spike tiles
-        /// and the antigravity start, whose activator at x 10 turns gravity over under a ceiling 10
-        /// up. Medium: trap tiles, two of them with a helmet, the temp tile with that ceiling, and
-        /// the end tile, whose deactivator at x 10 drops the runners to a floor 10 down. Hard and
-        /// very hard: rows of spikes.
+        /// Four tiles in each pool, so that one is always free of the three shown. Easy: spikes, and
+        /// the antigravity start, whose activator at x 10 turns gravity over under a ceiling 10 up.
+        /// Medium: spikes, a mine and helmets, the temp tile with that ceiling, and the end tile,
+        /// whose deactivator at x 10 drops the runners to a floor 10 down. Hard and very hard: rows
+        /// of spikes, mines, and lasers whose switch on the path turns them off.
         /// </summary>
         static void Tiles(Transform parent) {
             var easy = EndlessPrefab.Difficulty.easy;
@@ -97,7 +95,7 @@ namespace Example {
 
             Helmet(Spikes(Flat(parent, "Spikes Helmet", medium, 40f), 15f, 30f), 22f);
             Spikes(Down(parent, "Down Spikes", medium, 50f, 8f), 12f, 38f);
-            Spikes(Flat(parent, "Spike Pair", medium, 40f), 20f, 21.5f);
+            Mines(Flat(parent, "Mine", medium, 40f), 20f);
             Helmet(Spikes(Down(parent, "Helmet Drop", medium, 40f, 10f), 10f, 30f), 15f);
             var temp = Tile(parent, "Antigravity Temp", medium, 40f, EndlessPrefab.tileType.antigravityTemp, height: 10f);
             Floor("Ground", temp.transform, 0f, 40f, 0f);
@@ -108,13 +106,13 @@ namespace Example {
             Modifier(end.transform, GamePlayModifierPickUp.ModifierFunctionality.Deactivator, 10f);
 
             Spikes(Flat(parent, "Spike Row", hard, 40f), 15f, 16.5f, 18f);
-            Spikes(Down(parent, "Spiked Drop", hard, 40f, 8f), 21.5f, 23f, 33f);
-            Spikes(Flat(parent, "Spike Steps", hard, 50f), 10f, 20f, 21.5f, 35f);
+            Mines(Down(parent, "Mined Drop", hard, 40f, 8f), 10f, 30f);
+            Laser(Flat(parent, "Laser", hard, 40f), 12f, 20f);
             Spikes(Down(parent, "Spiked Landing", hard, 40f, 10f), 8f, 22f, 23.5f);
             Spikes(Flat(parent, "Spike Field", veryhard, 50f), 10f, 11.5f, 13f, 30f, 31.5f, 33f);
-            Spikes(Down(parent, "Spiked Pit", veryhard, 40f, 14f), 12f, 13.5f, 22f, 23.5f, 25f);
+            Mines(Laser(Flat(parent, "Laser Mines", veryhard, 50f), 10f, 18f), 30f, 40f);
             Spikes(Flat(parent, "Spike Gauntlet", veryhard, 40f), 8f, 9.5f, 18f, 19.5f, 21f, 30f, 31.5f);
-            Spikes(Down(parent, "Spiked Cliff", veryhard, 50f, 14f), 10f, 11.5f, 13f, 35f, 36.5f, 38f);
+            Mines(Spikes(Down(parent, "Spiked Cliff", veryhard, 50f, 14f), 10f, 11.5f, 13f), 36f);
         }
 
         static EndlessPrefab.width Width(float width) { return (EndlessPrefab.width)System.Array.IndexOf(new[] { 40f, 50f, 60f, 70f, 100f, 150f, 200f }, width); }
@@ -169,31 +167,36 @@ namespace Example {
             return go;
         }
 
-        static GameObject Sprite(string name, Transform parent) {
-            var go = Example.Build.Go(name, parent);
-            go.With<SpriteRenderer>().sprite = Example.Build.Sprite(name);
-            return go;
+        /// <summary>
+        /// Puts a trap or pickup that the level files build on a floor whose top is y 0 into the tile
+        /// (which stands at the origin), on the lower floor from the middle of a down tile.
+        /// </summary>
+        static EndlessPrefab Place(EndlessPrefab tile, GameObject go, float x) {
+            go.transform.SetParent(tile.transform, true);
+            if (tile.type == EndlessPrefab.tileType.simpleDown && x >= tile.actualWidth / 2f)
+                go.transform.localPosition += new Vector3(0f, -tile.actualHeight, 0f);
+            return tile;
         }
 
-        /// <summary>Spikes on the floor under each x, as the levels build them.</summary>
         static EndlessPrefab Spikes(EndlessPrefab tile, params float[] xs) {
-            bool down = tile.type == EndlessPrefab.tileType.simpleDown;
-            foreach (var x in xs) {
-                float y = down && x >= tile.actualWidth / 2f ? -tile.actualHeight : 0f;
-                var go = Trigger("Spike", tile.transform, x, y + 0.5f, new Vector2(0.6f, 1f));
-                var graphic = Sprite("Spike Sprite", go.transform);
-                go.With<SpikeKillOnContact>(s => s.graphicChild = graphic);
-            }
+            foreach (var x in xs) Place(tile, LevelTraps.Spike(x), x);
             return tile;
+        }
+
+        static EndlessPrefab Mines(EndlessPrefab tile, params float[] xs) {
+            foreach (var x in xs) Place(tile, LevelTraps.Mine(x), x);
+            return tile;
+        }
+
+        /// <summary>A laser over the path at laserX that the switch at switchX turns off.</summary>
+        static EndlessPrefab Laser(EndlessPrefab tile, float switchX, float laserX) {
+            return Place(tile, LevelTraps.Laser(switchX, laserX, TrapActivator.deactivate, ActiveArc.bothActive), 0f);
         }
 
         /// <summary>The tile's helmet, shown now and then from medium difficulty on.</summary>
         static void Helmet(EndlessPrefab tile, float x) {
-            bool down = tile.type == EndlessPrefab.tileType.simpleDown;
-            float y = down && x >= tile.actualWidth / 2f ? -tile.actualHeight : 0f;
-            var go = Trigger("Helmet PickUp", tile.transform, x, y + 1f, new Vector2(1f, 2f));
-            Sprite("Helmet Sprite", go.transform);
-            go.With<HelmetPickup>();
+            var go = LevelPickups.Helmet(x);
+            Place(tile, go, x);
             tile.helmet = go;
         }
 
@@ -206,7 +209,7 @@ namespace Example {
             var group = Example.Build.Go("Antigravity Modifier", tile);
             if (functionality == GamePlayModifierPickUp.ModifierFunctionality.Deactivator) group.tag = "ActivatedPickUp";
             var go = Trigger(functionality.ToString(), group.transform, x, functionality == GamePlayModifierPickUp.ModifierFunctionality.Activator ? 5f : -5f, new Vector2(1f, 12f));
-            Sprite(functionality + " Sign", go.transform);
+            Example.Build.Go(functionality + " Sign", go.transform).With<SpriteRenderer>().sprite = Example.Build.Sprite(functionality + " Sign");
             go.With<GamePlayModifierPickUp>(p => { p.pickUpType = GamePlayModifierPickUp.GamePlayModifierPickUpTypes.AntiGravity; p.functionality = functionality; });
         }
     }

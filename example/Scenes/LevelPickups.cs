@@ -121,10 +121,11 @@ namespace Example {
             go.With<CheckPoint>(c => { c.circleObj = circle.gameObject; c.spawnPoint = spawn; c.checkpointEffect = checkPointEffect; });
         }
 
-        static void Helmet(float x) {
+        internal static GameObject Helmet(float x) {
             var go = Trigger("Helmet PickUp", null, x, 1f, new Vector2(1f, 2f));
             Sprite("Helmet Sprite", go.transform);
             go.With<HelmetPickup>();
+            return go;
         }
 
         static void Spike(float x) {

@@ -50,11 +50,12 @@ namespace Example {
             return go;
         }
 
-        static void Spike(float x) {
+        internal static GameObject Spike(float x) {
             var go = Trigger("Spike", null, new Vector2(x, 0.5f), new Vector2(0.6f, 1f));
             var graphic = Example.Build.Go("Spike Graphic", go.transform);
             Sprite(graphic, "spike");
             go.With<SpikeKillOnContact>(s => { s.graphicChild = graphic; s.drawBackSpeed = 2f; });
+            return go;
         }
 
         static void BearTrap(float x) {
@@ -93,10 +94,11 @@ namespace Example {
             go.With<BlackTarTrap>();
         }
 
-        static void Mine(float x) {
+        internal static GameObject Mine(float x) {
             var go = Trigger("Mine", null, new Vector2(x, 0.25f), new Vector2(0.8f, 0.5f));
             Sprite(go, "mine");
             go.With<MineTrap>();
+            return go;
         }
 
         /// <summary>A plate on the path; the leader pressing it pulls the trap up out of the way, its collider off.</summary>
@@ -118,7 +120,7 @@ namespace Example {
         /// at laserX: its red arc reaches down across the path, its blue arc up, each with its kill
         /// box, its end and its two bolts. The switch is registered in the level's MapContainer.
         /// </summary>
-        internal static void Laser(float switchX, float laserX, TrapActivator type, ActiveArc arcs) {
+        internal static GameObject Laser(float switchX, float laserX, TrapActivator type, ActiveArc arcs) {
             var parent = Example.Build.Go("Laser " + type);
             var trap = Example.Build.Go("Laser", parent.transform);
             trap.transform.position = new Vector3(laserX, 6f, 0f);
@@ -148,6 +150,7 @@ namespace Example {
                 l.electricSpark = new List<Sprite>(Example.Build.Sprites("spark", 3));
             });
             Object.FindObjectOfType<MapContainer>().laserTraps.Add(sw.GetComponent<LaserTrap>());
+            return parent;
         }
 
         /// <summary>The leader running into it marks where each runner is thrown 5 units on (a second of running) along an arc.</summary>

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
@@ -15,11 +17,10 @@ namespace Game.Tests {
         readonly Dictionary<EndlessPrefab, bool> spikedWhenHidden = new Dictionary<EndlessPrefab, bool>();
         float clock;
 
-        static CharacterHandler Crowd { get { return CharacterHandler.Instance; } }
         static List<EndlessPrefab> Tiles { get { return EndlessController.instance.tiles; } }
 
         /// <summary>Frees characters on antigravity_001, clicks "Play endless" and taps through the loading screen.</summary>
-        void Play() {
+        void PlayEndless() {
             Player.tutorialCompleted = true;
             Player.introducedBoosts = true;
             SaveManager.Instance.GetLevelData("antigravity_001").releasedCharacters = 3;
@@ -70,7 +71,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TilesAreLaidEndToEndAheadOfTheLeaderAndAReusedTileHasItsSpikesBack() {
-            Play();
+            PlayEndless();
             StartInvincible();
             RunUntil(() => laid.Count > 1 && laid.Take(laid.Count - 1).Any(l => l.tile == laid.Last().tile) && laid.Last().tile.GetComponentInChildren<SpikeKillOnContact>() != null, 90f);
             for (int i = 1; i < laid.Count; i++) {
@@ -89,11 +90,11 @@ namespace Game.Tests {
 
         [Fact]
         public void TheHudShowsTheDistanceTheSpeedRisesEveryFiveSecondsAndHarderTilesComeAfterTwenty() {
-            Play();
+            PlayEndless();
             StartInvincible();
             RunUntil(() => clock >= 10.1f, 11f);
             float distance = EndlessController.instance.traveledDistance;
-            Assert.Equal("Distance: " + (int)distance, GameObject.Find("LevelText").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("Distance: " + (int)distance, Find<Text>("LevelText").text);
             Assert.InRange(distance, Crowd.leadingPlayer.transform.position.x - 1f, Crowd.leadingPlayer.transform.position.x + 1f);
             Assert.Equal(1.3f, GameStateController.Instance.characterSpeedMultiplier, 3);
 
@@ -103,7 +104,7 @@ namespace Game.Tests {
 
         [Fact]
         public void NoShownTileIsLaidAgain() {
-            Play();
+            PlayEndless();
             StartInvincible();
             RunUntil(() => laid.Count >= 10, 90f);
             for (int i = 1; i < laid.Count; i++)
@@ -112,7 +113,7 @@ namespace Game.Tests {
 
         [Fact]
         public void AnAntigravityStartIsFollowedByTheTempTileWhateverTheWeightsPick() {
-            Play();
+            PlayEndless();
             // Light speed is off, so the other easy tiles, marked for a while as its end, are refused.
             var others = Tiles.Where(t => t.difficulty == EndlessPrefab.Difficulty.easy && t.pickupTile == EndlessPrefab.pickupType.none).ToList();
             others.ForEach(t => t.pickupTile = EndlessPrefab.pickupType.speedEnd);
@@ -122,6 +123,49 @@ namespace Game.Tests {
             others.ForEach(t => t.pickupTile = EndlessPrefab.pickupType.none);
             RunUntil(() => laid.Count == 3, 10f);
             Assert.Equal(EndlessPrefab.tileType.antigravityTemp, laid[2].tile.type);
+        }
+    
+        [Fact]
+        public void TheLastDeathShowsTheDistanceAsANewBestWhichIsSavedAndRestartRunsAgainInPlace() {
+            PlayEndless();
+            var controller = EndlessController.instance;
+            var wall = UnityEngine.Object.FindObjectOfType<EventHorizon>().transform;
+            var wallStart = wall.position;
+            Host.Tap();
+            WaitUntil(() => Crowd.characters.Count == 0, 90f);
+            int distance = (int)controller.traveledDistance;
+            Host.Wait(1.5f);
+            Assert.Equal("Results Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Equal("New best!\n" + distance, Find<Text>("EndlessDistance").text);
+            Assert.Equal("Best: " + distance, Find<Text>("BestDistance").text);
+            Assert.Contains("\"endlessBestDistance\": " + distance + ",", File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
+
+            Host.Click("RestartLevel");
+            Host.Wait(1f);
+            Assert.Same(controller, EndlessController.instance);
+            Assert.Equal("Ingame Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Equal("Endless\nBest distance:\n" + distance, Find<Text>("LevelText").text);
+            Assert.Equal(wallStart, wall.position);
+            Assert.Equal(controller.startingPoint.position, Tiles.Single(t => t.gameObject.activeSelf).transform.position);
+            Host.Tap();
+            Host.Wait(1f);
+            Assert.Equal(3, Crowd.characters.Count);
+            Assert.InRange(controller.traveledDistance, 2f, 10f);
+        }
+    
+        [Fact]
+        public void RestartFromThePauseEndsTheRunWithoutResultsAndLaysTheFirstTileAgain() {
+            PlayEndless();
+            Host.Tap();
+            Host.Wait(1f);
+            Host.Click("PauseButton");
+            Host.Click("Restart");
+            Host.Wait(1f);
+            Assert.Empty(Crowd.characters);
+            Assert.Equal("Ingame Panel", Panels.GetCurrentlyOpenPanelID());
+            Assert.Equal(EndlessController.instance.startingPoint.position, Tiles.Single(t => t.gameObject.activeSelf).transform.position);
+            Host.Tap();
+            Assert.Equal(3, Crowd.characters.Count);
         }
     }
 }
