@@ -15,29 +15,7 @@ namespace Example {
         public const float GroundY = -10f;
 
         public static void Build() {
-            var root = Example.Build.Go("Root").With<GameObjectRoot>();
-            Example.Build.Go("LoadDatabases").With<LoadDatabases>(l => {
-                l.prefabsRootTransform = root.transform;
-                l.loadPrefabs = new List<GameObject> { Prefabs.Databases };
-            });
-            Example.Build.Go("EventSystem").With<EventSystem>();
-            IngameCanvas.Build();
-
-            var controller = Example.Build.Go("gameController");
-            controller.With<GameStateController>(g => g.lineRouteMaterial = LevelPrefabs.RouteLine);
-            controller.With<InputManager>();
-            controller.With<MapContainer>();
-            controller.With<SplatterHandler>();
-            controller.With<SetBackgroundMusic>();
-            var spawn = Example.Build.Go("SpawnPosition");
-            spawn.transform.position = new Vector3(0f, GroundY + 0.5f, 0f);
-            controller.With<CharacterHandler>(c => {
-                c.character = LevelPrefabs.Character;
-                c.spawnPosition = spawn;
-                c.starGateEffect = LevelPrefabs.StarGate;
-                c.numberOfCharacters = 3;
-                c.amountOfCharacterToPool = 10;
-            });
+            LevelScene.Controllers(new Vector3(0f, GroundY + 0.5f, 0f));
 
             LevelScene.Cameras();
             Object.FindObjectOfType<CameraFollowTarget>().transform.position = new Vector3(0f, GroundY + 4f, -100f);

@@ -17,6 +17,18 @@ namespace Example {
 
         public static void Build() {
             string id = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+            Controllers(new Vector3(SpawnX, 0.5f, 0f));
+
+            Cameras();
+            LevelTraps.Build(id);
+            Ground(id);
+            LevelPickups.Build(id);
+            LevelModes.Build(id);
+            Example.Build.Go("Background").With<BackGroundManager>();
+        }
+
+        /// <summary>The databases, the in-game canvas and "gameController" with the level's controllers; the crowd starts at spawnPosition.</summary>
+        internal static void Controllers(Vector3 spawnPosition) {
             var root = Example.Build.Go("Root").With<GameObjectRoot>();
             Example.Build.Go("LoadDatabases").With<LoadDatabases>(l => {
                 l.prefabsRootTransform = root.transform;
@@ -33,7 +45,7 @@ namespace Example {
             controller.With<SplatterHandler>();
             controller.With<SetBackgroundMusic>();
             var spawn = Example.Build.Go("SpawnPosition");
-            spawn.transform.position = new Vector3(SpawnX, 0.5f, 0f);
+            spawn.transform.position = spawnPosition;
             controller.With<CharacterHandler>(c => {
                 c.character = LevelPrefabs.Character;
                 c.spawnPosition = spawn;
@@ -41,13 +53,6 @@ namespace Example {
                 c.numberOfCharacters = 3;
                 c.amountOfCharacterToPool = 10;
             });
-
-            Cameras();
-            LevelTraps.Build(id);
-            Ground(id);
-            LevelPickups.Build(id);
-            LevelModes.Build(id);
-            Example.Build.Go("Background").With<BackGroundManager>();
         }
 
         /// <summary>The main camera that follows the runners, its walkthrough and background cameras, and the GUI camera.</summary>
