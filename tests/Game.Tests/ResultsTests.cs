@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests {
     /// <summary>The results panel after a level of example/, the interstitials, hardcore mode and the tutorial.</summary>
     public class ResultsTests : Boot {
-        static LevelData Level(string id) { return SaveManager.Instance.GetLevelData(id); }
+        static LevelData SavedLevel(string id) { return SaveManager.Instance.GetLevelData(id); }
         static string Save { get { return File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")); } }
         static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
         static bool Shown(string name) { return GameObject.Find(name) != null; }
@@ -55,7 +55,7 @@ namespace Game.Tests {
             Assert.Equal("5", Text("CandiesCollected"));
             Assert.Equal(new[] { true, true, true }, Stars);
             Assert.True(PluginManager.social.achievements.ContainsKey(eAchievement.firsttry));
-            Assert.Equal(3, Level("simple_004").achievedStars);
+            Assert.Equal(3, SavedLevel("simple_004").achievedStars);
             Assert.Contains("\"totalStars\": 3,", Save);
             Assert.Contains("\"totalCharactersRescued\": 6,", Save);
             Assert.Contains("\"totalCandies\": 5,", Save);
@@ -74,7 +74,7 @@ namespace Game.Tests {
             // 3 of the level's 6 is one star; the third needs more than 90%, so 3 more.
             Assert.Equal(new[] { true, false, false }, Stars);
             Assert.Equal("Save 3 more for three stars!", Text("PerfectionHint"));
-            Assert.Equal(1, Level("simple_001").achievedStars);
+            Assert.Equal(1, SavedLevel("simple_001").achievedStars);
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace Game.Tests {
             Assert.True(Shown("CryingPanel"));
             Assert.False(Shown("ContinuePanel"));
             Assert.False(Shown("WinPanel"));
-            Assert.Equal(1, Level("simple_002").failedTimes);
+            Assert.Equal(1, SavedLevel("simple_002").failedTimes);
 
             Host.Click("RestartLevel");
             Host.Wait(1f);
@@ -102,7 +102,7 @@ namespace Game.Tests {
             Host.Wait(1f);
             Host.Tap();
             Assert.Equal("simple_002", SceneManager.GetActiveScene().name);
-            Assert.Equal(2, Level("simple_002").tries);
+            Assert.Equal(2, SavedLevel("simple_002").tries);
         }
 
         /// <summary>Plays simple_004 with this much candy past its checkpoint and into the gap, to the continue offers.</summary>
@@ -205,7 +205,7 @@ namespace Game.Tests {
         /// <summary>Gives the level its three stars, which hardcore needs, and plays it in hardcore chosen on the reopened map.</summary>
         void PlayHardcore(int number) {
             Player.tutorialCompleted = true;
-            Level("simple_00" + number).releasedCharacters = 6;
+            SavedLevel("simple_00" + number).releasedCharacters = 6;
             Host.Back();
             Host.Wait(2f);
             Host.Click("Play");
@@ -229,7 +229,7 @@ namespace Game.Tests {
             Assert.False(Shown("WinPanel"));
             Assert.Equal("Hardcore completed!", Text("HardcoreWinText"));
             Assert.Equal("<color=white>Level 7</color>", Text("HardcoreLevel"));
-            Assert.True(Level("simple_007").hardCoreModeCompleted);
+            Assert.True(SavedLevel("simple_007").hardCoreModeCompleted);
 
             Host.Click("HardcoreOk");
             Host.Wait(3f);
