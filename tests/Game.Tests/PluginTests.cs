@@ -22,23 +22,8 @@ namespace Game.Tests {
         /// <summary>A start of the game: the saved progress, and the PluginManager as the first scene holds it.</summary>
         static void StartGame() {
             Engine.Reset();
-            StartSave();
+            SaveTests.StartDatabasesAndSave(false);
             new GameObject("PluginManager").AddComponent<PluginManager>();
-        }
-
-        /// <summary>The databases and a SaveManager.</summary>
-        static void StartSave() {
-            var simple = new SectionData { id = SectionID.simple, isOpened = true, levelDataList = { new LevelData { id = "simple_001" } } };
-            var antigravity = new SectionData { id = SectionID.antigravity, starsRequiredToOpen = 5, levelDataList = { new LevelData { id = "antigravity_001" } } };
-            var databases = new GameObject("Databases");
-            databases.AddComponent<LevelDataConfigDatabase>().map = new MapData { sectionDataList = { simple, antigravity } };
-            databases.AddComponent<CharacterConfigDatabase>().characterGraphicsCollection = new CharacterConfigDatabase.CharacterGraphicsCollection {
-                characterHeadwears = new List<CharacterGraphicsData>(),
-                characterGlasses = new List<CharacterGraphicsData>(),
-                characterAccessories = new List<CharacterGraphicsData>(),
-                characterStyles = new List<CharacterSyleData> { new CharacterSyleData { styleAcquired = true }, new CharacterSyleData() },
-            };
-            new GameObject("SaveManager").AddComponent<SaveManager>();
         }
 
         [Fact]
@@ -140,7 +125,7 @@ namespace Game.Tests {
             new GameObject("PluginManager").AddComponent<PluginManager>();
             Engine.Step(0.1f);
             Assert.False(PluginManager.languageSet);
-            StartSave();
+            SaveTests.StartDatabasesAndSave(false);
             // Its Start dresses the runners, which needs skin sprites these databases lack.
             Object.FindObjectOfType<CharacterConfigDatabase>().enabled = false;
             Engine.Step(0.1f);

@@ -21,6 +21,11 @@ namespace Game.Tests {
         /// versions of the game add a level and a headwear to the databases.</summary>
         static void StartGame(bool laterVersion) {
             Engine.Reset();
+            StartDatabasesAndSave(laterVersion);
+        }
+
+        /// <summary>The databases' scene objects and a SaveManager, in the running game.</summary>
+        internal static void StartDatabasesAndSave(bool laterVersion) {
             var simple = new SectionData { id = SectionID.simple, isOpened = true, levelDataList = { Level("simple_001"), Level("simple_002") } };
             var antigravity = new SectionData { id = SectionID.antigravity, starsRequiredToOpen = 5, levelDataList = { Level("antigravity_001") } };
             var headwears = new List<CharacterGraphicsData> { Item("hat", "") };
