@@ -217,7 +217,9 @@ namespace UnityEngine {
         /// <summary>One fixed step: integrate bodies, push dynamic bodies out of solid colliders, send contact messages.</summary>
         internal static void Simulate(float dt) {
             var live = Live();
-            var bodies = live.Select(c => c.attachedRigidbody).Where(b => b != null && b.simulated).Distinct().ToList();
+            // Each collider's body, looked up once a step rather than in the pair loops below.
+            var bodyOf = live.ToDictionary(c => c, c => c.attachedRigidbody);
+            var bodies = bodyOf.Values.Where(b => b != null && b.simulated).Distinct().ToList();
             foreach (var body in bodies) {
                 if (!body.isKinematic) body.velocity += gravity * (body.gravityScale * dt);
                 if (body.drag > 0) body.velocity *= 1f / (1f + body.drag * dt);
@@ -225,19 +227,19 @@ namespace UnityEngine {
                 if (!body.freezeRotation && body.angularVelocity != 0) body.MoveRotation(body.rotation + body.angularVelocity * dt);
             }
             foreach (var a in live) {
-                var body = a.attachedRigidbody;
+                var body = bodyOf[a];
                 if (a.isTrigger || body == null || body.isKinematic || !body.simulated) continue;
                 foreach (var b in live) {
-                    if (b.isTrigger || b.attachedRigidbody != null && !b.attachedRigidbody.isKinematic || b.attachedRigidbody == body) continue;
+                    if (b.isTrigger || bodyOf[b] != null && !bodyOf[b].isKinematic || bodyOf[b] == body) continue;
                     if (Touching(a, b, -Skin)) PushOut(body, a, b);
                 }
             }
             var now = new HashSet<(Collider2D, Collider2D)>();
             foreach (var a in live) {
-                if (a.attachedRigidbody == null) continue;
+                if (bodyOf[a] == null) continue;
                 foreach (var b in live) {
-                    if (a == b || b.attachedRigidbody == a.attachedRigidbody) continue;
-                    if (b.attachedRigidbody != null && b.GetInstanceID() < a.GetInstanceID()) continue;
+                    if (a == b || bodyOf[b] == bodyOf[a]) continue;
+                    if (bodyOf[b] != null && b.GetInstanceID() < a.GetInstanceID()) continue;
                     if (Touching(a, b, Skin)) now.Add((a, b));
                 }
             }
