@@ -10,6 +10,9 @@ namespace Example {
     /// with their inspector values, buttons wired to the methods the inspector names.
     /// </summary>
     public static class Build {
+        /// <summary>The click that every button plays, under Resources/GUI Button Audio.</summary>
+        public const string ButtonClip = "Button Click";
+
         public static GameObject Go(string name, Transform parent = null) {
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent, false);
@@ -36,12 +39,13 @@ namespace Example {
 
         public static Image Image(string name, Transform parent) { return Ui(name, parent).With<Image>(); }
 
-        /// <summary>A UI button with its GuiButton; onClick is what the inspector wires.</summary>
+        /// <summary>A UI button with its GuiButton and its click sound; onClick is what the inspector wires.</summary>
         public static Button Button(string name, Transform parent, UnityAction onClick = null) {
             var go = Ui(name, parent);
             go.With<Image>();
             var b = go.With<Button>();
             go.With<GuiButton>();
+            go.With<ButtonAudioClips>(a => { a.audioClips = ButtonClip; a.clip = new CustomClip { audioMixerGroupType = AudioMixerGroupTypes.Gui, volume = 1f }; });
             if (onClick != null) b.onClick.AddListener(onClick);
             return b;
         }

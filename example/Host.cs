@@ -85,7 +85,17 @@ namespace Example {
             return true;
         }
 
-        /// <summary>The scene, the open panel, the top popup and the text of each active Text.</summary>
+        /// <summary>
+        /// Whether the mixer silences the source's group: the music group by its exposed MusicVolume, the
+        /// other groups, which the mixer holds under Sound, by SoundVolume (-80 dB is its floor).
+        /// </summary>
+        static bool Muted(AudioSource source) {
+            var db = AudioConfigDatabase.Instance;
+            if (source.outputAudioMixerGroup == null || db == null) return false;
+            return db.audioMixer.GetFloat(source.outputAudioMixerGroup == db.musicAudioMixerGroup ? "MusicVolume" : "SoundVolume", out float volume) && volume <= -80f;
+        }
+
+        /// <summary>The scene, the open panel, the top popup, the clips that can be heard and the text of each active Text.</summary>
         public string Screen() {
             var sb = new StringBuilder();
             sb.Append("scene: ").Append(SceneManager.GetActiveScene().name);
@@ -98,6 +108,8 @@ namespace Example {
             var buttons = UnityEngine.Object.FindObjectsOfType<Selectable>().Where(b => b.interactable).Select(b => b.name)
                 .Concat(UnityEngine.Object.FindObjectsOfType<ToggleButton>().Select(b => b.name)).Distinct().ToList();
             if (buttons.Count > 0) sb.Append("  [buttons] ").AppendLine(string.Join(", ", buttons));
+            var playing = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying && s.clip != null && !Muted(s)).Select(s => s.clip.name).ToList();
+            if (playing.Count > 0) sb.Append("  [playing] ").AppendLine(string.Join(", ", playing));
             foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
                 if (text.enabled && !string.IsNullOrEmpty(text.text))
                     sb.Append("  ").Append(text.name).Append(": ").AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]+>", "").Replace("\n", " / "));

@@ -35,6 +35,7 @@ namespace Example {
                 l.loadPrefabs = new List<GameObject> { Prefabs.Databases };
             });
             Example.Build.Go("EventSystem").With<EventSystem>();
+            Example.Build.Go("ButtonAudioClipsManager").With<ButtonAudioClipsManager>();
             // Before the level's controllers, so that leaving the level switches the canvas off while they are still there.
             IngameCanvas.Build();
 

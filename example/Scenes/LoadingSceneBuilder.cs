@@ -16,6 +16,7 @@ namespace Example {
             Example.Build.Go("PluginManager").With<PluginManager>();
             Example.Build.Camera("Main Camera", true);
             Example.Build.Go("EventSystem").With<EventSystem>();
+            Example.Build.Go("ButtonAudioClipsManager").With<ButtonAudioClipsManager>();
             var canvas = Example.Build.Ui("Canvas", null);
             canvas.With<Canvas>();
             canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);

@@ -20,7 +20,9 @@ namespace Example {
                 m.prefabsRootTransform = root.transform;
                 m.loadPrefabs = new List<GameObject> { Prefabs.Databases };
             });
+            Example.Build.Go("MenuMusicManager").With<MenuMusicManager>();
             Example.Build.Go("EventSystem").With<EventSystem>();
+            Example.Build.Go("ButtonAudioClipsManager").With<ButtonAudioClipsManager>();
 
             var canvas = Example.Build.Ui("Canvas", null);
             canvas.tag = "MainCanvas";

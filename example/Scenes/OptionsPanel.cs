@@ -8,6 +8,8 @@ namespace Example {
         public static void Build(Transform panels) {
             var p = Example.Build.Panel<OptionsPanelController>("Options Panel", panels);
             var t = p.transform;
+            // Left active in the scene, so that its Awake applies the saved mute when the menu loads.
+            p.gameObject.SetActive(true);
             p.audioMixer = Prefabs.Databases.GetComponentInChildren<AudioConfigDatabase>().audioMixer;
             p.musicToggle = Toggle("MusicToggle", t);
             p.soundToggle = Toggle("SoundToggle", t);

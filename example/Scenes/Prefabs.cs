@@ -21,6 +21,7 @@ namespace Example {
                 hand.With<Image>();
                 hand.With<TutorialHand>();
                 Engine.RegisterAsset("tutorialHand", hand);
+                Engine.RegisterAsset("GUI Button Audio/" + Build.ButtonClip, AudioClip.Create(Build.ButtonClip, 4000, 1, 20000, false));
                 LevelPrefabs.Register();
                 SpinPanel.RegisterPrefabs();
                 TrapPrefabs.Register();

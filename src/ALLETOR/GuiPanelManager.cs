@@ -60,6 +60,8 @@ namespace ALLETOR.GuiManager
 				foreach (GuiAnimatorControlledByPanel panel in GetComponentsInChildren<GuiAnimatorControlledByPanel>(true))
 				{
 					panels[panel.id] = panel;
+					// A panel left active in the scene has run its Awake at load; it stays hidden until opened.
+					panel.gameObject.SetActive(false);
 				}
 			}
 			GuiAnimatorControlledByPanel found;

@@ -1,13 +1,34 @@
-using Activator = System.Activator;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
+    public class MenuSoundTests : Boot {
+        [Fact]
+        public void TheMenuPlaysItsMusicAndClicksAndASavedMusicOffSilencesItAtTheNextStart() {
+            Host.Back();
+            Host.Wait(2f);
+            Assert.Contains("[playing] menuMusic\n", Host.Screen());
+            Host.Click("Options");
+            Assert.Contains("[playing] menuMusic, Button Click\n", Host.Screen());
+            Host.Wait(1f);
+            Assert.Contains("[playing] menuMusic\n", Host.Screen());
+
+            Host.Click("MusicToggle");
+            Host.Back();
+            Host.Wait(2f);
+            Restart();
+            Host.Back();
+            Host.Wait(2f);
+            Assert.DoesNotContain("[playing]", Host.Screen());
+            Host.Click("Options");
+            Host.Wait(1f);
+            Assert.Contains("MusicToggleState: off", Host.Screen());
+        }
+    }
+
     public class SoundTests {
         readonly AudioConfigDatabase db;
 
@@ -21,13 +42,12 @@ namespace Game.Tests {
         static AudioSource[] Playing() { return UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).ToArray(); }
 
         [Fact]
-        public void MenuMusicLoopsUntilStoppedByItsIdAndFadeLoopToSwapsIt() {
+        public void ALoopPlaysOncePerIdUntilStoppedAndFadeLoopToSwapsIt() {
             var menu = Clip("menu", 60f);
             var level = Clip("level", 60f);
-            Engine.RegisterAsset("Music/menu", menu);
-            db.menuMusic = new CustomClipMemoryFriendly { audioClipPath = "Music/menu", volume = 0.8f };
-            new GameObject("Menu Music").AddComponent<MenuMusicManager>();
-            new GameObject("Menu Music again").AddComponent<MenuMusicManager>();
+            var music = new CustomClip { audioClip = menu, volume = 0.8f };
+            SoundManager.Instance.LoopUntilStopped(music, "MenuMusic");
+            SoundManager.Instance.LoopUntilStopped(music, "MenuMusic");
             Engine.Step(0.05f);
 
             var loop = Playing().Single();
@@ -47,30 +67,6 @@ namespace Game.Tests {
             SoundManager.Instance.StopLoopedSound("MenuMusic");
             Engine.Step(0.05f);
             Assert.Empty(Playing());
-        }
-
-        [Fact]
-        public void ButtonClickPlaysItsGuiClipThroughTheGuiGroupUntilTheClipEnds() {
-            // Mixer groups are made in the editor; the stand-in has no public constructor for them.
-            var gui = (AudioMixerGroup)Activator.CreateInstance(typeof(AudioMixerGroup), true);
-            db.GUIAudioMixerGroup = gui;
-            new GameObject("Button Audio").AddComponent<ButtonAudioClipsManager>();
-            var click = Clip("click", 0.2f);
-            Engine.RegisterAsset("GUI Button Audio/click", click);
-            var button = new GameObject("Play", typeof(Button));
-            var audio = button.AddComponent<ButtonAudioClips>();
-            audio.audioClips = "click";
-            audio.clip = new CustomClip { audioMixerGroupType = AudioMixerGroupTypes.Gui, volume = 0.7f };
-            Engine.Step(0.05f);
-
-            button.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
-            var shot = Playing().Single();
-            Assert.Equal(new[] { click }, shot.played);
-            Assert.Same(gui, shot.outputAudioMixerGroup);
-            Assert.Equal(0.7f, shot.volume);
-
-            Engine.Run(0.3f, 0.05f);
-            Assert.Empty(UnityEngine.Object.FindObjectsOfType<AudioSource>());
         }
 
         [Fact]
