@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace Example {
     /// <summary>
     /// A level's canvas: the HUD (UIHandler), the in-game panel manager with "Ingame Panel" (open from
-    /// the start), "Pause Panel", "Results Panel", the message and blocker popups, and the boost panels
+    /// the start), "Pause Panel", "Results Panel", the message and blocker popups, and the boost panel
     /// shown before the start. Its rect covers the screen, so its children's world corners are screen pixels.
     /// </summary>
     public static class IngameCanvas {
@@ -20,7 +20,6 @@ namespace Example {
             rect.localPosition = new Vector3(960, 540, 0);
 
             BoostPanel(canvas.transform);
-            BoostPopUp(canvas.transform);
             BoostIndicators(canvas.transform);
             var panels = Example.Build.Ui("Panels", canvas.transform).transform;
             var popups = Example.Build.Ui("Popups", canvas.transform).transform;
@@ -104,26 +103,6 @@ namespace Example {
                 p.totalCostBoostText = Example.Build.Text("TotalCost", Example.Build.Image("TotalCostPanel", go.transform).transform, "0");
                 p.panels = Example.Build.Sprites("boost panel", 4);
                 p.greyColor = Color.grey; p.whiteColor = Color.white; p.greenColor = Color.green; p.goldColor = Color.yellow;
-            });
-        }
-
-        static void BoostPopUp(Transform canvas) {
-            var go = Example.Build.Ui("Boost PopUp", canvas);
-            go.With<BoostPopUpController>(p => {
-                var t = go.transform;
-                p.helmetButton = Boost("PopUpHelmet", t, p.HelmetButton, out p.helmetText, out p.helmetCostText, out p.helmetIAPText);
-                p.candyMagnetButton = Boost("PopUpCandyMagnet", t, p.CandyMagnetButton, out p.candyMagnetText, out p.candyMagnetCostText, out p.magnetIAPText);
-                p.trebleJumpButton = Boost("PopUpTripleJump", t, p.TrebleJumpButton, out p.tripleJumpText, out p.tripleJumpCostText, out p.tripleIAPText);
-                p.doublingOfCharacterButton = Boost("PopUpDoubleChars", t, p.DoublingOfCharacterButton, out p.charDoubleText, out p.charDoubleCostText, out p.doubleIAPText);
-                foreach (var b in new[] { p.helmetButton, p.candyMagnetButton, p.trebleJumpButton, p.doublingOfCharacterButton }) b.interactable = true;
-                p.lockedMagnet = Example.Build.Image("PopUpLockedMagnet", t).gameObject;
-                p.lockedMagnet.SetActive(false);
-                p.lockedDoubler = Example.Build.Image("PopUpLockedDoubler", t).gameObject;
-                p.lockedDoubler.SetActive(false);
-                p.totalCostBoostText = Example.Build.Text("PopUpTotalCost", t, "0");
-                p.panels = Example.Build.Sprites("boost popup", 4);
-                p.greyColor = Color.grey; p.whiteColor = Color.white; p.greenColor = Color.green; p.goldColor = Color.yellow;
-                p.arrow = Example.Build.Button("BoostPopUpArrow", t, p.TogglePanel).GetComponent<Image>();
             });
         }
 

@@ -142,14 +142,24 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void ABoostChosenOnThePopUpIsChargedOnceWhenTheRunStarts() {
-            PlayWithBoosts(200);
-            Host.Click("PopUpCandyMagnet");
+        public void TheBoostPanelChargesTheChosenBoostsOnceAndTheHelmetTakesTheSpike() {
+            Player.introducedBoosts = true;
+            Player.totalCandies = 500;
+            Play("moving_001");
+            Host.Click("Helmet");
+            Host.Click("CandyMagnet");
+            Assert.Equal("125", Find<UnityEngine.UI.Text>("TotalCost").text);
             Host.Tap();
-            Host.Wait(0.5f);
-            Assert.Equal(125, Player.totalCandies);
-            Assert.True(Crowd.boostData.magnetActiavetd);
-            Assert.Null(GameObject.Find("Boost PopUp"));
+            Assert.Equal(375, Player.totalCandies);
+            var leader = Crowd.leadingPlayer;
+            Assert.True(leader.wearingHelmet && Crowd.boostData.magnetActiavetd);
+            WaitUntil(() => leader.transform.position.x > LevelTraps.SpikeX + 1f);
+            Assert.False(leader.wearingHelmet);
+            Assert.Equal(3, Crowd.characters.Count);
+
+            Host.Click("PauseButton");
+            Host.Click("Map");
+            Assert.Contains("\"totalCandies\": 375", File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
         }
 
         [Fact]
