@@ -28,6 +28,7 @@ namespace Example {
             Build.Go("ConfigDatabase", root.transform).With<ConfigDatabase>(Config);
             Build.Go("LevelDataConfigDatabase", root.transform).With<LevelDataConfigDatabase>(db => {
                 db.map = Map();
+                db.hardCoreBackground = LevelPrefabs.HardcoreBackground;
                 db.bgTypes = new[] { new LevelDataConfigDatabase.BackgroundType { type = BackGroundTypes.Halloween, bgPrefab = LevelPrefabs.Background } };
             });
             Build.Go("CharacterConfigDatabase", root.transform).With<CharacterConfigDatabase>(Characters);

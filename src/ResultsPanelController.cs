@@ -353,6 +353,7 @@ public class ResultsPanelController : GummyGuiPanel
                 winPanel.SetActive(true);
 
                 SetAchievedStars();
+                CheckCandyDoubler();
                 SetButtonOrder(new GameObject[] { nextButton, restartButton, mainMenuButton });
             }
         }
@@ -850,8 +851,10 @@ public class ResultsPanelController : GummyGuiPanel
     {
         candyDoubler.SetActive(false);
         // The level's candy is added to the total once. The shown level count is then doubled. For
-        // example, 15 collected adds 15 to the coins and shows 30.
+        // example, 15 collected adds 15 to the coins and shows 30. The panel has already stored the
+        // coins in the player data when it opened, so the new total is stored there too.
         CharacterHandler.Instance.Coins += CharacterHandler.Instance.candiesCollectedThisLevel;
+        SaveManager.Instance.GetPlayerData().totalCandies = CharacterHandler.Instance.Coins;
         GameStateController.Instance.OnCandyChange(CharacterHandler.Instance.Coins);
         CharacterHandler.Instance.candiesCollectedThisLevel += CharacterHandler.Instance.candiesCollectedThisLevel;
         candyText.text = CharacterHandler.Instance.candiesCollectedThisLevel.ToString();
@@ -1056,6 +1059,7 @@ public class ResultsPanelController : GummyGuiPanel
         if(SaveManager.Instance.GetPlayerData().endlessCurrentDistance > SaveManager.Instance.GetPlayerData().endlessBestDistance)
         {
             SaveManager.Instance.GetPlayerData().endlessBestDistance = SaveManager.Instance.GetPlayerData().endlessCurrentDistance;
+            SaveManager.Instance.Save();
             endlessText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Text.NewBest") + "\n" + SaveManager.Instance.GetPlayerData().endlessBestDistance;
             StartCoroutine(PlayFireWorks());
         }

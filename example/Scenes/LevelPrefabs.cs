@@ -12,6 +12,7 @@ namespace Example {
         public static Material RouteLine;
 
         public const string Background = "backgrounds/HalloweenBackground";
+        public const string HardcoreBackground = "backgrounds/HardcoreBackground";
 
         public static void Register() {
             StarGate = Effect("StarGate");
@@ -22,12 +23,8 @@ namespace Example {
             splatter.With<SplatterObject>(s => s.spriteRenderer = splatter.With<SpriteRenderer>());
             Engine.RegisterAsset("splatter", splatter);
 
-            var background = Build.Go("HalloweenBackground");
-            background.With<ApplyImgEffectToCam>(a => a.mat = new Material(Shader.Find("Transition")) { name = "Background Effect" });
-            var sky = Build.Go("Sky", background.transform);
-            sky.With<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture")) { name = "Sky" };
-            sky.With<OffsetScroller>();
-            Engine.RegisterAsset(Background, background);
+            BackgroundPrefab(Background);
+            BackgroundPrefab(HardcoreBackground);
 
             foreach (var name in new[] { "simpleTutorialTextSmall", "simpleTutorialTextLarge" }) {
                 var text = Build.Go(name);
@@ -35,6 +32,16 @@ namespace Example {
                 Build.Text("Text", text.transform);
                 Engine.RegisterAsset(name, text);
             }
+        }
+
+        /// <summary>A background under Resources: its image effect for the camera and a scrolling sky.</summary>
+        static void BackgroundPrefab(string path) {
+            var background = Build.Go(System.IO.Path.GetFileName(path));
+            background.With<ApplyImgEffectToCam>(a => a.mat = new Material(Shader.Find("Transition")) { name = "Background Effect" });
+            var sky = Build.Go("Sky", background.transform);
+            sky.With<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture")) { name = "Sky" };
+            sky.With<OffsetScroller>();
+            Engine.RegisterAsset(path, background);
         }
 
         static GameObject Effect(string name, bool withChild = false) {

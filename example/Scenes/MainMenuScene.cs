@@ -124,6 +124,7 @@ namespace Example {
                 l.greyScaleMaterial = new Material((Shader)null) { name = "Greyscale" };
                 l.crown = Example.Build.Image("Crown", go.transform);
                 l.crown.gameObject.With<SpriteAnimator>(s => s.sprites = new List<Sprite>(Example.Build.Sprites("crown", 4)));
+                l.crown.gameObject.SetActive(false);
             });
             button.onClick.AddListener(level.SelectLevel);
             var stars = Example.Build.Ui("Stars", go.transform).transform;

@@ -152,7 +152,29 @@ namespace Game.Tests {
             Assert.Equal(3, Crowd.characters.Count);
             Assert.InRange(controller.traveledDistance, 2f, 10f);
         }
-    
+
+        [Fact]
+        public void ANewBestAfterAnInPlaceRestartIsSavedForTheNextStart() {
+            PlayEndless();
+            Host.Tap();
+            WaitUntil(() => Crowd.characters.Count == 0, 90f);
+            Host.Wait(1.5f);
+            Host.Click("RestartLevel");
+            Host.Wait(1f);
+            StartInvincible();
+            Host.Wait(20f);
+            PluginManager.invincible = false;
+            WaitUntil(() => Crowd.characters.Count == 0, 90f);
+            int best = (int)EndlessController.instance.traveledDistance;
+            Host.Wait(1.5f);
+            Assert.Equal("New best!\n" + best, Find<Text>("EndlessDistance").text);
+
+            Restart();
+            Host.Back();
+            Host.Wait(2f);
+            Assert.Equal("Best:\n" + best, Find<Text>("EndlessBest").text);
+        }
+
         [Fact]
         public void RestartFromThePauseEndsTheRunWithoutResultsAndLaysTheFirstTileAgain() {
             PlayEndless();

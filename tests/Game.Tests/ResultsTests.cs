@@ -68,6 +68,25 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void AWinOffersTheDoublerWhoseVideoAddsTheLevelsCandyOnceMoreAndOfflineItSaysSo() {
+            Play(4);
+            Host.Tap();
+            JumpTheGap();
+            WaitForResults();
+            int total = Player.totalCandies;
+            Host.Command("offline");
+            Host.Click("CandyDoublerVideo");
+            Assert.Contains("No internet connection.", Text("Message"));
+            Host.Click("Yes");
+            Host.Command("online");
+
+            Host.Click("CandyDoublerVideo");
+            Assert.False(Shown("CandyDoubler"));
+            Assert.Equal("10", Text("CandiesCollected"));
+            Assert.Equal(total + 5, Player.totalCandies);
+        }
+
+        [Fact]
         public void BelowNinetyPercentSavedTheStarsAreFewerAndTheHintCountsTheRunnersMissing() {
             Play(1);
             RunToResults();
@@ -221,6 +240,7 @@ namespace Game.Tests {
             // This level's captives are flagged to leave in hardcore rather than turn into mines.
             Assert.Null(GameObject.Find("Captive"));
             Assert.Empty(Object.FindObjectsOfType<MineTrap>());
+            Assert.Equal(LevelPrefabs.HardcoreBackground + "(Clone)", "backgrounds/" + GameObject.Find("Background").transform.GetChild(0).name);
             Host.Tap();
             Assert.Equal(1, Player.TotalHardcoreTries);
             JumpTheGap();
