@@ -240,7 +240,7 @@ namespace Game.Tests {
             // This level's captives are flagged to leave in hardcore rather than turn into mines.
             Assert.Null(GameObject.Find("Captive"));
             Assert.Empty(Object.FindObjectsOfType<MineTrap>());
-            Assert.Equal(LevelPrefabs.HardcoreBackground + "(Clone)", "backgrounds/" + GameObject.Find("Background").transform.GetChild(0).name);
+            Assert.Equal("HardcoreBackground(Clone)", GameObject.Find("Background").transform.GetChild(0).name);
             Host.Tap();
             Assert.Equal(1, Player.TotalHardcoreTries);
             JumpTheGap();

@@ -30,12 +30,10 @@ namespace Game.Tests {
     }
 
     public class SoundTests {
-        readonly AudioConfigDatabase db;
-
         public SoundTests() {
             Engine.Reset();
             AudioListener.volume = 1f;
-            db = new GameObject("Audio Config").AddComponent<AudioConfigDatabase>();
+            new GameObject("Audio Config").AddComponent<AudioConfigDatabase>();
         }
 
         static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false); }
