@@ -88,14 +88,13 @@ public class CharacterConfigDatabase : MonoBehaviour {
                     return 1;
 
                 else if (!d1.videoExclusiveItem && !d2.videoExclusiveItem) {
-                    // Equal cost returns 1 in both directions, so the order among same-priced
-                    // items is not guaranteed.
+                    // Items of equal cost sort by sprite name.
                     if (d1.cost > d2.cost)
                         return 1;
                     else if (d1.cost < d2.cost)
                         return -1;
                     else if (d1.cost == d2.cost)
-                        return 1;
+                        return String.Compare(d1.sprite.name, d2.sprite.name);
                 }
             }
         }

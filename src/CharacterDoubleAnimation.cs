@@ -13,7 +13,14 @@ public class CharacterDoubleAnimation : MonoBehaviour {
     /// </summary>
     void Awake()
     {
-        mat = GetComponent<Image>().material;
+        // Each image animates its own copy, so images that share a material keep their own state.
+        mat = Instantiate(GetComponent<Image>().material);
+        GetComponent<Image>().material = mat;
+    }
+
+    void OnDestroy()
+    {
+        Destroy(mat);
     }
 
     void Update()

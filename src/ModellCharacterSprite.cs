@@ -59,6 +59,11 @@ public class ModellCharacterSprite : MonoBehaviour
         // The color is cached because later style refreshes reapply it.
         InitalizeStyle(color);
     }
+
+    void OnDestroy()
+    {
+        Destroy(mat);
+    }
     public void InitalizeStyle(Color color, int customStyleIndex = -1)
     {
         // The first call records the prefab's faces, head and bodies; styles that do not override
@@ -114,9 +119,8 @@ public class ModellCharacterSprite : MonoBehaviour
         {
             StopCoroutine(skinAnimationCoroutine);
         }
-        // Ear wiggling runs only while the panel's pending selection is 0, even when a custom
-        // index is given.
-        if (CharacterCustomizationPanelController.Instance.tempSelectedIndex == 0)
+        // Ear wiggling runs only for style 0, the style the wiggle frames belong to.
+        if (targetSkinIndex == 0)
         {
             skinAnimationCoroutine = StartCoroutine(EarWiggling());
         }
@@ -147,6 +151,8 @@ public class ModellCharacterSprite : MonoBehaviour
             reverseValue = 0;
             timeStopppedReversing = 0;
 
+            // A running transition would otherwise go on dissolving and reapplying styles.
+            StopAllCoroutines();
             InitalizeStyle(cachedColor);
             fromTransitionSkinIndex = currentSkinindex;
             // 4 is the fully visible end of the dissolve range.
@@ -178,9 +184,9 @@ public class ModellCharacterSprite : MonoBehaviour
         InitalizeStyle(cachedColor);
 
         // Empty slots are hidden rather than drawn with a null sprite.
-        this.headwear.gameObject.SetActive(headwear.sprite != null);
-        accessories.gameObject.SetActive(accessory.sprite != null);
-        this.glasses.gameObject.SetActive(glasses.sprite != null);
+        this.headwear.gameObject.SetActive(this.headwear.sprite != null);
+        accessories.gameObject.SetActive(accessories.sprite != null);
+        this.glasses.gameObject.SetActive(this.glasses.sprite != null);
     }
 
     IEnumerator EarWiggling()

@@ -113,6 +113,9 @@ public class ShareLooksPanelController : GummyGuiPanel
 		{
 			if (startedSharing && sharePopUpArrived && Time.realtimeSinceStartup - sharePopUpArriveTime >= 5f)
 			{
+				// The share is used up on return, so a later leave without a share pays nothing.
+				startedSharing = false;
+				sharePopUpArrived = false;
 				if (DateTime.Now > SaveManager.Instance.GetPlayerData().androidShareTimer)
 				{
 					// The new timer is set before GiveShareReward, so the save there runs after it

@@ -111,6 +111,14 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ItemsOfEqualCostAreListedByName() {
+            Item("glass_round").itemBought = false;
+            Item("glass_round").cost = Item("glass_star").cost;
+            OpenPanel();
+            Assert.Equal("glass_round", Panel.GetCategoryData(CategoryType.glass).initializedCards[0].graphicsData.id);
+        }
+
+        [Fact]
         public void ALockedItemCannotBeWorn() {
             OpenPanel();
             Host.Click("hat_wizard");
@@ -176,6 +184,17 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void LeavingTheStylesDuringAChangeShowsTheSavedStyleWholeAtOnce() {
+            OpenPanel();
+            Host.Click("StylesTab");
+            Host.Click("NextStyle");
+            Host.Wait(0.3f);
+            Host.Click("HeadwearTab");
+            Host.Wait(0.5f);
+            Assert.Equal(4f, Panel.model.mat.GetFloat("_CutoffDistance"));
+        }
+
+        [Fact]
         public void AStoreThatTakesPaymentUnlocksTheStyleAndTheSaveKeepsIt() {
             BillingService.AnswerPaidForTests(true);
             OpenPanel();
@@ -222,6 +241,27 @@ namespace Game.Tests {
             Assert.False(Panel.model.accessories.gameObject.activeSelf);
             Assert.Equal("", Worn(0, CategoryType.headwear));
             Assert.Equal("", Worn(0, CategoryType.accessory));
+        }
+
+        [Fact]
+        public void AModelReloadedWithEmptySlotsHidesThem() {
+            OpenPanel();
+            var second = SpriteRotator.Instance.GetModellByIndex(1);
+            second.ReInitalizeFromSave(null, null, Item("glass_round"));
+            Assert.False(second.headwear.gameObject.activeSelf);
+            Assert.False(second.accessories.gameObject.activeSelf);
+            Assert.True(second.glasses.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TwinImagesSharingAMaterialEachAnimateTheirOwn() {
+            var slow = new GameObject("slow", typeof(UnityEngine.UI.Image)).AddComponent<CharacterDoubleAnimation>();
+            var fast = new GameObject("fast", typeof(UnityEngine.UI.Image)).AddComponent<CharacterDoubleAnimation>();
+            slow.speed = 1f;
+            fast.speed = 2f;
+            Host.Wait(0.5f);
+            Assert.InRange(slow.GetComponent<UnityEngine.UI.Image>().material.GetFloat("_State"), 0.4f, 0.6f);
+            Assert.InRange(fast.GetComponent<UnityEngine.UI.Image>().material.GetFloat("_State"), 0.9f, 1.1f);
         }
 
         [Fact]

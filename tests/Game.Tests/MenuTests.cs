@@ -197,6 +197,18 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void LeavingTheAppADayAfterARewardedShareWithoutSharingPaysNothing() {
+            OpenShareLooks();
+            ShareAndComeBackAfter(6f);
+            Host.Click("Yes");
+            Player.androidShareTimer = System.DateTime.Now;
+            Engine.SetApplicationPaused(true);
+            Host.Wait(6f);
+            Engine.SetApplicationPaused(false);
+            Assert.Equal(15, Player.totalCandies);
+        }
+
+        [Fact]
         public void ComingBackWithin5SecondsOfAShareIsNoShare() {
             OpenShareLooks();
             ShareAndComeBackAfter(2f);
