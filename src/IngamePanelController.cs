@@ -119,7 +119,7 @@ public class IngamePanelController : GummyGuiPanel
             {
                 pauseButton.onClick.Invoke();
             }
-            else if (RectTransformUtility.RectangleContainsScreenPoint(invincibleRectTransform, screenPosition, GuiCamera.Instance.guiCamera))
+            else if (invincibleButton.gameObject.activeInHierarchy && RectTransformUtility.RectangleContainsScreenPoint(invincibleRectTransform, screenPosition, GuiCamera.Instance.guiCamera))
             {
                 invincibleButton.onClick.Invoke();
             }
@@ -214,9 +214,10 @@ public class IngamePanelController : GummyGuiPanel
             BoostPanelController.Instance.Check();
         }
         // These rects are registered with InputManager, which keeps the pause and invincibility
-        // taps coming to OnClick.
+        // taps coming to OnClick; the invincibility rect only while its button is shown.
         InputManager.Instance.AddIgnoredRectTransform(pauseRectTransform);
-        InputManager.Instance.AddIgnoredRectTransform(invincibleRectTransform);
+        if (invincibleButton.gameObject.activeSelf)
+            InputManager.Instance.AddIgnoredRectTransform(invincibleRectTransform);
     }
 
     /// <summary>

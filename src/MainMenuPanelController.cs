@@ -154,7 +154,7 @@ public class MainMenuPanelController : GummyGuiPanel {
 			yield return null;
 		}
 
-		if (SaveManager.Instance.GetPlayerData ().autoSyncEnabled && PluginManager.cloudSave.IsCloudSaveSupported ()) {
+		if (SaveManager.Instance.GetPlayerData ().autoSyncEnabled && PluginManager.cloudSave != null && PluginManager.cloudSave.IsCloudSaveSupported ()) {
 			cloudSaveIndicator.IndicateProgress ();
 			if (blocker) {
 				GummyPanelManager.Instance.OpenPopup ("Blocker Popup");

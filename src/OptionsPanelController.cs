@@ -82,7 +82,7 @@ public class OptionsPanelController : GummyGuiPanel{
 		soundToggle.Initialize(SaveManager.Instance.GetPlayerData().soundEnabled ? 1 : 0);
 		graphicsToggle.Initialize(SaveManager.Instance.GetPlayerData().highQuality ? 1 : 0);
 		// Shown off whenever cloud save is unsupported, even if the saved preference is on.
-		autoSyncToggle.Initialize(SaveManager.Instance.GetPlayerData().autoSyncEnabled && PluginManager.cloudSave.IsCloudSaveSupported() ? 1 : 0);
+		autoSyncToggle.Initialize(SaveManager.Instance.GetPlayerData().autoSyncEnabled && PluginManager.cloudSave != null && PluginManager.cloudSave.IsCloudSaveSupported() ? 1 : 0);
 		socialToggle.Initialize(PluginManager.social.IsLoggedIn() ? 1 : 0);
 		notificationToggle.Initialize(SaveManager.Instance.GetPlayerData().wantNotification ? 1 : 0);
 

@@ -631,7 +631,8 @@ public class ResultsPanelController : GummyGuiPanel
             continueVideo.GetComponent<Button>().interactable = false;
             continueIAP.GetComponent<Button>().interactable = false;
         }
-        nextButton.GetComponent<Button>().interactable = active;
+        // Next stays locked after a loss until the tutorial is completed; a win completes it.
+        nextButton.GetComponent<Button>().interactable = active && SaveManager.Instance.GetPlayerData().tutorialCompleted;
         mainMenuButton.GetComponent<Button>().interactable = active;
         restartButton.GetComponent<Button>().interactable = active;
         hardcoreWinOk.GetComponent<Button>().interactable = active;
@@ -693,14 +694,13 @@ public class ResultsPanelController : GummyGuiPanel
     eIAP product = eIAP.freeCheckpoint;
     public void BuyCheckpoint()
     {
-        // Handlers are subscribed before the availability check. Each outcome handler removes all
-        // three.
-        PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-        PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-        PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
-
+        // Handlers are subscribed only when the store is available. Each outcome handler removes
+        // all three.
         if (PluginManager.iap.IsAvailable())
         {
+            PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+            PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+            PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
             GummyPanelManager.Instance.OpenPopup("Blocker Popup", null);
             PluginManager.iap.PurchaseProduct(product);
         }
@@ -864,12 +864,11 @@ public class ResultsPanelController : GummyGuiPanel
     {
         GummyPanelManager.Instance.CloseTopPopup();
 
-        PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-        PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-        PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
-
         if (PluginManager.iap.IsAvailable())
         {
+            PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+            PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+            PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
             GummyPanelManager.Instance.OpenPopup("Blocker Popup", null);
             PluginManager.iap.PurchaseProduct(eIAP.candyDoubler);
         }

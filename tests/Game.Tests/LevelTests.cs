@@ -217,6 +217,17 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ATapWhereTheHiddenInvincibleButtonSitsJumpsAndLeavesInvincibilityOff() {
+            Play("simple_001");
+            Host.Tap();
+            Host.Wait(0.5f);
+            Engine.TouchDown(new Vector2(1820f, 980f)); Engine.Step(Host.Frame);
+            Engine.TouchUp(); Engine.Step(Host.Frame);
+            Assert.False(PluginManager.invincible);
+            Assert.True(Crowd.leadingPlayer.jumped);
+        }
+
+        [Fact]
         public void RestartPlaysTheSameLevelAgainAndMapReturnsToTheMainMenusMap() {
             Play("simple_001");
             Host.Tap();

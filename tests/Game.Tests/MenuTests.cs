@@ -151,6 +151,17 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void WithoutTheCloudSavePluginOptionsOpenWithAutoSyncOffAndTheLanguageShown() {
+            OpenMainMenu();
+            Player.autoSyncEnabled = true;
+            PluginManager.cloudSave = null;
+            Host.Click("Options");
+            Host.Wait(1f);
+            Assert.Equal("English", Find<Text>("LanguageName").text);
+            Assert.Equal(0, Find<ToggleButton>("AutoSyncToggle").startState);
+        }
+
+        [Fact]
         public void RestoreWithAnUnpaidStoreShowsTheFailMessage() {
             OpenMainMenu();
             Host.Click("Options");

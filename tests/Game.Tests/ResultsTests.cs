@@ -213,6 +213,18 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ALossBeforeTheTutorialKeepsNextLockedAfterTheInterstitial() {
+            Play(2);
+            Player.tutorialCompleted = false;
+            PluginManager.interstitialCounter = 3;
+            PluginManager.interstitialRate = 3;
+            RunToResults();
+            Assert.Equal(4, PluginManager.interstitialCounter);
+            Assert.False(Find<Button>("NextLevel").interactable);
+            Assert.True(Find<Button>("RestartLevel").interactable);
+        }
+
+        [Fact]
         public void NoInterstitialIsShownOnceAdsAreRemoved() {
             PluginManager.interstitialCounter = 2;
             PluginManager.interstitialRate = 3;
