@@ -83,7 +83,7 @@ public class CameraEffects : MonoBehaviour {
             if (shakeValue > 0)
             {
                 // Removing the previous offset before adding the new one keeps the camera from
-                // drifting. The last offset is left in place when the shake ends.
+                // drifting. The last offset is removed when the shake ends.
                 gameCamera.transform.localPosition -= lastShakeOffset;
                 lastShakeOffset = Random.insideUnitSphere * shakeAmount;
                 gameCamera.transform.localPosition += lastShakeOffset;
@@ -93,6 +93,8 @@ public class CameraEffects : MonoBehaviour {
             }
             else
             {
+                gameCamera.transform.localPosition -= lastShakeOffset;
+                lastShakeOffset = Vector3.zero;
                 shakeValue = 0f;
                 isShake = false;
             }

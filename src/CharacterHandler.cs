@@ -561,9 +561,8 @@ public class CharacterHandler : MonoBehaviour
                 {
                     // Within one running direction, a rightward runner (positive direction) sorts
                     // by descending x and a leftward runner by ascending x, so the one furthest
-                    // along comes first. Mathf.Sign returns 1 for zero, so two characters at the
-                    // same x each compare as greater than the other.
-                    return a.runningDirection > 0 ? (int)Mathf.Sign(b.transform.position.x - a.transform.position.x) : (int)Mathf.Sign(a.transform.position.x - b.transform.position.x);
+                    // along comes first. Two characters at the same x compare as equal.
+                    return a.runningDirection > 0 ? b.transform.position.x.CompareTo(a.transform.position.x) : a.transform.position.x.CompareTo(b.transform.position.x);
                 }
             });
         }
@@ -576,7 +575,7 @@ public class CharacterHandler : MonoBehaviour
                 }
                 else
                 {
-                    return a.runningDirection > 0 ? (int)Mathf.Sign(b.transform.position.x - a.transform.position.x) : (int)Mathf.Sign(a.transform.position.x - b.transform.position.x);
+                    return a.runningDirection > 0 ? b.transform.position.x.CompareTo(a.transform.position.x) : a.transform.position.x.CompareTo(b.transform.position.x);
                 }
             });
         }

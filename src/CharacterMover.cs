@@ -372,7 +372,7 @@ public class CharacterMover : MonoBehaviour {
                             playingJetPackSound = false;
                         }
                     }
-                    if (jumping) {
+                    if (jumping && this == cHandler.leadingPlayer) {
                         cHandler.LeaderStoppedJumping.Invoke ();
                     }
                     jumping = false;

@@ -84,7 +84,8 @@ public class GamePlayModifierPickUp : MonoBehaviour
                 }
         }
 
-        // Disables every Deactivator so the end triggers once, then destroys the Notifiers.
+        // Disables every Deactivator so the end triggers once, then removes the Notifiers (hidden in
+        // endless mode, which reuses them through ResetModifier).
         GamePlayModifierPickUp[] pickUps = transform.parent.GetComponentsInChildren<GamePlayModifierPickUp>();
 
         foreach(GamePlayModifierPickUp pickUp in pickUps) {
@@ -97,7 +98,11 @@ public class GamePlayModifierPickUp : MonoBehaviour
 
         foreach (GamePlayModifierPickUp pickUp in pickUps) {
             if (pickUp.functionality == ModifierFunctionality.Notifier) {
-                Destroy(pickUp.gameObject);
+                if (PluginManager.endlessModeOn) {
+                    pickUp.gameObject.SetActive(false);
+                } else {
+                    Destroy(pickUp.gameObject);
+                }
             }
         }
     }
@@ -173,13 +178,19 @@ public class GamePlayModifierPickUp : MonoBehaviour
 
     /// <summary>
     /// An activator is shown again; a deactivator gets back the trigger and the sign that DeActivate
-    /// took. Notifiers are destroyed at the end and do not come back.
+    /// took, and the Notifiers are shown again with their triggers.
     /// </summary>
     public void ResetModifier() {
         gameObject.SetActive(true);
         if (functionality == ModifierFunctionality.Deactivator) {
             GetComponent<BoxCollider2D>().enabled = true;
             transform.GetChild(0).gameObject.SetActive(true);
+            foreach (GamePlayModifierPickUp pickUp in transform.parent.GetComponentsInChildren<GamePlayModifierPickUp>(true)) {
+                if (pickUp.functionality == ModifierFunctionality.Notifier) {
+                    pickUp.gameObject.SetActive(true);
+                    pickUp.GetComponent<BoxCollider2D>().enabled = true;
+                }
+            }
         }
     }
 }

@@ -21,6 +21,11 @@ public class GateClosingOnGameStart : MonoBehaviour
         GameStateController.Instance.OnGameStarting += GameStart;
     }
 
+    private void OnDisable()
+    {
+        GameStateController.Instance.OnGameStarting -= GameStart;
+    }
+
     void GameStart()
     {
         StartCoroutine(CloseTheGate(secondsToClose));

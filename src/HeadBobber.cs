@@ -59,7 +59,7 @@ public class HeadBobber : MonoBehaviour
 				// num has the opposite sign of the move just finished, so the target alternates
 				// above and below the default. With default 0 and amount 5: 0→5, 5→-5, -5→5.
 				float num = 0f - Mathf.Sign(tarHeadPositionY - currentHeadPositionY);
-				if (num == -1f)
+				if (num == 1f)
 				{
 					headGoingUpwards = true;
 				}

@@ -41,12 +41,14 @@ public class SoundActivatorIsVisible : MonoBehaviour
     /// </summary>
     private void OnBecameVisible()
     {
-        audioSource.Play();
+        if (audioSource != null)
+            audioSource.Play();
         onBecameVisible(type, gameObject);
     }
 
     private void OnBecameInvisible()
     {
-        audioSource.Pause();
+        if (audioSource != null)
+            audioSource.Pause();
     }
 }

@@ -483,13 +483,14 @@ public class LaserTrap : UnityEngine.MonoBehaviour
             {
                 case TrapActivator.activate:
                     traps[i].GetComponent<UnityEngine.SpriteRenderer>().color = (switched ? (switchedState ? colorOn : colorOff) : colorOff);
-                    // Hum plays only while the lasers are live: after a switch for activate,
-                    // before a switch for deactivate, and always for flip.
-                    traps[i].GetComponent<LaserTrapSound>().PlayLaserLoop(switched);
+                    // Hum plays only while the lasers are live, as the arcs below are: after an
+                    // odd number of switches for activate, after an even number (none included)
+                    // for deactivate, and always for flip.
+                    traps[i].GetComponent<LaserTrapSound>().PlayLaserLoop(switched && switchedState);
                     break;
                 case TrapActivator.deactivate:
                     traps[i].GetComponent<UnityEngine.SpriteRenderer>().color = (switched ? (switchedState ? colorOff : colorOn) : colorOn);
-                    traps[i].GetComponent<LaserTrapSound>().PlayLaserLoop(!switched);
+                    traps[i].GetComponent<LaserTrapSound>().PlayLaserLoop(!switched || !switchedState);
                     break;
                 case TrapActivator.flip:
                     traps[i].GetComponent<UnityEngine.SpriteRenderer>().color = (switched ? (switchedState ? flipColorTo : flipColorFrom) : flipColorFrom);

@@ -83,6 +83,31 @@ namespace Game.Tests {
             Assert.False(Spiked(reused));
         }
 
+        [Fact]
+        public void AReusedAntigravityEndWarnsOfTheEndAgain() {
+            PlayEndless();
+            StartInvincible();
+            var end = Tiles.Single(t => t.pickupTile == EndlessPrefab.pickupType.antigravityEnd);
+            var deactivator = end.GetComponentInChildren<GamePlayModifierPickUp>(true).gameObject;
+            var notifier = new GameObject("Notifier");
+            notifier.transform.SetParent(deactivator.transform);
+            notifier.AddComponent<BoxCollider2D>().isTrigger = true;
+            notifier.AddComponent<GamePlayModifierPickUp>().functionality = GamePlayModifierPickUp.ModifierFunctionality.Notifier;
+            end.transform.position = new Vector3(-500f, -500f, 0f);
+            end.gameObject.SetActive(true);
+            var leader = Crowd.leadingPlayer.GetComponent<Collider2D>();
+            for (int use = 0; use < 2; use++) {
+                end.ResetGamePlayModifier();
+                Assert.True(notifier != null && notifier.GetComponent<BoxCollider2D>().enabled);
+                notifier.SendMessage("OnTriggerEnter2D", leader);
+                Host.Wait(0.2f);
+                Assert.True(Shader.GetGlobalFloat("_CharacterBrightness") > 0f);
+                deactivator.SendMessage("OnTriggerEnter2D", leader);
+                Host.Wait(0.5f);
+                Assert.Equal(0f, Shader.GetGlobalFloat("_CharacterBrightness"));
+            }
+        }
+
         /// <summary>A tile the weights picked from a pool above easy, not a forced antigravity temp or end tile.</summary>
         static bool Harder((EndlessPrefab tile, float x, float endX, float leaderX, float time) l) {
             return l.tile.difficulty != EndlessPrefab.Difficulty.easy && l.tile.type != EndlessPrefab.tileType.antigravityTemp && l.tile.pickupTile != EndlessPrefab.pickupType.antigravityEnd;

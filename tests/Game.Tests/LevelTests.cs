@@ -81,6 +81,21 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ARunnerLevelWithTheLeaderLeavesTheLeadAsItWas() {
+            Play("simple_001");
+            Host.Tap();
+            Host.Wait(0.5f);
+            Host.Click("PauseButton");
+            var leader = Crowd.leadingPlayer;
+            var second = Crowd.characters[1];
+            second.transform.position = new Vector3(leader.transform.position.x, second.transform.position.y, second.transform.position.z);
+            for (int i = 0; i < 2; i++) {
+                Engine.Step(Host.Frame);
+                Assert.Same(leader, Crowd.leadingPlayer);
+            }
+        }
+
+        [Fact]
         public void ASecondTapInTheAirJumpsAgainAndAThirdIsRefusedWithoutTheTripleJumpBoost() {
             Play("simple_001");
             Host.Tap();
