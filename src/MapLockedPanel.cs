@@ -11,6 +11,9 @@ public class MapLockedPanel : MonoBehaviour {
 
 	void Start () {
 		anim = GetComponent<Animator> ();
+		// Subscribed here, since the polling below stops when the map is left within its second;
+		// the handler unsubscribes itself on its first call.
+		PluginManager.Instance.unlockedAllLevels += unlockedAllLevels;
 		StartCoroutine (CheckLocked ());
 	}
 
@@ -32,12 +35,6 @@ public class MapLockedPanel : MonoBehaviour {
 			gameObject.SetActive (!opened);
 			time += .1f;
 			yield return new WaitForSeconds (.1f);
-		}
-
-		if (gameObject.activeSelf) {
-			// A panel still locked waits for the unlock; the handler unsubscribes itself on its
-			// first call.
-			PluginManager.Instance.unlockedAllLevels += unlockedAllLevels;
 		}
 	}
 

@@ -20,5 +20,21 @@ namespace Game.Tests {
             Engine.Run(0.6f, 0.05f);
             Assert.True(go == null);
         }
+
+        [Fact]
+        public void AGridScrollViewMakesRoomForTheLastPartRowAndTheSpacing() {
+            var grid = new GameObject("grid", typeof(RectTransform)).AddComponent<GridLayoutGroup>();
+            grid.cellSize = new Vector2(200, 100);
+            grid.spacing = new Vector2(10, 10);
+            for (int i = 0; i < 13; i++) new GameObject("item", typeof(RectTransform)).transform.SetParent(grid.transform, false);
+            var content = grid.GetComponent<RectTransform>();
+            content.sizeDelta = new Vector2(1000, 100);
+            var view = new GameObject("view").AddComponent<DynamicScrollView>();
+            view.scrollContent = content;
+            view.gridLayout = grid;
+            view.SetContentHeight();
+            // 4 columns fit in 1000, so 13 items take 4 rows: 3 more rows of 100 + 10 below the first.
+            Assert.Equal(-330f, content.offsetMin.y, 3);
+        }
     }
 }

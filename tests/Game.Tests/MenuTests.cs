@@ -205,6 +205,22 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void AMapLeftWithinASecondStillDropsItsLocksWhenAllLevelsAreBought() {
+            // Started again and left for the menu at once, so the map is up for less than a second.
+            Host.Start();
+            var locked = GameObject.Find("Locked antigravity");
+            OpenMainMenu();
+            Host.Click("Play");
+            Host.Wait(2f);
+            Host.Click("NextSection");
+            Host.Wait(3f);
+            BillingService.AnswerPaidForTests(true);
+            Host.Click("EarlyUnlock");
+            BillingService.AnswerPaidForTests(false);
+            Assert.False(locked.activeSelf);
+        }
+
+        [Fact]
         public void TheExitQuestionClosesOnNoAndQuitsOnExit() {
             OpenMainMenu();
             Host.Back();
