@@ -67,6 +67,7 @@ public class BoostIndicatorPanel : MonoBehaviour
         if (onoff)
         {
             speedPanel.SetActive(true);
+            speedPanel.GetComponent<Animator>().SetBool("Disappear", false);
         }
         else 
         {
@@ -79,6 +80,7 @@ public class BoostIndicatorPanel : MonoBehaviour
         if (onoff)
         {
             jetPackPAnel.SetActive(true);
+            jetPackPAnel.GetComponent<Animator>().SetBool("Disappear", false);
         }
         else
         {
@@ -92,6 +94,7 @@ public class BoostIndicatorPanel : MonoBehaviour
         if (onoff)
         {
             antiGravityPanel.SetActive(true);
+            antiGravityPanel.GetComponent<Animator>().SetBool("Disappear", false);
         }
         else
         {
@@ -101,13 +104,15 @@ public class BoostIndicatorPanel : MonoBehaviour
 
     /// <summary>
     /// Plays the disappear animation for one second, then resets the flag so the panel can reappear
-    /// cleanly next time.
+    /// cleanly next time. A pickup within that second has cleared the flag and keeps the panel.
     /// </summary>
     IEnumerator DisablePanel(GameObject panel)
     {
         Animator anim = panel.GetComponent<Animator>();
         anim.SetBool("Disappear", true);
         yield return new WaitForSeconds(1.0f);
+        if (!anim.GetBool("Disappear"))
+            yield break;
         anim.SetBool("Disappear", false);
         panel.SetActive(false);
     }

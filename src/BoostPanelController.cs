@@ -421,12 +421,12 @@ public class BoostPanelController : MonoBehaviour
         if (doublingOfCharacter)
         {
             // When all three walkthrough parts ran in this session, the doubler was the free one.
-            // No charge is taken even if charges are held.
+            // No charge is taken even if charges are held, and no candy purchase is logged.
             if (SaveManager.Instance.GetPlayerData().twinsIAP > 0 && !(boostTutorialPart1 && boostTutorialPart2 && boostTutorialPart3))
             {
                 SaveManager.Instance.GetPlayerData().twinsIAP--;
             }
-            else
+            else if (!(boostTutorialPart1 && boostTutorialPart2 && boostTutorialPart3))
             {
                 Dictionary<string, string> eventData = new Dictionary<string, string>();
                 eventData.Add("source", "boost_chardoubler");
@@ -442,9 +442,8 @@ public class BoostPanelController : MonoBehaviour
         GameStateController.Instance.OnCandyChange(CharacterHandler.Instance.Coins);
         AchievementManager.candyUsed += CurrentBoostTotalCost;
         AchievementManager.IncrementalAchievements(4);
-        // boosts counts button presses since the last start, so toggling one boost on and off four
-        // times also reaches 4.
-        if (AchievementManager.boosts == 4)
+        // All four boosts have to be on at the start.
+        if (helmet && candyMagnet && trebleJump && doublingOfCharacter)
             AchievementManager.ReportAchievement(eAchievement.all4boost);
         // boost10 counts consecutive starts with any boost press. A start with none resets it to
         // 0.

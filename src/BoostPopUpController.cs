@@ -79,21 +79,22 @@ public class BoostPopUpController : MonoBehaviour
     private void GameStarting()
     {
         // Setting this before the deductions means the doubler is treated as introduced from the
-        // next panel on.
-        if(!SaveManager.Instance.GetPlayerData().introducedBoosts)
+        // next panel on; this panel's doubler stays free.
+        bool freeDoubler = !SaveManager.Instance.GetPlayerData().introducedBoosts;
+        if(freeDoubler)
             SaveManager.Instance.GetPlayerData().introducedBoosts = true;
         if (helmet || candyMagnet || trebleJump || doublingOfCharacter)
             SoundManager.Instance.CreateOneShot(AudioConfigDatabase.Instance.boostPaySoundEffect);
 
         // Owned stock is spent instead of candy; a boost toggled while stock was above zero never
-        // added to CurrentBoostTotalCost, so it is not charged twice.
+        // added to CurrentBoostTotalCost, so it is not charged twice. The free doubler spends none.
         if (helmet && SaveManager.Instance.GetPlayerData().helmetIAP > 0)
             SaveManager.Instance.GetPlayerData().helmetIAP--;
         if (candyMagnet && SaveManager.Instance.GetPlayerData().candyMagnetsIAP > 0)
             SaveManager.Instance.GetPlayerData().candyMagnetsIAP--;
         if (trebleJump && SaveManager.Instance.GetPlayerData().tripleJumpsIAP > 0)
             SaveManager.Instance.GetPlayerData().tripleJumpsIAP--;
-        if (doublingOfCharacter && SaveManager.Instance.GetPlayerData().twinsIAP > 0)
+        if (doublingOfCharacter && SaveManager.Instance.GetPlayerData().twinsIAP > 0 && !freeDoubler)
             SaveManager.Instance.GetPlayerData().twinsIAP--;
 
         
@@ -104,9 +105,8 @@ public class BoostPopUpController : MonoBehaviour
         GameStateController.Instance.OnCandyChange(CharacterHandler.Instance.Coins);
         AchievementManager.candyUsed += CurrentBoostTotalCost;
         AchievementManager.IncrementalAchievements(4);
-        // boosts counts toggle presses, not boosts that are on, so turning one boost on and off
-        // twice also reaches 4.
-        if (AchievementManager.boosts == 4)
+        // All four boosts have to be on at the start.
+        if (helmet && candyMagnet && trebleJump && doublingOfCharacter)
             AchievementManager.ReportAchievement(eAchievement.all4boost);
         // Consecutive-run streak: any run started with at least one press extends it, a run with
         // none resets it to zero.

@@ -380,27 +380,24 @@ public class LevelButton : MonoBehaviour
 
     void CheckCloverIcon()
     {
-        // Nothing changes for a level that is not the clover map or while no clover can be found.
-        if(levelID.Equals(SaveManager.Instance.GetPlayerData().cloverMapId) && SaveManager.Instance.GetPlayerData().canFindClover)
+        // The clover replaces the number only on the clover map, while a clover can be found, in
+        // the classic mode; otherwise the number is shown and a clover shown before is hidden.
+        if(levelID.Equals(SaveManager.Instance.GetPlayerData().cloverMapId) && SaveManager.Instance.GetPlayerData().canFindClover && currentButtonMode == NewMapPanelController.MapMode.Classic)
         {
-            if(currentButtonMode == NewMapPanelController.MapMode.Classic)
+            levelNumber.gameObject.SetActive(false);
+            if (cloverMapImage == null)
             {
-                levelNumber.gameObject.SetActive(false);
-                if (cloverMapImage == null)
-                {
-                    cloverMapImage = Instantiate(Resources.Load<GameObject>("CloverMapImage"), transform, false);
-                }
-                cloverMapImage.SetActive(true);
+                cloverMapImage = Instantiate(Resources.Load<GameObject>("CloverMapImage"), transform, false);
             }
-            else
+            cloverMapImage.SetActive(true);
+        }
+        else
+        {
+            levelNumber.gameObject.SetActive(true);
+            if(cloverMapImage != null && cloverMapImage.activeSelf)
             {
-                levelNumber.gameObject.SetActive(true);
-                if(cloverMapImage != null && cloverMapImage.activeSelf)
-                {
-                    cloverMapImage.SetActive(false);
-                }
+                cloverMapImage.SetActive(false);
             }
-
         }
     }
 }

@@ -529,6 +529,7 @@ public class NewMapPanelController : TransitionGuiPanel
 		if (sectionDataWithSectionID.id == SectionID.continued)
 		{
 			unlockImage.gameObject.SetActive(value: false);
+			earlyAccessButton.gameObject.SetActive(value: false);
 			toBeContinued.gameObject.SetActive(value: true);
 			return;
 		}

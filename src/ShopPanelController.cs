@@ -238,7 +238,7 @@ public class ShopPanelController : GummyGuiPanel
 
         if (PluginManager.scrollToLarge)
         {
-            if (Camera.main.aspect > 1.6) // 16 / 9 = 1.777 | 16 / 10 = 1.6
+            if (Camera.main.aspect > 1.6f) // 16 / 9 = 1.777 | 16 / 10 = 1.6
             {
                 storeScroll.horizontalNormalizedPosition = 0.1f;
             }

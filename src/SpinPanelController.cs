@@ -100,9 +100,8 @@ public class SpinPanelController : GummyGuiPanel
 	}
 
 	private void OnEnable ( ) {
-		// An all-zero quaternion is used as the reset rotation before the clover count is
-		// refreshed.
-		spinWheel.transform.localRotation = new Quaternion ( 0, 0, 0, 0 );
+		// The wheel is reset to no rotation before the clover count is refreshed.
+		spinWheel.transform.localRotation = Quaternion.identity;
 		CheckClover ( );
 	}
 
