@@ -196,16 +196,16 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
 
     private void BuyCharacterStyle()
     {
-        // Handlers are added on every purchase attempt and removed by whichever result callback
-        // fires first. If two attempts start before a result arrives, handlers are added twice.
-        PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-        PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-        PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
+        // Handlers are added on every purchase attempt the store can take and removed by whichever
+        // result callback fires first. If two attempts start before a result arrives, handlers are added twice.
         // tempSelectedIndex doubles as the index into characterIAPProducts. Style 0 maps to
         // eIAP.none.
         Logger.Log("Figyelni: product: " + characterIAPProducts[tempSelectedIndex]);
         if (PluginManager.iap.IsAvailable())
         {
+            PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+            PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+            PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
             GummyPanelManager.Instance.OpenPopup("Blocker Popup", null);
             PluginManager.iap.PurchaseProduct(characterIAPProducts[tempSelectedIndex]);
         }
@@ -1208,12 +1208,12 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
     public void BuyCustomizationUnlock()
     {
         GummyPanelManager.Instance.CloseTopPopup();
-        PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-        PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-        PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
         Logger.Log("product: " + eIAP.allCustoms);
         if (PluginManager.iap.IsAvailable())
         {
+            PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+            PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+            PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
             GummyPanelManager.Instance.OpenPopup("Blocker Popup", null);
             PluginManager.iap.PurchaseProduct(eIAP.allCustoms);
         }

@@ -57,13 +57,13 @@ public class EarlyUnlock : MonoBehaviour
 			GummyPanelManager.Instance.OpenMessagePopup("<color=#00DDFFFF>" + SmartLocalization.LanguageManager.Instance.GetTextValue("Message.ErrorOccured") + "\n" + SmartLocalization.LanguageManager.Instance.GetTextValue("Message.TryLater") + "</color>", MessagePopupController.CharacterImageType.Error);
 			return;
 		}
-		// Handlers are added for each purchase attempt. Whichever outcome arrives removes all
-		// three.
-		PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-		PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-		PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
+		// Handlers are added for each purchase attempt the store can take. Whichever outcome
+		// arrives removes all three.
 		if (PluginManager.iap.IsAvailable())
 		{
+			PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+			PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+			PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
 			// The blocker popup stays up until one of the outcome handlers closes it.
 			GummyPanelManager.Instance.OpenPopup("Blocker Popup", null);
 			PluginManager.iap.PurchaseProduct(product);

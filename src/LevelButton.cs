@@ -380,24 +380,33 @@ public class LevelButton : MonoBehaviour
 
     void CheckCloverIcon()
     {
-        // The clover replaces the number only on the clover map, while a clover can be found, in
-        // the classic mode; otherwise the number is shown and a clover shown before is hidden.
-        if(levelID.Equals(SaveManager.Instance.GetPlayerData().cloverMapId) && SaveManager.Instance.GetPlayerData().canFindClover && currentButtonMode == NewMapPanelController.MapMode.Classic)
+        // A level that is not the clover map, or while no clover can be found, shows its number
+        // again where it showed the clover.
+        if(levelID.Equals(SaveManager.Instance.GetPlayerData().cloverMapId) && SaveManager.Instance.GetPlayerData().canFindClover)
         {
-            levelNumber.gameObject.SetActive(false);
-            if (cloverMapImage == null)
+            if(currentButtonMode == NewMapPanelController.MapMode.Classic)
             {
-                cloverMapImage = Instantiate(Resources.Load<GameObject>("CloverMapImage"), transform, false);
+                levelNumber.gameObject.SetActive(false);
+                if (cloverMapImage == null)
+                {
+                    cloverMapImage = Instantiate(Resources.Load<GameObject>("CloverMapImage"), transform, false);
+                }
+                cloverMapImage.SetActive(true);
             }
-            cloverMapImage.SetActive(true);
+            else
+            {
+                levelNumber.gameObject.SetActive(true);
+                if(cloverMapImage != null && cloverMapImage.activeSelf)
+                {
+                    cloverMapImage.SetActive(false);
+                }
+            }
+
         }
-        else
+        else if (cloverMapImage != null)
         {
             levelNumber.gameObject.SetActive(true);
-            if(cloverMapImage != null && cloverMapImage.activeSelf)
-            {
-                cloverMapImage.SetActive(false);
-            }
+            cloverMapImage.SetActive(false);
         }
     }
 }
