@@ -422,11 +422,12 @@ public class BoostPanelController : MonoBehaviour
         {
             // When all three walkthrough parts ran in this session, the doubler was the free one.
             // No charge is taken even if charges are held, and no candy purchase is logged.
-            if (SaveManager.Instance.GetPlayerData().twinsIAP > 0 && !(boostTutorialPart1 && boostTutorialPart2 && boostTutorialPart3))
+            bool freeDoubler = boostTutorialPart1 && boostTutorialPart2 && boostTutorialPart3;
+            if (SaveManager.Instance.GetPlayerData().twinsIAP > 0 && !freeDoubler)
             {
                 SaveManager.Instance.GetPlayerData().twinsIAP--;
             }
-            else if (!(boostTutorialPart1 && boostTutorialPart2 && boostTutorialPart3))
+            else if (!freeDoubler)
             {
                 Dictionary<string, string> eventData = new Dictionary<string, string>();
                 eventData.Add("source", "boost_chardoubler");

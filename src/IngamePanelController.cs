@@ -214,10 +214,9 @@ public class IngamePanelController : GummyGuiPanel
             BoostPanelController.Instance.Check();
         }
         // These rects are registered with InputManager, which keeps the pause and invincibility
-        // taps coming to OnClick; the invincibility rect only while its button is shown.
+        // taps coming to OnClick.
         InputManager.Instance.AddIgnoredRectTransform(pauseRectTransform);
-        if (invincibleButton.gameObject.activeSelf)
-            InputManager.Instance.AddIgnoredRectTransform(invincibleRectTransform);
+        InputManager.Instance.AddIgnoredRectTransform(invincibleRectTransform);
     }
 
     /// <summary>

@@ -129,6 +129,9 @@ public class InputManager : MonoBehaviour
     {
         foreach (var rectTransform in ignoredRectTransforms)
         {
+            // A hidden rect is no UI, as for the EventSystem's raycast.
+            if (!rectTransform.gameObject.activeInHierarchy)
+                continue;
             // A rect counts only if it contains the point and its layer is rendered by that
             // camera; the GUI camera is tried first, then the main camera.
             if (RectTransformUtility.RectangleContainsScreenPoint(rectTransform, screenPosition, GuiCamera.Instance.guiCamera)
