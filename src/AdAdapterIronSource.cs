@@ -201,35 +201,35 @@ public class AdAdapterIronSource : IADAdapter
 			isRewardedCancelled = false;
 			TurnVolume();
 			// "ProbaRewarded" and any placement not listed both finish with no reward.
-			eAdReward eAdReward = eAdReward.none;
+			eAdReward reward = eAdReward.none;
 			Logger.Log("IronSourceEvent: Rewarded Video End Event, lastPlacement: " + lastPlacement);
 			if (lastPlacement.Equals("ProbaRewarded"))
 			{
-				eAdReward = eAdReward.none;
+				reward = eAdReward.none;
 			}
 			else if (lastPlacement.Equals("ReviveRewarded"))
 			{
-				eAdReward = eAdReward.revive;
+				reward = eAdReward.revive;
 			}
 			else if (lastPlacement.Equals("GiftRewarded"))
 			{
-				eAdReward = eAdReward.randomgift;
+				reward = eAdReward.randomgift;
 			}
 			else if (lastPlacement.Equals("FreeCandy"))
 			{
-				eAdReward = eAdReward.freecandy;
+				reward = eAdReward.freecandy;
 			}
 			else if (lastPlacement.Equals("CustomizationItemReward"))
 			{
-				eAdReward = eAdReward.customizationitem;
+				reward = eAdReward.customizationitem;
 			}
 			else if (lastPlacement.Equals("CoinPickupDoubler"))
 			{
-				eAdReward = eAdReward.coinpickupdoubler;
+				reward = eAdReward.coinpickupdoubler;
 			}
 			// The reward is still reported for eAdReward.none so listeners learn the video
 			// finished.
-			OnVideoAdFinished(eAdReward);
+			OnVideoAdFinished(reward);
 			lastPlacement = string.Empty;
 		}
 	}
@@ -242,33 +242,33 @@ public class AdAdapterIronSource : IADAdapter
 			isRewardedCancelled = false;
 			TurnVolume();
 			// Same mapping as the ended callback; keep the two lists in step.
-			eAdReward eAdReward = eAdReward.none;
+			eAdReward reward = eAdReward.none;
 			Logger.Log("IronSourceEvent: Rewarded video event, lastPlacement: " + lastPlacement);
 			if (lastPlacement.Equals("ProbaRewarded"))
 			{
-				eAdReward = eAdReward.none;
+				reward = eAdReward.none;
 			}
 			else if (lastPlacement.Equals("ReviveRewarded"))
 			{
-				eAdReward = eAdReward.revive;
+				reward = eAdReward.revive;
 			}
 			else if (lastPlacement.Equals("GiftRewarded"))
 			{
-				eAdReward = eAdReward.randomgift;
+				reward = eAdReward.randomgift;
 			}
 			else if (lastPlacement.Equals("FreeCandy"))
 			{
-				eAdReward = eAdReward.freecandy;
+				reward = eAdReward.freecandy;
 			}
 			else if (lastPlacement.Equals("CustomizationItemReward"))
 			{
-				eAdReward = eAdReward.customizationitem;
+				reward = eAdReward.customizationitem;
 			}
 			else if (lastPlacement.Equals("CoinPickupDoubler"))
 			{
-				eAdReward = eAdReward.coinpickupdoubler;
+				reward = eAdReward.coinpickupdoubler;
 			}
-			OnVideoAdFinished(eAdReward);
+			OnVideoAdFinished(reward);
 			lastPlacement = string.Empty;
 		}
 	}
@@ -354,7 +354,7 @@ public class AdAdapterIronSource : IADAdapter
 	{
 		// Both keys must be present; the dictionary indexer throws KeyNotFoundException otherwise.
 		Logger.Log("IronSourceEvent: OfferwallAdCreditedEvent, current credits = " + credits["credits"] + "totalCredits = " + credits["totalCredits"]);
-		bool flag = false;
+		bool batchEnded = false;
 		foreach (KeyValuePair<string, object> credit in credits)
 		{
 			Logger.Log("IronSourceEvent: Offerwall key: " + credit.Key + ", value: " + credit.Value);
@@ -370,11 +370,11 @@ public class AdAdapterIronSource : IADAdapter
 				// candies and report 8 earned.
 				if (Convert.ToInt32(credit.Value) == 0)
 				{
-					flag = true;
+					batchEnded = true;
 				}
 			}
 		}
-		if (flag)
+		if (batchEnded)
 		{
 			OnVirtualCurrencyEarned(recievedCandy);
 		}
