@@ -16,8 +16,7 @@ public class ButtonAudioClips : MonoBehaviour
         button.onClick.AddListener(delegate { OnClicked(); });
 
         // Overwrites clip.audioClip, so a clip set in the Inspector is replaced.
-        AudioClip audioClip = ButtonAudioClipsManager.Instance.GetAudioClip(audioClips);
-        clip.audioClip = audioClip;
+        clip.audioClip = ButtonAudioClipsManager.Instance.GetAudioClip(audioClips);
     }
 
     void OnClicked()

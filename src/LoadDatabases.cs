@@ -17,7 +17,7 @@ public class LoadDatabases : MonoBehaviour {
 
     void LoadAllPrefabs() {
         foreach (GameObject go in loadPrefabs) {
-            GameObject goInstantiated = GameObject.Instantiate(go) as GameObject;
+            GameObject goInstantiated = GameObject.Instantiate(go);
 
             goInstantiated.transform.SetParent(prefabsRootTransform);
             goInstantiated.transform.localPosition = Vector3.zero;
