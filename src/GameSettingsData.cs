@@ -4,11 +4,11 @@ using FullSerializer;
 [fsObject]
 public class GameSettingsData
 {
-	public float masterVolume = 1f;
-	public float musicVolume = 1f;
-	public float soundVolume = 1f;
     /// <summary>
     /// The volumes run from 0 to 1, with 1 as the default.
     /// </summary>
+	public float masterVolume = 1f;
+	public float musicVolume = 1f;
+	public float soundVolume = 1f;
     public CloudSaveAutoSync autoSync;
 }
