@@ -196,7 +196,7 @@ namespace UnityEngine {
         }
 
         /// <summary>The persistent data folder that Application.persistentDataPath reports.</summary>
-        public static string PersistentDataPath { get { return Application.dataPath; } set { Application.dataPath = value; } }
+        public static string PersistentDataPath { get { return Application.persistentDataFolder; } set { Application.persistentDataFolder = value; } }
 
         /// <summary>Touch input for the coming frames: down starts a held touch, up ends it.</summary>
         public static void TouchDown(Vector2 position) { Input.Press(position); }
@@ -385,8 +385,8 @@ namespace UnityEngine {
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application {
-        internal static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
-        public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; } }
+        internal static string persistentDataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
+        public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(persistentDataFolder); return persistentDataFolder; } }
         /// <summary>The device the game ships for.</summary>
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
