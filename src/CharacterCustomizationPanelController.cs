@@ -376,8 +376,8 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         int index = tempSelectedIndex;
         RefreshShopButton();
         DisableAllStylePanels();
-        var graphicsData = SaveManager.Instance.GetGraphicsCollection().characterStyles[index];
-        if (graphicsData.styleAcquired)
+        var style = SaveManager.Instance.GetGraphicsCollection().characterStyles[index];
+        if (style.styleAcquired)
         {
             // Every style index needs a StylePanel entry. GetStylePanelWithIndex returns null for
             // an index without one, and this line then throws.
@@ -394,8 +394,8 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
 
     public void RefreshRotatorColor()
     {
-        var graphicsData = SaveManager.Instance.GetGraphicsCollection().characterStyles[tempSelectedIndex];
-        if(graphicsData.styleAcquired)
+        var style = SaveManager.Instance.GetGraphicsCollection().characterStyles[tempSelectedIndex];
+        if(style.styleAcquired)
         {
             var graphicColor = characterRotationPanel.color;
             graphicColor.a = 1f;
@@ -472,9 +472,9 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         // activated. Each CategoryType value must therefore have an entry in categoryDataList.
         foreach(CategoryType cat in Enum.GetValues(typeof(CategoryType)))
         {
-            GetCategoryData(cat).Deactive(StarScrolling, Scrolling, EndScrolling);
+            GetCategoryData(cat).Deactive(StartScrolling, Scrolling, EndScrolling);
         }
-        GetCategoryData(category).Active(StarScrolling, Scrolling, EndScrolling);
+        GetCategoryData(category).Active(StartScrolling, Scrolling, EndScrolling);
         selectedCategory = category;
         selectedCategoryName.text = LanguageManager.Instance.GetTextValue("GUI.CharacterCustomization.Category." + selectedCategory.ToString());
         RefreshShopButton();
@@ -685,23 +685,23 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         CategoryType cat = CategoryType.headwear;
         // This stays true unless the item being set is the one already saved for this character
         // and category. In that case it is drawn at full alpha even if it was never bought.
-        var shouldDecrementCount = true;
+        var differsFromSaved = true;
         switch (graphicsData.layer)
         {
             case CharacterGraphicsData.OverrideLayer.Glass:
                 cat = CategoryType.glass;
                 if (graphicsData.id == SaveManager.Instance.GetCharacterGraphicsData(characterIndex, CategoryType.glass).id)
-                    shouldDecrementCount = false;
+                    differsFromSaved = false;
                 break;
             case CharacterGraphicsData.OverrideLayer.Headwear:
                 cat = CategoryType.headwear;
                 if (graphicsData.id == SaveManager.Instance.GetCharacterGraphicsData(characterIndex, CategoryType.headwear).id)
-                    shouldDecrementCount = false;
+                    differsFromSaved = false;
                 break;
             case CharacterGraphicsData.OverrideLayer.Accessory:
                 cat = CategoryType.accessory;
                 if (graphicsData.id == SaveManager.Instance.GetCharacterGraphicsData(characterIndex, CategoryType.accessory).id)
-                    shouldDecrementCount = false;
+                    differsFromSaved = false;
                 break;
         }
         // There are three slot cases. A missing key means nothing was equipped yet. A different
@@ -749,7 +749,7 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         }
         // An unbought preview is drawn at 0.6 alpha. BuySelectedItem raises the sprite to 1 after
         // purchase.
-        if (shouldDecrementCount && !graphicsData.itemBought)
+        if (differsFromSaved && !graphicsData.itemBought)
             image.color = new Color(image.color.r, image.color.g, image.color.b, 0.6f);
         else
             image.color = new Color(image.color.r, image.color.g, image.color.b, 1);
@@ -849,7 +849,7 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         return equippedCards[(int)type].graphicsData.isDisableMouth;
     }
 
-    private void StarScrolling(int index)
+    private void StartScrolling(int index)
     {
     }
     private void Scrolling(int index)
@@ -936,14 +936,14 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         }
         // The collection is copied before sorting so that display order does not reorder the lists
         // in the save.
-        CharacterConfigDatabase.CharacterGraphicsCollection columns = CharacterConfigDatabase.CharacterGraphicsCollection.Copy(SaveManager.Instance.GetGraphicsCollection());
-        columns.characterAccessories.Sort(CharacterConfigDatabase.CustomItemComparer);
-        columns.characterGlasses.Sort(CharacterConfigDatabase.CustomItemComparer);
-        columns.characterHeadwears.Sort(CharacterConfigDatabase.CustomItemComparer);
+        CharacterConfigDatabase.CharacterGraphicsCollection sortedCollection = CharacterConfigDatabase.CharacterGraphicsCollection.Copy(SaveManager.Instance.GetGraphicsCollection());
+        sortedCollection.characterAccessories.Sort(CharacterConfigDatabase.CustomItemComparer);
+        sortedCollection.characterGlasses.Sort(CharacterConfigDatabase.CustomItemComparer);
+        sortedCollection.characterHeadwears.Sort(CharacterConfigDatabase.CustomItemComparer);
 
-        InitializeCards(columns.characterHeadwears, cards, GetCategoryData(CategoryType.headwear).sampleCharacterCard, GetCategoryData(CategoryType.headwear).scrollRect, CategoryType.headwear);
-        InitializeCards(columns.characterGlasses, cards, GetCategoryData(CategoryType.glass).sampleCharacterCard, GetCategoryData(CategoryType.glass).scrollRect, CategoryType.glass);
-        InitializeCards(columns.characterAccessories, cards, GetCategoryData(CategoryType.accessory).sampleCharacterCard, GetCategoryData(CategoryType.accessory).scrollRect, CategoryType.accessory);
+        InitializeCards(sortedCollection.characterHeadwears, cards, GetCategoryData(CategoryType.headwear).sampleCharacterCard, GetCategoryData(CategoryType.headwear).scrollRect, CategoryType.headwear);
+        InitializeCards(sortedCollection.characterGlasses, cards, GetCategoryData(CategoryType.glass).sampleCharacterCard, GetCategoryData(CategoryType.glass).scrollRect, CategoryType.glass);
+        InitializeCards(sortedCollection.characterAccessories, cards, GetCategoryData(CategoryType.accessory).sampleCharacterCard, GetCategoryData(CategoryType.accessory).scrollRect, CategoryType.accessory);
         // Loading waits one frame after the categories are activated, so the new cards exist and
         // are laid out before items are equipped.
         StartCoroutine(InitializeRefresh());
@@ -970,10 +970,10 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
             card.controller = this;
             card.Initialize(characterData);
             card.GetComponent<GuiButton>().InitDinamicCreated(true);
-            GuiButton[] guievents = card.GetComponentsInChildren<GuiButton>();
-            for (int i = 0; i < guievents.Length; i++)
+            GuiButton[] guiButtons = card.GetComponentsInChildren<GuiButton>();
+            for (int i = 0; i < guiButtons.Length; i++)
             {
-                GuiButton guiEvent = guievents[i];
+                GuiButton guiEvent = guiButtons[i];
                 guiEvent.InitDinamicCreated(true);
             }
             card.eyes.gameObject.SetActive(!characterData.isDisableEyes);
@@ -1126,34 +1126,34 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         model.accessories.sprite = null;
         model.headwear.sprite = null;
         model.glasses.sprite = null;
-        string accessories = string.Empty;
-        string glasses = string.Empty;
-        string headwear = string.Empty;
+        string accessoryId = string.Empty;
+        string glassesId = string.Empty;
+        string headwearId = string.Empty;
 
         CharacterGraphicsData targetData = null;
         // A missing saved item leaves the id empty. Lookup by that id then fails unless some card
         // has an empty id.
         if ((targetData = SaveManager.Instance.GetCharacterGraphicsData(index, CategoryType.accessory)) != null)
-            accessories = targetData.id;
+            accessoryId = targetData.id;
         if ((targetData = SaveManager.Instance.GetCharacterGraphicsData(index, CategoryType.glass)) != null)
-            glasses = targetData.id;
+            glassesId = targetData.id;
         if ((targetData = SaveManager.Instance.GetCharacterGraphicsData(index, CategoryType.headwear)) != null)
-            headwear = targetData.id;
+            headwearId = targetData.id;
 
         CharacterCard card = null;
-        if (cards.TryGetValue(accessories, out card))
+        if (cards.TryGetValue(accessoryId, out card))
         {
             var data = card.graphicsData;
             if (data.sprite != null)
                 SetItem(data, model.accessories, card);
         }
-        if (cards.TryGetValue(glasses, out card))
+        if (cards.TryGetValue(glassesId, out card))
         {
             var data = card.graphicsData;
             if (data.sprite != null)
                 SetItem(data, model.glasses, card);
         }
-        if (cards.TryGetValue(headwear, out card))
+        if (cards.TryGetValue(headwearId, out card))
         {
             var data = card.graphicsData;
             if (data.sprite != null)
@@ -1241,8 +1241,8 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
             case eIAP.evilHeroes:
                 // The style marked as acquired is the one selected when the result arrives, not
                 // necessarily the one that was bought.
-                var prod = SaveManager.Instance.GetGraphicsCollection().characterStyles[tempSelectedIndex];
-                prod.styleAcquired = true;
+                var style = SaveManager.Instance.GetGraphicsCollection().characterStyles[tempSelectedIndex];
+                style.styleAcquired = true;
                 RefreshStylePanel();
                 RefreshRotatorColor();
                 break;
@@ -1278,12 +1278,12 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
 
     public static void UnlockAllCustomizationItems()
     {
-        List<CharacterGraphicsData> gdsAcc = SaveManager.Instance.GetGraphicsCollection().characterAccessories;
-        List<CharacterGraphicsData> gdsHed = SaveManager.Instance.GetGraphicsCollection().characterHeadwears;
-        List<CharacterGraphicsData> gdsGla = SaveManager.Instance.GetGraphicsCollection().characterGlasses;
-        UnlockAllItems(gdsAcc);
-        UnlockAllItems(gdsHed);
-        UnlockAllItems(gdsGla);
+        List<CharacterGraphicsData> accessories = SaveManager.Instance.GetGraphicsCollection().characterAccessories;
+        List<CharacterGraphicsData> headwears = SaveManager.Instance.GetGraphicsCollection().characterHeadwears;
+        List<CharacterGraphicsData> glasses = SaveManager.Instance.GetGraphicsCollection().characterGlasses;
+        UnlockAllItems(accessories);
+        UnlockAllItems(headwears);
+        UnlockAllItems(glasses);
         
         // The Instance getter searches the scene. When no panel exists, only the save data is
         // changed.
