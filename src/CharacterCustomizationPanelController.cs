@@ -964,7 +964,7 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         sampleCard.gameObject.SetActive(false);
         foreach (T2 characterData in graphics)
         {
-            T1 card = Instantiate(sampleCard) as T1;
+            T1 card = Instantiate(sampleCard);
             card.transform.SetParent(sampleCard.transform.parent, false);
             card.gameObject.SetActive(true);
             card.controller = this;
@@ -973,8 +973,7 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
             GuiButton[] guiButtons = card.GetComponentsInChildren<GuiButton>();
             for (int i = 0; i < guiButtons.Length; i++)
             {
-                GuiButton guiEvent = guiButtons[i];
-                guiEvent.InitDinamicCreated(true);
+                guiButtons[i].InitDinamicCreated(true);
             }
             card.eyes.gameObject.SetActive(!characterData.isDisableEyes);
             // Item ids must be unique across all three categories, because one dictionary holds
@@ -1057,30 +1056,30 @@ public class CharacterCustomizationPanelController : GummyGuiPanel
         {
             case CategoryType.headwear:
                 CharacterGraphicsData headwear = null;
-                // Key 0 is headwear, 1 is glass and 2 is accessory, matching the casts of
-                // CategoryType used elsewhere. An empty slot saves null.
-                if (equippedCards.TryGetValue(0, out card))
+                // The slots are keyed by the CategoryType values, as elsewhere. An empty slot saves
+                // null.
+                if (equippedCards.TryGetValue((int)CategoryType.headwear, out card))
                 {
                     if (card != null)
-                        headwear = equippedCards[0].graphicsData.Copy();
+                        headwear = equippedCards[(int)CategoryType.headwear].graphicsData.Copy();
                 }
                 SaveManager.Instance.SetCharacterItem(characterIndex, headwear, CategoryType.headwear);
                 break;
             case CategoryType.glass:
                 CharacterGraphicsData glass = null;
-                if (equippedCards.TryGetValue(1, out card))
+                if (equippedCards.TryGetValue((int)CategoryType.glass, out card))
                 {
                     if (card != null)
-                        glass = equippedCards[1].graphicsData.Copy();
+                        glass = equippedCards[(int)CategoryType.glass].graphicsData.Copy();
                 }
                 SaveManager.Instance.SetCharacterItem(characterIndex, glass, CategoryType.glass);
                 break;
             case CategoryType.accessory:
                 CharacterGraphicsData accessory = null;
-                if (equippedCards.TryGetValue(2, out card))
+                if (equippedCards.TryGetValue((int)CategoryType.accessory, out card))
                 {
                     if (card != null)
-                        accessory = equippedCards[2].graphicsData.Copy();
+                        accessory = equippedCards[(int)CategoryType.accessory].graphicsData.Copy();
                 }
                 SaveManager.Instance.SetCharacterItem(characterIndex, accessory, CategoryType.accessory);
                 break;
