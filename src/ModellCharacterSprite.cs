@@ -40,7 +40,7 @@ public class ModellCharacterSprite : MonoBehaviour
     float originalMatValue;
     float timeStartedWaiting;
     float reverseValue;
-    float timeStopppedReversing;
+    float timeStoppedReversing;
 
     public void Initialize(Color color, CharacterGraphicsData headwear, CharacterGraphicsData accessory, CharacterGraphicsData glasses)
     {
@@ -149,7 +149,7 @@ public class ModellCharacterSprite : MonoBehaviour
             inSkinTransition = false;
             timeStartedWaiting = 0;
             reverseValue = 0;
-            timeStopppedReversing = 0;
+            timeStoppedReversing = 0;
 
             // A running transition would otherwise go on dissolving and reapplying styles.
             StopAllCoroutines();
@@ -216,9 +216,9 @@ public class ModellCharacterSprite : MonoBehaviour
     /// </summary>
     IEnumerator StyleChangeAnimation()
     {
-        bool contiuing = false;
+        bool continuing = false;
         // Example: four characters, selected at 1, this at 0: step 3, a delay of 0.225 s.
-        float portOutRandomOffset = DetermineAnimationIndex(SpriteRotator.Instance.createdObjects.IndexOf(this)) * 0.075f;
+        float portOutDelay = DetermineAnimationIndex(SpriteRotator.Instance.createdObjects.IndexOf(this)) * 0.075f;
         float timePassedSinceAnimationStarted = 0;
         inSkinTransition = true;
         // A nonzero reverseValue means a reversed transition was cut short, so this resumes from
@@ -226,15 +226,15 @@ public class ModellCharacterSprite : MonoBehaviour
         if (reverseValue == 0)
         {
             timeStartedWaiting = Time.timeSinceLevelLoad;
-            yield return new WaitForSeconds(portOutRandomOffset);
+            yield return new WaitForSeconds(portOutDelay);
         }
         else
         {
             timePassedSinceAnimationStarted = reverseValue;
-            contiuing = true;
+            continuing = true;
             reverseValue = 0;
             // Sets the start time back so a later reversal computes the same elapsed time.
-            timeStartedWaiting = Time.timeSinceLevelLoad - timePassedSinceAnimationStarted - (portOutRandomOffset);
+            timeStartedWaiting = Time.timeSinceLevelLoad - timePassedSinceAnimationStarted - (portOutDelay);
         }
         float timer = timePassedSinceAnimationStarted;
         bool hadChangedSkinAlready = false;
@@ -260,7 +260,7 @@ public class ModellCharacterSprite : MonoBehaviour
 
                     // A resumed transition keeps its recorded source style so it can still be
                     // reverted.
-                    if (!contiuing)
+                    if (!continuing)
                     {
                         fromTransitionSkinIndex = currentSkinindex;
                     }
@@ -276,7 +276,7 @@ public class ModellCharacterSprite : MonoBehaviour
         }
         // Waits out the remainder of the longest stagger so all characters finish together.
         // Example: four characters, step 1: 0.225 - 0.075 = 0.15 s.
-        yield return new WaitForSeconds(((SpriteRotator.Instance.createdObjects.Count - 1) * 0.075f) - portOutRandomOffset);
+        yield return new WaitForSeconds(((SpriteRotator.Instance.createdObjects.Count - 1) * 0.075f) - portOutDelay);
         reverseValue = 0;
         inSkinTransition = false;
         fromTransitionSkinIndex = currentSkinindex;
@@ -324,11 +324,11 @@ public class ModellCharacterSprite : MonoBehaviour
         //this will create a synchronization wall where the animations wait for each other to finish out at an earlier time. 
         //** The wall will be created based on the original timer value at the time the coroutine is stopped
         float synchronizerWaitingTime = Mathf.Clamp((2 - originalReverseValue), 0, float.PositiveInfinity);
-        float timer2 = 0;
+        float waitTimer = 0;
 
-        while (timer2 <= synchronizerWaitingTime)
+        while (waitTimer <= synchronizerWaitingTime)
         {
-            timer2 += Time.deltaTime;
+            waitTimer += Time.deltaTime;
             reverseValue -= Time.deltaTime;
             yield return null;
         }
@@ -453,7 +453,7 @@ public class ModellCharacterSprite : MonoBehaviour
     /// </summary>
     float GetZByLayer(CharacterGraphicsData.OverrideLayer layer)
     {
-        float plValue = 0;
+        float layerZ = 0;
         ZCount++;
         switch (layer)
         {
@@ -464,21 +464,21 @@ public class ModellCharacterSprite : MonoBehaviour
             case CharacterGraphicsData.OverrideLayer.Accessory:
                 // A second item on a layer already used is pushed 0.5 further forward. Example:
                 // accessory first gives 0.2; repeated gives 0.7.
-                plValue = ZDifference + (System.Convert.ToInt32(alreadyUsedLayers.Contains(layer)) / 2f);
+                layerZ = ZDifference + (System.Convert.ToInt32(alreadyUsedLayers.Contains(layer)) / 2f);
                 alreadyUsedLayers.Add(layer);
-                return ZDifference + plValue;
+                return ZDifference + layerZ;
             case CharacterGraphicsData.OverrideLayer.Glass:
-                plValue = (ZDifference * 2) + (System.Convert.ToInt32(alreadyUsedLayers.Contains(layer)) / 2f);
+                layerZ = (ZDifference * 2) + (System.Convert.ToInt32(alreadyUsedLayers.Contains(layer)) / 2f);
                 alreadyUsedLayers.Add(layer);
 
-                return ZDifference + plValue;
+                return ZDifference + layerZ;
             case CharacterGraphicsData.OverrideLayer.Headwear:
-                plValue = (ZDifference * 3) + (System.Convert.ToInt32(alreadyUsedLayers.Contains(layer)) / 2f);
+                layerZ = (ZDifference * 3) + (System.Convert.ToInt32(alreadyUsedLayers.Contains(layer)) / 2f);
                 alreadyUsedLayers.Add(layer);
 
-                return ZDifference + plValue;
+                return ZDifference + layerZ;
             default:
-                return ZDifference + plValue;
+                return ZDifference + layerZ;
         }
     }
     public SpriteRenderer GetSpriteWithCategory(CharacterCustomizationPanelController.CategoryType cat)
