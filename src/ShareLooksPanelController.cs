@@ -69,26 +69,26 @@ public class ShareLooksPanelController : GummyGuiPanel
 
 	public Texture2D CreateScreenShot()
 	{
-		RenderTexture temporary = RenderTexture.GetTemporary(Screen.width, Screen.height, 16);
-		Camera component = GuiCamera.Instance.GetComponent<Camera>();
-		component.targetTexture = temporary;
+		RenderTexture renderTexture = RenderTexture.GetTemporary(Screen.width, Screen.height, 16);
+		Camera guiCamera = GuiCamera.Instance.GetComponent<Camera>();
+		guiCamera.targetTexture = renderTexture;
 		// The buttons are hidden only for this one render, so they are left out of the shared
 		// image.
 		shareButton.gameObject.SetActive(false);
 		backButton.gameObject.SetActive(false);
-		component.Render();
+		guiCamera.Render();
 		shareButton.gameObject.SetActive(true);
 		backButton.gameObject.SetActive(true);
-		Texture2D texture2D = new Texture2D(component.targetTexture.width, component.targetTexture.height, TextureFormat.RGB24, false);
+		Texture2D screenShot = new Texture2D(guiCamera.targetTexture.width, guiCamera.targetTexture.height, TextureFormat.RGB24, false);
 		// ReadPixels reads from the active render texture, so this must be set before it.
-		RenderTexture.active = temporary;
-		texture2D.ReadPixels(new Rect(0f, 0f, component.targetTexture.width, component.targetTexture.height), 0, 0);
-		texture2D.Apply();
+		RenderTexture.active = renderTexture;
+		screenShot.ReadPixels(new Rect(0f, 0f, guiCamera.targetTexture.width, guiCamera.targetTexture.height), 0, 0);
+		screenShot.Apply();
 		// Points the camera back at the screen before the temporary texture is released.
 		RenderTexture.active = null;
-		component.targetTexture = null;
-		RenderTexture.ReleaseTemporary(temporary);
-		return texture2D;
+		guiCamera.targetTexture = null;
+		RenderTexture.ReleaseTemporary(renderTexture);
+		return screenShot;
 	}
 
 	public void FacebookShare()
