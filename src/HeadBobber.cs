@@ -56,10 +56,10 @@ public class HeadBobber : MonoBehaviour
 			if (timer >= 1f)
 			{
 				timer = 0f;
-				// num has the opposite sign of the move just finished, so the target alternates
+				// direction has the opposite sign of the move just finished, so the target alternates
 				// above and below the default. With default 0 and amount 5: 0→5, 5→-5, -5→5.
-				float num = 0f - Mathf.Sign(tarHeadPositionY - currentHeadPositionY);
-				if (num == 1f)
+				float direction = -Mathf.Sign(tarHeadPositionY - currentHeadPositionY);
+				if (direction == 1f)
 				{
 					headGoingUpwards = true;
 				}
@@ -68,7 +68,7 @@ public class HeadBobber : MonoBehaviour
 					headGoingUpwards = false;
 				}
 				currentHeadPositionY = tarHeadPositionY;
-				tarHeadPositionY = defaultHeadPositionY + headBobAmount * num;
+				tarHeadPositionY = defaultHeadPositionY + headBobAmount * direction;
 			}
 			yield return null;
 		}
