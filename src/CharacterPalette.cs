@@ -25,16 +25,16 @@ public class CharacterPalette : MonoBehaviour
         public Vector3 targetScale;
         public float minWidth;
 
-        public ButtonTargetValues(ButtonTargetValues anotherOne)
+        public ButtonTargetValues(ButtonTargetValues other)
         {
-            minWidth = anotherOne.minWidth;
-            targetScale = anotherOne.targetScale;
+            minWidth = other.minWidth;
+            targetScale = other.targetScale;
         }
-        public ButtonTargetValues(float minWidth, Vector3 tarScale)
+        public ButtonTargetValues(float minWidth, Vector3 targetScale)
         {
 
             this.minWidth = minWidth;
-            targetScale = tarScale;
+            this.targetScale = targetScale;
         }
     }
 
