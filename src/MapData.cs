@@ -33,9 +33,7 @@ public class MapData {
 
 
         // Unknown ids map to SectionID.none.
-        var test=  (levelPlacements.ContainsKey(id)) ? levelPlacements[id] : SectionID.none;
-
-        return test;
+        return (levelPlacements.ContainsKey(id)) ? levelPlacements[id] : SectionID.none;
     }
 
     public SectionData GetSectionDataWithSectionID(SectionID id)
@@ -65,7 +63,7 @@ public class MapData {
         {
             return null; 
         }
-        return sectionData.GetSectionDataWithSectionID(id);
+        return sectionData.GetLevelDataWithLevelID(id);
 
     }
 

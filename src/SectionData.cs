@@ -21,10 +21,9 @@ public class SectionData {
     public List<LevelData> levelDataList = new List<LevelData>();
 
     /// <summary>
-    /// The name says section, but this returns the level with the given id, or null; a duplicate id
-    /// keeps its first entry.
+    /// Returns the level with the given id, or null; a duplicate id keeps its first entry.
     /// </summary>
-    public LevelData GetSectionDataWithSectionID(string id)
+    public LevelData GetLevelDataWithLevelID(string id)
     {
         if ( levelDataCollection == null)
         {
@@ -46,8 +45,8 @@ public class SectionData {
     public SectionData Copy() {
         var copy = (SectionData)this.MemberwiseClone();
         copy.levelDataList = new List<LevelData>();
-        foreach (var sectionData in levelDataList) {
-            copy.levelDataList.Add(sectionData.Copy());
+        foreach (var levelData in levelDataList) {
+            copy.levelDataList.Add(levelData.Copy());
         }
         copy.levelDataCollection = null;
         return copy;
@@ -62,10 +61,10 @@ public class SectionData {
 
 
         for (int i = 0; i < database.levelDataList.Count; i++) {
-            LevelData saveSectionData = save.GetSectionDataWithSectionID(database.levelDataList[i].id);
-            if (saveSectionData != null)
+            LevelData saveLevelData = save.GetLevelDataWithLevelID(database.levelDataList[i].id);
+            if (saveLevelData != null)
             {
-                mergedResult.levelDataList[i] =LevelData.MergeDatabaseAndSave(database.levelDataList[i], saveSectionData);
+                mergedResult.levelDataList[i] =LevelData.MergeDatabaseAndSave(database.levelDataList[i], saveLevelData);
             }
         }
 
