@@ -17,7 +17,7 @@ public class GummyPanelManager : GuiPanelManager
 		{
 			if (instance == null)
 			{
-				instance = (GummyPanelManager)Object.FindObjectOfType(typeof(GummyPanelManager));
+				instance = FindObjectOfType<GummyPanelManager>();
 			}
 			return instance;
 		}
@@ -27,39 +27,39 @@ public class GummyPanelManager : GuiPanelManager
 	{
 		// Starts with the default panel. An "OpenPanel" message from the previous scene overrides
 		// it, and the last such message wins.
-		string text = initiallyOpen.id;
-		Dictionary<object, object> dictionary = new Dictionary<object, object>();
-		bool flag = false;
-		List<Hashtable> list = Messenger.Instance.ReceiveMessageFromPreviousScene();
-		foreach (Hashtable item in list)
+		string panelId = initiallyOpen.id;
+		Dictionary<object, object> panelMessages = new Dictionary<object, object>();
+		bool hasPanelMessages = false;
+		List<Hashtable> messages = Messenger.Instance.ReceiveMessageFromPreviousScene();
+		foreach (Hashtable message in messages)
 		{
-			if (item != null && item["OpenPanel"] != null)
+			if (message != null && message["OpenPanel"] != null)
 			{
-				text = item["OpenPanel"] as string;
+				panelId = message["OpenPanel"] as string;
 			}
-			if (item != null && item["OpenPanelMessage"] != null)
+			if (message != null && message["OpenPanelMessage"] != null)
 			{
-				Hashtable hashtable = item["OpenPanelMessage"] as Hashtable;
-				foreach (DictionaryEntry item2 in hashtable)
+				Hashtable openPanelMessage = message["OpenPanelMessage"] as Hashtable;
+				foreach (DictionaryEntry entry in openPanelMessage)
 				{
 					// Dictionary.Add throws if two messages carry the same key.
-					dictionary.Add(item2.Key, item2.Value);
+					panelMessages.Add(entry.Key, entry.Value);
 				}
-				flag = true;
+				hasPanelMessages = true;
 			}
 		}
-		if (text.Equals("New Map Panel"))
+		if (panelId.Equals("New Map Panel"))
 		{
 			// Puts the main menu under the map in history, so Back from the map returns to it.
 			AddPanelHistory("Main Menu panel");
 		}
-		if (!flag)
+		if (!hasPanelMessages)
 		{
-			OpenPanel(text, null);
+			OpenPanel(panelId, null);
 		}
 		else
 		{
-			OpenPanel(text, dictionary);
+			OpenPanel(panelId, panelMessages);
 		}
 	}
 
