@@ -50,16 +50,16 @@ public class GummyIngamePanelManager : GummyPanelManager
 	{
 		GameStateController.Instance.SaveLevelData();
 		SaveManager.Instance.Save();
-		Hashtable hashtable = new Hashtable();
+		Hashtable sceneMessage = new Hashtable();
 		// The next scene's GummyPanelManager.Start reads "OpenPanel" and opens the map.
-		hashtable.Add("OpenPanel", "New Map Panel");
-		Messenger.Instance.SendMessageToNextScene(hashtable);
-		Hashtable hashtable2 = new Hashtable();
-		hashtable2.Add("ScreenTransition", "GoFullBlack");
+		sceneMessage.Add("OpenPanel", "New Map Panel");
+		Messenger.Instance.SendMessageToNextScene(sceneMessage);
+		Hashtable transitionMessage = new Hashtable();
+		transitionMessage.Add("ScreenTransition", "GoFullBlack");
 		// The black screen transition is skipped in endless mode.
 		if (!PluginManager.endlessModeOn)
 		{
-			Messenger.Instance.SendDefaultMessage("TransitionMessage", hashtable2);
+			Messenger.Instance.SendDefaultMessage("TransitionMessage", transitionMessage);
 		}
 		LevelLoader.LoadLevel("mainMenu");
 	}
@@ -96,14 +96,14 @@ public class GummyIngamePanelManager : GummyPanelManager
 
 	public void ButtonMainMenu()
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("OpenPanel", "New Map Panel");
-		Messenger.Instance.SendMessageToNextScene(hashtable);
-		Hashtable hashtable2 = new Hashtable();
-		hashtable2.Add("ScreenTransition", "GoFullBlack");
+		Hashtable sceneMessage = new Hashtable();
+		sceneMessage.Add("OpenPanel", "New Map Panel");
+		Messenger.Instance.SendMessageToNextScene(sceneMessage);
+		Hashtable transitionMessage = new Hashtable();
+		transitionMessage.Add("ScreenTransition", "GoFullBlack");
 		if (!PluginManager.endlessModeOn)
 		{
-			Messenger.Instance.SendDefaultMessage("TransitionMessage", hashtable2);
+			Messenger.Instance.SendDefaultMessage("TransitionMessage", transitionMessage);
 		}
 		LevelLoader.LoadLevel("mainMenu");
 	}
