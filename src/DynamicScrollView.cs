@@ -22,10 +22,10 @@ public class DynamicScrollView : MonoBehaviour
 
         // Columns = floor((width - cellX) / (cellX + |spacingX|)) + 1 and rows round up. Width 1000,
         // cell 200 and spacing 10 give 4 columns, so 13 visible items give 4 rows.
-        float itemsPerRow = Mathf.Ceil(visibleItems / (1 + Mathf.Floor((scrollContent.rect.width - gridLayout.cellSize.x) / (gridLayout.cellSize.x + Mathf.Abs(gridLayout.spacing.x)))));
-        float con_hei = (itemsPerRow - 1) * (gridLayout.cellSize.y + Mathf.Abs(gridLayout.spacing.y));
-        // A negative offsetMin.y extends the content downward by con_hei.
-        scrollContent.offsetMin = new Vector2(scrollContent.offsetMin.x, -con_hei);
+        float rows = Mathf.Ceil(visibleItems / (1 + Mathf.Floor((scrollContent.rect.width - gridLayout.cellSize.x) / (gridLayout.cellSize.x + Mathf.Abs(gridLayout.spacing.x)))));
+        float contentHeight = (rows - 1) * (gridLayout.cellSize.y + Mathf.Abs(gridLayout.spacing.y));
+        // A negative offsetMin.y extends the content downward by contentHeight.
+        scrollContent.offsetMin = new Vector2(scrollContent.offsetMin.x, -contentHeight);
     }
 
     void Update()
