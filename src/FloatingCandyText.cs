@@ -18,8 +18,8 @@ public class FloatingCandyText : MonoBehaviour {
     IEnumerator FloatUpwards() {
         Vector3 tarPos = transform.position + Vector3.up * posChange;
         Vector3 defPos = transform.position;
-        Text childImg = GetComponentInChildren<Text>();
-        Color defColor = childImg.color;
+        Text childText = GetComponentInChildren<Text>();
+        Color defColor = childText.color;
         Color tarColor = new Color(defColor.r, defColor.g, defColor.b, 0f);
 
         float timer = 0;
@@ -29,7 +29,7 @@ public class FloatingCandyText : MonoBehaviour {
 
             transform.position = Vector3.Lerp(defPos, tarPos, timer / speed);
             // Only alpha changes; the colour channels stay at their starting values.
-            childImg.color = Color.Lerp(defColor, tarColor, timer / speed);
+            childText.color = Color.Lerp(defColor, tarColor, timer / speed);
             yield return null;
         }
 
