@@ -76,18 +76,18 @@ public class GummyGuiPanel : GuiAnimatorControlledByPanel
 		// Jumps to the end of the open animation (normalized time 1), so the panel is already in
 		// its final state during the camera move.
 		animator.Play(openAnimationState, 0, 1f);
-		float transitionTIme = 1f;
-		CameraTransitioner.Instance.TransitionIn(transitionTIme);
-		yield return new WaitForSeconds(transitionTIme);
+		float transitionTime = 1f;
+		CameraTransitioner.Instance.TransitionIn(transitionTime);
+		yield return new WaitForSeconds(transitionTime);
 		// Fires after the same 1 s the camera transition is given.
 		onAnmationEnded.Invoke();
 	}
 
 	private IEnumerator CloseTransition()
 	{
-		float transitionTIme = 1f;
-		CameraTransitioner.Instance.TransitionOut(transitionTIme);
-		yield return new WaitForSeconds(transitionTIme);
+		float transitionTime = 1f;
+		CameraTransitioner.Instance.TransitionOut(transitionTime);
+		yield return new WaitForSeconds(transitionTime);
 		onAnmationEnded.Invoke();
 	}
 }
