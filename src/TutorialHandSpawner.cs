@@ -32,44 +32,44 @@ public class TutorialHandSpawner : MonoBehaviour
         // turn in TutorialHand.
         float z = Vector2.Angle(Vector2.up, normalizedDirection);
         Vector3 cross = Vector3.Cross(Vector3.up, normalizedDirection);
-        Vector3 cal = new Vector3(x, y, z * Mathf.Sign(cross.z));
-        GameObject a = Instantiate(tutorialHand, pointOfInterest.transform.position, Quaternion.Euler(cal));
-        a.GetComponent<TutorialHand>().objectToFollow = pointOfInterest.gameObject;
-        a.GetComponent<TutorialHand>().normalizedDirection = normalizedDirection;
-        return a;
+        Vector3 rotation = new Vector3(x, y, z * Mathf.Sign(cross.z));
+        GameObject hand = Instantiate(tutorialHand, pointOfInterest.transform.position, Quaternion.Euler(rotation));
+        hand.GetComponent<TutorialHand>().objectToFollow = pointOfInterest.gameObject;
+        hand.GetComponent<TutorialHand>().normalizedDirection = normalizedDirection;
+        return hand;
     }
 
     public static GameObject SpawnTutorialText(Vector3 placeToSpawn, string msg, bool spawnLarge = false)
     {
-        GameObject obj = null;
+        GameObject prefab = null;
         if (!spawnLarge)
         {
-            obj = tutorialText;
+            prefab = tutorialText;
         }
         else
         {
-            obj = tutorialTextLarge;
+            prefab = tutorialTextLarge;
         }
 
         // Spawned at z -10 regardless of the input z.
-        GameObject a = Instantiate(obj, new Vector3(placeToSpawn.x, placeToSpawn.y, -10f), Quaternion.identity);
-        a.GetComponentInChildren<Text>().text = msg;
-        return a;
+        GameObject text = Instantiate(prefab, new Vector3(placeToSpawn.x, placeToSpawn.y, -10f), Quaternion.identity);
+        text.GetComponentInChildren<Text>().text = msg;
+        return text;
     }
 
     public static GameObject SpawnSimpleTutorialTextSimple(Vector3 placeToSpawn, string msg, bool spawnLarge = false)
     {
-        GameObject obj = null;
+        GameObject prefab = null;
         if (!spawnLarge)
         {
-            obj = tutorialText;
+            prefab = tutorialText;
         }
         else
         {
-            obj = tutorialTextLarge;
+            prefab = tutorialTextLarge;
         }
-        GameObject a = Instantiate(obj, new Vector3(placeToSpawn.x, placeToSpawn.y, -10f), Quaternion.identity);
-        a.GetComponentInChildren<Text>().text = msg;
-        return a;
+        GameObject text = Instantiate(prefab, new Vector3(placeToSpawn.x, placeToSpawn.y, -10f), Quaternion.identity);
+        text.GetComponentInChildren<Text>().text = msg;
+        return text;
     }
 }
