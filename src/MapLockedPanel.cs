@@ -5,7 +5,7 @@ public class MapLockedPanel : MonoBehaviour {
 	public SectionID type;
 	public float distanceForTrigger = 100f;
 
-	bool selected = false;
+	bool cameraNearby = false;
 
 	Animator anim;
 
@@ -13,7 +13,7 @@ public class MapLockedPanel : MonoBehaviour {
 		anim = GetComponent<Animator> ();
 		// Subscribed here, since the polling below stops when the map is left within its second;
 		// the handler unsubscribes itself on its first call.
-		PluginManager.Instance.unlockedAllLevels += unlockedAllLevels;
+		PluginManager.Instance.unlockedAllLevels += OnUnlockedAllLevels;
 		StartCoroutine (CheckLocked ());
 	}
 
@@ -38,8 +38,8 @@ public class MapLockedPanel : MonoBehaviour {
 		}
 	}
 
-	void unlockedAllLevels () {
-		PluginManager.Instance.unlockedAllLevels -= unlockedAllLevels;
+	void OnUnlockedAllLevels () {
+		PluginManager.Instance.unlockedAllLevels -= OnUnlockedAllLevels;
 		gameObject.SetActive (false);
 	}
 
@@ -48,13 +48,13 @@ public class MapLockedPanel : MonoBehaviour {
 		// Only the horizontal distance to the camera is checked; the bool is set only when the
 		// state changes.
 		if (Mathf.Abs (camPoint.x - this.transform.position.x) <= distanceForTrigger) {
-			if (!selected) {
-				this.selected = true;
+			if (!cameraNearby) {
+				this.cameraNearby = true;
 				anim.SetBool ("CameraNearby", true);
 			}
 		} else {
-			if (selected) {
-				this.selected = false;
+			if (cameraNearby) {
+				this.cameraNearby = false;
 				anim.SetBool ("CameraNearby", false);
 			}
 		}
