@@ -17,9 +17,9 @@ public class CloverContainer : MonoBehaviour {
 
                 // Randomly destroys clovers until exactly one is left.
                 for (int i = clovers.Count; i > 1; i--) {
-                    CloverPickup topick = clovers[Random.Range(0, clovers.Count)];
-                    clovers.Remove(topick);
-                    Destroy(topick.gameObject);
+                    CloverPickup toRemove = clovers[Random.Range(0, clovers.Count)];
+                    clovers.Remove(toRemove);
+                    Destroy(toRemove.gameObject);
                 }   
             }
 
