@@ -6,7 +6,7 @@ using SmartLocalization;
 public class UIHandler : MonoBehaviour
 {
     public Text tapToStart;
-    float tapToStarTargetAlpha;
+    float tapToStartTargetAlpha;
     public Text actualPopulation, actualCandies, levelText;
     LevelData data;
     public Text endlessDebug;
@@ -97,11 +97,11 @@ public class UIHandler : MonoBehaviour
     {
         // Eases alpha toward the target; once within 0.05 the target flips between 0 and 1, giving
         // a pulse.
-        tapToStart.color = Color.Lerp(tapToStart.color, new Color(tapToStart.color.r, tapToStart.color.g, tapToStart.color.b, tapToStarTargetAlpha), Time.deltaTime * 7);
+        tapToStart.color = Color.Lerp(tapToStart.color, new Color(tapToStart.color.r, tapToStart.color.g, tapToStart.color.b, tapToStartTargetAlpha), Time.deltaTime * 7);
 
         // The target alpha starts at 0, so the first pulse fades the prompt out.
-        if(Mathf.Abs(tapToStart.color.a - tapToStarTargetAlpha) < 0.05f)
-            tapToStarTargetAlpha = 1 - tapToStarTargetAlpha;
+        if(Mathf.Abs(tapToStart.color.a - tapToStartTargetAlpha) < 0.05f)
+            tapToStartTargetAlpha = 1 - tapToStartTargetAlpha;
     }
 
     void GameStart()
