@@ -121,15 +121,15 @@ public class LuckySpinButtonController : MonoBehaviour {
         if (SaveManager.Instance.GetPlayerData().tutorialCompleted)
         {
             mapIDs = new List<string>();
-            foreach (var item in SaveManager.Instance.GetMapData().sectionDataList)
+            foreach (var sectionData in SaveManager.Instance.GetMapData().sectionDataList)
             {
-                foreach (var item2 in item.levelDataList)
+                foreach (var levelData in sectionData.levelDataList)
                 {
                     // Only levels with at least one star count, and more than five are needed
                     // before clover timing starts.
-                    if (item2.achievedStars > 0)
+                    if (levelData.achievedStars > 0)
                     {
-                        mapIDs.Add(item2.id);
+                        mapIDs.Add(levelData.id);
                     }
                 }
             }
@@ -150,10 +150,10 @@ public class LuckySpinButtonController : MonoBehaviour {
         {
             if (SaveManager.Instance.GetPlayerData().cloverTimer < DateTime.Now)
             {
-                // cloverTime is in seconds, and 10,000,000 ticks are one second. If the timer ran
+                // cloverTime is in seconds, turned into ticks by TicksPerSecond. If the timer ran
                 // out over one full period ago, a new clover is placed, the timer restarts and a
                 // missed clover is counted.
-                if(SaveManager.Instance.GetPlayerData().cloverTimer < DateTime.Now.Subtract(new TimeSpan((long)(PluginManager.cloverTime) * 10000000)))
+                if(SaveManager.Instance.GetPlayerData().cloverTimer < DateTime.Now.Subtract(new TimeSpan((long)(PluginManager.cloverTime) * TimeSpan.TicksPerSecond)))
                 {
                     SaveManager.Instance.GetPlayerData().canFindClover = true;
                     SaveManager.Instance.GetPlayerData().cloverTimer = DateTime.Now.AddSeconds(PluginManager.cloverTime);
