@@ -185,12 +185,12 @@ public class MainMenuPanelController : GummyGuiPanel {
 	public	void LaunchGDRPPopup () {
 		// The answer is read once; both consent checks below compare against this value, not a
 		// refreshed one.
-		GDPR_Aswer ads_aswer = GDPR.Instance.GetRequestTypeAnswer ("ads");
+		GDPR_Aswer adsAnswer = GDPR.Instance.GetRequestTypeAnswer ("ads");
 
 		//gdpr sample message for ad request 
-		if (ads_aswer == GDPR_Aswer.Unanswered) {
-			GDPR.Instance.CheckGDPR ((bool succces) => {
-				if (succces) {
+		if (adsAnswer == GDPR_Aswer.Unanswered) {
+			GDPR.Instance.CheckGDPR ((bool success) => {
+				if (success) {
 					GDPR.Instance.ShowPopup ("ads", "Gummy Heroes", "To improve this app and show relevant ads to you Gummy Heroes collects usage data and device identifiers and shares it with Zalderex's data processor partners. By using this app you agree to the Terms of Service and Privacy Policy.", "Accept & Continue");
 				}
 			});
@@ -200,12 +200,12 @@ public class MainMenuPanelController : GummyGuiPanel {
 		GDPR.Instance.CheckModified ((Privacy_Modified result) => {
 			// The changed-terms notice is shown only to users who had already accepted, so
 			// unanswered users do not get two popups.
-			if (result == Privacy_Modified.Modified && ads_aswer == GDPR_Aswer.Enable) {
+			if (result == Privacy_Modified.Modified && adsAnswer == GDPR_Aswer.Enable) {
 				GDPR.Instance.ShowPopup ("ads", "Gummy Heroes", "Terms of Service and Privacy Policy has changed. By using this app you agree to the updated conditions. ", "Accept & Continue");
 			}
 		});
 
-		if (ads_aswer == GDPR_Aswer.Enable) {
+		if (adsAnswer == GDPR_Aswer.Enable) {
 			GDPR.Instance.EnableAnalytics ();
 		}
 	}
