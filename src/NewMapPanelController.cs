@@ -157,7 +157,7 @@ public class NewMapPanelController : TransitionGuiPanel
 
 	private void RefreshBG()
 	{
-		if ((bool)menuBackground && shouldClearBg)
+		if (menuBackground && shouldClearBg)
 		{
 			shouldClearBg = false;
 			menuBackground.GetComponent<Image>().material = null;
@@ -168,7 +168,7 @@ public class NewMapPanelController : TransitionGuiPanel
 	{
 		// The data of the selected section decides whether its buttons exist; a locked section
 		// shows no buttons but still updates arrows, title and lock panel.
-		SectionData sectionDataWithSectionID = SaveManager.Instance.GetMapData().GetSectionDataWithSectionID(currentlySelectedSection);
+		SectionData sectionData = SaveManager.Instance.GetMapData().GetSectionDataWithSectionID(currentlySelectedSection);
 		sampleLevelButton.gameObject.SetActive(value: false);
 		// All cached buttons of every section are hidden first so only the selected section's set
 		// is visible.
@@ -179,14 +179,14 @@ public class NewMapPanelController : TransitionGuiPanel
 				levelButton.gameObject.SetActive(value: false);
 			}
 		}
-		if (sectionDataWithSectionID.isOpened)
+		if (sectionData.isOpened)
 		{
 			List<LevelButton> list = null;
-			foreach (InitializedLevelButtons alreadyInitializedLevelButton2 in alreadyInitializedLevelButtons)
+			foreach (InitializedLevelButtons alreadyInitializedLevelButton in alreadyInitializedLevelButtons)
 			{
-				if (alreadyInitializedLevelButton2.section == currentlySelectedSection)
+				if (alreadyInitializedLevelButton.section == currentlySelectedSection)
 				{
-					list = alreadyInitializedLevelButton2.levelButtons;
+					list = alreadyInitializedLevelButton.levelButtons;
 				}
 			}
 			if (list != null)
@@ -411,11 +411,11 @@ public class NewMapPanelController : TransitionGuiPanel
 		}
 		InitializeLevelButtons();
 		List<LevelButton> buttonsToOpen = new List<LevelButton>();
-		foreach (InitializedLevelButtons alreadyInitializedLevelButton2 in alreadyInitializedLevelButtons)
+		foreach (InitializedLevelButtons alreadyInitializedLevelButton in alreadyInitializedLevelButtons)
 		{
-			if (alreadyInitializedLevelButton2.section == currentlySelectedSection)
+			if (alreadyInitializedLevelButton.section == currentlySelectedSection)
 			{
-				buttonsToOpen = new List<LevelButton>(alreadyInitializedLevelButton2.levelButtons);
+				buttonsToOpen = new List<LevelButton>(alreadyInitializedLevelButton.levelButtons);
 			}
 		}
 		buttonsBeingAnimed = buttonsToOpen;
@@ -474,8 +474,7 @@ public class NewMapPanelController : TransitionGuiPanel
 		while (timer <= timeUntilDisappears)
 		{
 			timer += Time.deltaTime;
-			float t = 0f;
-			t = ((!closing) ? buttonAnimationCurve.Evaluate(timer / timeUntilDisappears) : buttonAnimationCurve2.Evaluate(timer / timeUntilDisappears));
+			float t = ((!closing) ? buttonAnimationCurve.Evaluate(timer / timeUntilDisappears) : buttonAnimationCurve2.Evaluate(timer / timeUntilDisappears));
 			button.transform.localScale = Vector3.LerpUnclamped(originalSize, tarSize, t);
 			yield return null;
 		}
@@ -523,10 +522,10 @@ public class NewMapPanelController : TransitionGuiPanel
 
 	public void RefreshLocKPanel()
 	{
-		SectionData sectionDataWithSectionID = SaveManager.Instance.GetMapData().GetSectionDataWithSectionID(currentlySelectedSection);
+		SectionData sectionData = SaveManager.Instance.GetMapData().GetSectionDataWithSectionID(currentlySelectedSection);
 		// The continued section is a placeholder page: it shows the "to be continued" panel and
 		// neither lock nor early-access button.
-		if (sectionDataWithSectionID.id == SectionID.continued)
+		if (sectionData.id == SectionID.continued)
 		{
 			unlockImage.gameObject.SetActive(value: false);
 			earlyAccessButton.gameObject.SetActive(value: false);
@@ -534,7 +533,7 @@ public class NewMapPanelController : TransitionGuiPanel
 			return;
 		}
 		toBeContinued.gameObject.SetActive(value: false);
-		if (sectionDataWithSectionID.isOpened)
+		if (sectionData.isOpened)
 		{
 			unlockImage.gameObject.SetActive(value: false);
 			earlyAccessButton.gameObject.SetActive(value: false);
@@ -546,7 +545,7 @@ public class NewMapPanelController : TransitionGuiPanel
 		unlockImage.GetComponent<RectTransform>().SetAsLastSibling();
 		earlyAccessButton.GetComponent<RectTransform>().SetAsLastSibling();
 		// Shows how many more stars are needed, e.g. 40 required with 31 collected shows 9.
-		moreStarsText.text = (sectionDataWithSectionID.starsRequiredToOpen - SaveManager.Instance.GetPlayerData().totalStars).ToString();
+		moreStarsText.text = (sectionData.starsRequiredToOpen - SaveManager.Instance.GetPlayerData().totalStars).ToString();
 	}
 
 	private string GetSectionKeyWithSectionID(SectionID id)
@@ -703,9 +702,9 @@ public class NewMapPanelController : TransitionGuiPanel
 	private void CheckAllShiny()
 	{
 		int stars = 0;
-		foreach (SectionData sectionData2 in SaveManager.Instance.GetMapData().sectionDataList)
+		foreach (SectionData sectionData in SaveManager.Instance.GetMapData().sectionDataList)
 		{
-			foreach (LevelData levelData in sectionData2.levelDataList)
+			foreach (LevelData levelData in sectionData.levelDataList)
 			{
 				stars += levelData.achievedStars;
 			}
@@ -856,12 +855,12 @@ public class NewMapPanelController : TransitionGuiPanel
 		int totalRescued = 0;
 		// Totals are recomputed from level data so the player totals match the forced three-star
 		// values.
-		foreach (SectionData sectionData2 in SaveManager.Instance.GetMapData().sectionDataList)
+		foreach (SectionData sectionData in SaveManager.Instance.GetMapData().sectionDataList)
 		{
-			foreach (LevelData levelData2 in sectionData2.levelDataList)
+			foreach (LevelData levelData in sectionData.levelDataList)
 			{
-				totalRescued += levelData2.releasedCharacters;
-				totalStars += levelData2.achievedStars;
+				totalRescued += levelData.releasedCharacters;
+				totalStars += levelData.achievedStars;
 			}
 		}
 		SaveManager.Instance.GetPlayerData().totalCharactersRescued = totalRescued;
