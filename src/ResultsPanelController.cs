@@ -93,16 +93,16 @@ public class ResultsPanelController : GummyGuiPanel
     /// </summary>
     public void ButtonMainMenu()
     {
-        Hashtable ht = new Hashtable();
-        ht.Add("OpenPanel", "New Map Panel");
-        ALLETOR.Messenger.Messenger.Instance.SendMessageToNextScene(ht);
+        Hashtable sceneMessage = new Hashtable();
+        sceneMessage.Add("OpenPanel", "New Map Panel");
+        ALLETOR.Messenger.Messenger.Instance.SendMessageToNextScene(sceneMessage);
 
-        Hashtable ht2 = new Hashtable();
-        ht2.Add("ScreenTransition", "GoFullBlack");
+        Hashtable transitionMessage = new Hashtable();
+        transitionMessage.Add("ScreenTransition", "GoFullBlack");
         
         // In endless mode no black transition message is sent before the menu loads.
         if (!PluginManager.endlessModeOn)
-            ALLETOR.Messenger.Messenger.Instance.SendDefaultMessage("TransitionMessage", ht2);
+            ALLETOR.Messenger.Messenger.Instance.SendDefaultMessage("TransitionMessage", transitionMessage);
 
         LevelLoader.LoadLevel("mainMenu");
     }
@@ -157,9 +157,9 @@ public class ResultsPanelController : GummyGuiPanel
         }
         else
         {
-            Dictionary<string, string> tempDic = new Dictionary<string, string>();
-            tempDic.Add("source", "checkpoint");
-            AnalyticsManager.LogEvent("purchase-coin", tempDic);
+            Dictionary<string, string> eventParameters = new Dictionary<string, string>();
+            eventParameters.Add("source", "checkpoint");
+            AnalyticsManager.LogEvent("purchase-coin", eventParameters);
 
             SoundManager.Instance.CreateOneShot(cashregister, 1f, 1, AudioConfigDatabase.Instance.GetAudioMixerGroup(AudioMixerGroupTypes.Ambient));
             ContinueFromCheckpoint();
@@ -214,15 +214,15 @@ public class ResultsPanelController : GummyGuiPanel
             switch (reward)
             {
                 case eAdReward.revive:            
-                    Dictionary<string, string> tempDic = new Dictionary<string, string>();
-                    tempDic.Add("source", "checkpoint_continue");
-                    AnalyticsManager.LogEvent("video-ad-watched", tempDic);
+                    Dictionary<string, string> eventParameters = new Dictionary<string, string>();
+                    eventParameters.Add("source", "checkpoint_continue");
+                    AnalyticsManager.LogEvent("video-ad-watched", eventParameters);
                     ContinueFromCheckpoint(true);
                     break;
                 // The same handler serves the candy doubler video. The reward type, not the
                 // button, decides the outcome.
                 case eAdReward.coinpickupdoubler:
-                    CandyDobulerWatched();
+                    CandyDoublerWatched();
                     break;
                 case eAdReward.none:
                     break;
@@ -341,11 +341,11 @@ public class ResultsPanelController : GummyGuiPanel
                 hardcoreWinText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Text.HardCoreCompleted");
                 hardcoreWinText.gameObject.AddComponent<PulsingAnimation>();
                 MapData mapData = SaveManager.Instance.GetMapData();
-                LevelData ld = mapData.GetLevelDataWithLevelID(SceneManager.GetActiveScene().name);
+                LevelData levelData = mapData.GetLevelDataWithLevelID(SceneManager.GetActiveScene().name);
                 SaveManager.Instance.GetPlayerData().levelsPlayedSinceLastRating++;
                 // The leaderboard ID is zero-based, so 1 is added for the shown level number. The
                 // same rule applies in SetAchievedStars.
-                hardcoreLevelText.text = "<color=white>" + string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.Level"), (int)ld.leaderboardID + 1) + "</color>";
+                hardcoreLevelText.text = "<color=white>" + string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.Level"), (int)levelData.leaderboardID + 1) + "</color>";
                 hardcoreWinPanel.SetActive(true);
             }
             else
@@ -725,7 +725,7 @@ public class ResultsPanelController : GummyGuiPanel
                 break;
             case eIAP.candyDoubler:
                 SaveManager.Instance.GetPlayerData().candyDoublerPurchased = true;
-                CandyDobulerWatched();
+                CandyDoublerWatched();
                 break;
             default:
                 Logger.LogWarning("GoogleIAB unknown iap item: " + id);
@@ -771,12 +771,12 @@ public class ResultsPanelController : GummyGuiPanel
     private void SetAchievedStars()
     {
         MapData mapData = SaveManager.Instance.GetMapData();
-        LevelData ld = mapData.GetLevelDataWithLevelID(SceneManager.GetActiveScene().name);
+        LevelData levelData = mapData.GetLevelDataWithLevelID(SceneManager.GetActiveScene().name);
         SaveManager.Instance.GetPlayerData().levelsPlayedSinceLastRating++;
 
-        levelText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.Level"),(int)ld.leaderboardID+1);
+        levelText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.Level"),(int)levelData.leaderboardID+1);
 
-        SetDiamond(ld.foundSecret);
+        SetDiamond(levelData.foundSecret);
 
         int achievedStars = 0;
         // The stars are: one for any survivor, a second above 55% of the releasable characters,
@@ -784,9 +784,9 @@ public class ResultsPanelController : GummyGuiPanel
         // stars needs all 10, because 9/10 is not above 0.9.
         if (GameStateController.savedPeople > 0)
             achievedStars++;
-        if (GameStateController.savedPeople / (float)ld.numberOfReleasableChars > 0.55f)
+        if (GameStateController.savedPeople / (float)levelData.numberOfReleasableChars > 0.55f)
             achievedStars++;
-        if (GameStateController.savedPeople / (float)ld.numberOfReleasableChars > 0.9f)
+        if (GameStateController.savedPeople / (float)levelData.numberOfReleasableChars > 0.9f)
             achievedStars++;
 
         if (achievedStars < 3)
@@ -795,7 +795,7 @@ public class ResultsPanelController : GummyGuiPanel
             backgroundCircle.gameObject.SetActive(true);
             // This is the number still needed to pass 90%. For example, with 10 releasable and 6
             // saved, floor(10 * 0.9) + 1 - 6 = 4.
-            neccessaryCharacterForPerfectionText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.NeedMoreChar"), Mathf.FloorToInt(ld.numberOfReleasableChars * 0.9f) + 1 - GameStateController.savedPeople);
+            neccessaryCharacterForPerfectionText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("Text.NeedMoreChar"), Mathf.FloorToInt(levelData.numberOfReleasableChars * 0.9f) + 1 - GameStateController.savedPeople);
         }
         else
         {
@@ -814,7 +814,7 @@ public class ResultsPanelController : GummyGuiPanel
     private void CheckCandyDoubler()
     {
         if (SaveManager.Instance.GetPlayerData().candyDoublerPurchased)
-            CandyDobulerWatched();
+            CandyDoublerWatched();
         else
             candyDoubler.SetActive(true);
     }
@@ -847,7 +847,7 @@ public class ResultsPanelController : GummyGuiPanel
         }
     }
 
-    private void CandyDobulerWatched()
+    private void CandyDoublerWatched()
     {
         candyDoubler.SetActive(false);
         // The level's candy is added to the total once. The shown level count is then doubled. For
@@ -918,7 +918,7 @@ public class ResultsPanelController : GummyGuiPanel
 
         // The particle watcher starts only after all achieved stars have added their particles to
         // the list.
-        StartCoroutine(StarParticelsCheck());
+        StartCoroutine(StarParticlesCheck());
     }
 
 
@@ -974,7 +974,7 @@ public class ResultsPanelController : GummyGuiPanel
     /// <summary>
     /// activates and deactivates the particles on the stars if a panel has been opened (camera states don't pause physics updates)
     /// </summary>
-    private IEnumerator StarParticelsCheck()
+    private IEnumerator StarParticlesCheck()
     {
         while (true)
         {
