@@ -105,13 +105,13 @@ public class BoostPanelController : MonoBehaviour
         candyMagnetCost = ConfigDatabase.Instance.GetBoostCost(BoostTypes.CandyMagnet);
         charDoubleCost = ConfigDatabase.Instance.GetBoostCost(BoostTypes.DoubleChars);
         tripleJumpCost = ConfigDatabase.Instance.GetBoostCost(BoostTypes.TripleJump);
-        var tut = Camera.main.GetComponentInChildren<TutorialCamera>().gameObject;
+        var tutorialCamera = Camera.main.GetComponentInChildren<TutorialCamera>().gameObject;
         // Simple-section levels show the locked panel rather than boosts, and the walkthrough
         // camera is hidden. In all other sections the locked panel is hidden.
         if (SaveManager.Instance.GetMapData().GetSectionIDWithLevelID(SceneManager.GetActiveScene().name) == SectionID.simple)
         {
             boostPanel.SetActive(false);
-            tut.gameObject.SetActive(false);
+            tutorialCamera.gameObject.SetActive(false);
             totalCostBoostText.transform.parent.gameObject.SetActive(false);
         }
         else
@@ -129,11 +129,11 @@ public class BoostPanelController : MonoBehaviour
             // if we haven't introduced boosts yet, do so
             if (SaveManager.Instance.GetPlayerData().introducedBoosts == false)
             {
-                StartCoroutine(BoostTutorial(tut));
+                StartCoroutine(BoostTutorial(tutorialCamera));
             }
             else 
             {
-                tut.gameObject.SetActive(false);
+                tutorialCamera.gameObject.SetActive(false);
             }
         }
     }
@@ -305,24 +305,24 @@ public class BoostPanelController : MonoBehaviour
 
     void ShowMessage(int switchCase)
     {
-		string scrName = string.Empty;
+		string boostName = string.Empty;
       
         switch (switchCase)
         {
             case 1://Helmet
-                scrName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.helmet");
+                boostName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.helmet");
                 break;
             case 2: // Magnet
-                scrName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.candymagnet");
+                boostName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.candymagnet");
                 break;
             case 3: // Triple Jump
-                scrName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.triplejump");
+                boostName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.triplejump");
                 break;
             case 4: // Characters Duplicator
-                scrName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.characterduplicator");
+                boostName = LanguageManager.Instance.GetTextValue("Ingame.BoostPanel.characterduplicator");
                 break;
         }
-        GummyPanelManager.Instance.OpenMessagePopup(LanguageManager.Instance.GetTextValue("Message.CantEquip") + " " + scrName + "!\n" + LanguageManager.Instance.GetTextValue("Message.OpenCandyPack"),
+        GummyPanelManager.Instance.OpenMessagePopup(LanguageManager.Instance.GetTextValue("Message.CantEquip") + " " + boostName + "!\n" + LanguageManager.Instance.GetTextValue("Message.OpenCandyPack"),
 			MessagePopupController.CharacterImageType.Negative,
             new MessagePopupController.ButtonType[3] 
             { 
@@ -354,13 +354,13 @@ public class BoostPanelController : MonoBehaviour
         }
     }
 
-    void CalculateCost(BoostTypes type, bool addOrSubstr)
+    void CalculateCost(BoostTypes type, bool wasOn)
     {
-        // Adds the boost's cost when it is being switched on (addOrSubstr false gives a factor of
+        // Adds the boost's cost when it is being switched on (wasOn false gives a factor of
         // 1) and subtracts it when switched off (true gives 0*2-1 = -1). It must run before the
         // flag is flipped, since it reads the pre-toggle state. With a cost of 50 this gives +50
         // on, -50 off.
-        CurrentBoostTotalCost += ConfigDatabase.Instance.GetBoostCost(type) * (System.Convert.ToInt32(!addOrSubstr) * 2 - 1);
+        CurrentBoostTotalCost += ConfigDatabase.Instance.GetBoostCost(type) * (System.Convert.ToInt32(!wasOn) * 2 - 1);
     }
 
     private void GameStarting()

@@ -209,12 +209,12 @@ public class BoostPopUpController : MonoBehaviour
     }
 
     /// <summary>
-    /// addOrSubstr is the state before the toggle: false adds the cost (false gives 1*2-1 = +1),
+    /// wasOn is the state before the toggle: false adds the cost (false gives 1*2-1 = +1),
     /// true removes it (0*2-1 = -1).
     /// </summary>
-    private void CalculateCost(BoostTypes type, bool addOrSubstr)
+    private void CalculateCost(BoostTypes type, bool wasOn)
     {
-        CurrentBoostTotalCost += ConfigDatabase.Instance.GetBoostCost(type) * (Convert.ToInt32(!addOrSubstr) * 2 - 1);
+        CurrentBoostTotalCost += ConfigDatabase.Instance.GetBoostCost(type) * (Convert.ToInt32(!wasOn) * 2 - 1);
     }
 
     private void Initialize()
