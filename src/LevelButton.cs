@@ -45,15 +45,15 @@ public class LevelButton : MonoBehaviour
             currentSectionData = SaveManager.Instance.GetMapData().GetSectionDataWithSectionID(section);
             levelID = currentSectionData.levelDataList[levelIndex].id;
             currentLevelData = currentSectionData.levelDataList[levelIndex];
-            int levelNumberNum = 0;
+            int shownNumber = 0;
             // The number shown is global across sections. Example: sections of 10 and 12 levels
             // come before this one, and it is third here, so the label shows 10+12+3 = 25.
             for (int i = 0; i < mapData.sectionDataList.IndexOf(currentSectionData); i++)
             {
-                levelNumberNum += mapData.sectionDataList[i].levelDataList.Count;
+                shownNumber += mapData.sectionDataList[i].levelDataList.Count;
             }
-            levelNumberNum += currentSectionData.levelDataList.IndexOf(currentLevelData) + 1;
-            levelNumber.text = levelNumberNum.ToString();
+            shownNumber += currentSectionData.levelDataList.IndexOf(currentLevelData) + 1;
+            levelNumber.text = shownNumber.ToString();
             GetComponent<Button>().colors = NewMapPanelController.Instance.GetColorBlockWithSectionID(section);
             // Until the tutorial is done, only simple_001 looks active and shows stars.
             if (!currentSectionData.isOpened || (!SaveManager.Instance.GetPlayerData().tutorialCompleted && levelID != "simple_001"))
@@ -203,9 +203,9 @@ public class LevelButton : MonoBehaviour
     {
         foreach (Image image in GetComponentsInChildren<Image>())
         {
-            Color tempColorNumberText = image.color;
-            tempColorNumberText.a = alpha;
-            image.color = tempColorNumberText;
+            Color color = image.color;
+            color.a = alpha;
+            image.color = color;
         }
     }
 
