@@ -136,7 +136,7 @@ public class SpinPanelController : GummyGuiPanel
 		for ( int i = 0; i < weight.Length; i++ ) {
 			sum += weight [ i ];
 		}
-		int countFrequency = 0;
+		int gift = 0;
 		// spin a 1,000,000 times
 		for ( int iter = 0; iter < 1000000; iter++ ) {
 			float rand = UnityEngine.Random.Range ( 0.0f, sum );
@@ -146,8 +146,8 @@ public class SpinPanelController : GummyGuiPanel
 				if ( accumulatedSum >= rand ) {
 					//look up which key it was, increment its count and end the weighted random loop
 					var item = weights.FirstOrDefault(x => x.Value == weight [i]);
-					countFrequency = item.Key;
-					frequency [countFrequency]++;
+					gift = item.Key;
+					frequency [gift]++;
 					break;
 				}
 			}
@@ -169,47 +169,47 @@ public class SpinPanelController : GummyGuiPanel
 
 		// The first line is a randomly chosen localized congratulation, followed by the
 		// gift-specific text.
-		string messageVariables = "<size=170><color=#ffff00ff>" + LanguageManager.Instance.GetTextValue ( MessageVariants.congratulationVariants [ UnityEngine.Random.Range ( 0, MessageVariants.congratulationVariants.Length ) ] ) + "</color></size>\n";
+		string message = "<size=170><color=#ffff00ff>" + LanguageManager.Instance.GetTextValue ( MessageVariants.congratulationVariants [ UnityEngine.Random.Range ( 0, MessageVariants.congratulationVariants.Length ) ] ) + "</color></size>\n";
 
 		switch ( gift ) {
 			case 0:  //clover
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedClover" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.Clover, "x 1" );
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedClover" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.Clover, "x 1" );
 				SaveManager.Instance.GetPlayerData ( ).totalClover += 1;
 				break;
 			case 1: //twins
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedCharacterDuplicator" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconTwins, "x 1" );
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedCharacterDuplicator" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconTwins, "x 1" );
 				SaveManager.Instance.GetPlayerData ( ).twinsIAP += 1;
 				break;
 			case 2:
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedCandy" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.EatingCandy, MessagePopupController.IconType.IconCandy, "x 50" ); ;
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedCandy" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.EatingCandy, MessagePopupController.IconType.IconCandy, "x 50" ); ;
 				SaveManager.Instance.GetPlayerData ( ).totalCandies += 50;
 				break;
 			case 3:
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedTripleJump" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconTriple, "x 2" );
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedTripleJump" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconTriple, "x 2" );
 				SaveManager.Instance.GetPlayerData ( ).tripleJumpsIAP += 2;
 				break;
 			case 4:
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedCandy" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.EatingCandy, MessagePopupController.IconType.IconCandy, "x 150" ); ;
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedCandy" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.EatingCandy, MessagePopupController.IconType.IconCandy, "x 150" ); ;
 				SaveManager.Instance.GetPlayerData ( ).totalCandies += 150;
 				break;
 			case 5:
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedCandyMagnet" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconMagnet, "x 2" );
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedCandyMagnet" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconMagnet, "x 2" );
 				SaveManager.Instance.GetPlayerData ( ).candyMagnetsIAP += 2;
 				break;
 			case 6:
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedJackpot" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.EatingCandy, MessagePopupController.IconType.IconCandy, "x 10000" ); ;
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedJackpot" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.EatingCandy, MessagePopupController.IconType.IconCandy, "x 10000" ); ;
 				SaveManager.Instance.GetPlayerData ( ).totalCandies += 10000;
 				break;
 			case 7:
-				messageVariables += LanguageManager.Instance.GetTextValue ( "Message.RecievedHelmet" );
-				GummyPanelManager.Instance.OpenMessagePopup ( messageVariables, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconHelmet, "x 1" );
+				message += LanguageManager.Instance.GetTextValue ( "Message.RecievedHelmet" );
+				GummyPanelManager.Instance.OpenMessagePopup ( message, MessagePopupController.CharacterImageType.Positive, MessagePopupController.IconType.IconHelmet, "x 1" );
 				SaveManager.Instance.GetPlayerData ( ).helmetIAP += 1;
 				break;
 			default:
