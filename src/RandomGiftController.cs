@@ -23,7 +23,7 @@ public class RandomGiftController : MonoBehaviour
     /// Gift cooldown in seconds: 3600 is one hour.
     /// </summary>
     float giftTime = 3600;
-    bool set = true;
+    bool giftOn = true;
     bool watchedAd = false;
    
     void OnEnable()
@@ -56,9 +56,9 @@ public class RandomGiftController : MonoBehaviour
             }
             else
             {
-                // set keeps the off state from being reapplied every 0.1 s; only the countdown
+                // giftOn keeps the off state from being reapplied every 0.1 s; only the countdown
                 // text updates.
-                if(set)
+                if(giftOn)
                 {
                     RandomGiftSetter(false);
                 }
@@ -73,7 +73,7 @@ public class RandomGiftController : MonoBehaviour
 
     private void RandomGiftSetter(bool on = true)
     {
-        set = on;
+        giftOn = on;
         PlayAnim(on);
         // The button is only clickable when the gift is on and clover ads are allowed.
         randomGift.GetComponent<ALLETOR.GuiManager.GuiButton>().SetInteractivity(on && PluginManager.canWatchForClover);
