@@ -311,17 +311,17 @@ public class BoostPopUpController : MonoBehaviour
     }
 
     /// <summary>
-    /// Slides the pivot from its current value to tarPos over 0.1 s; the last step can overshoot 1
+    /// Slides the pivot from its current value to targetPivot over 0.1 s; the last step can overshoot 1
     /// slightly because the timer is checked before adding deltaTime.
     /// </summary>
-    private IEnumerator AnimatePanelSwitch(Vector2 tarPos, RectTransform rt)
+    private IEnumerator AnimatePanelSwitch(Vector2 targetPivot, RectTransform rt)
     {
         var timer = 0f;
-        var defAnchPos = rt.pivot;
+        var startPivot = rt.pivot;
         while (timer <= 0.1f)
         {
             timer += Time.deltaTime;
-            rt.pivot = Vector2.Lerp(defAnchPos, tarPos, timer / 0.1f);
+            rt.pivot = Vector2.Lerp(startPivot, targetPivot, timer / 0.1f);
             yield return null;
         }
     }
