@@ -209,12 +209,12 @@ public class BoostPopUpController : MonoBehaviour
     }
 
     /// <summary>
-    /// addOrSubstr is the state before the toggle: false adds the cost (false gives 1*2-1 = +1),
+    /// wasOn is the state before the toggle: false adds the cost (false gives 1*2-1 = +1),
     /// true removes it (0*2-1 = -1).
     /// </summary>
-    private void CalculateCost(BoostTypes type, bool addOrSubstr)
+    private void CalculateCost(BoostTypes type, bool wasOn)
     {
-        CurrentBoostTotalCost += ConfigDatabase.Instance.GetBoostCost(type) * (Convert.ToInt32(!addOrSubstr) * 2 - 1);
+        CurrentBoostTotalCost += ConfigDatabase.Instance.GetBoostCost(type) * (Convert.ToInt32(!wasOn) * 2 - 1);
     }
 
     private void Initialize()
@@ -311,17 +311,17 @@ public class BoostPopUpController : MonoBehaviour
     }
 
     /// <summary>
-    /// Slides the pivot from its current value to tarPos over 0.1 s; the last step can overshoot 1
+    /// Slides the pivot from its current value to targetPivot over 0.1 s; the last step can overshoot 1
     /// slightly because the timer is checked before adding deltaTime.
     /// </summary>
-    private IEnumerator AnimatePanelSwitch(Vector2 tarPos, RectTransform rt)
+    private IEnumerator AnimatePanelSwitch(Vector2 targetPivot, RectTransform rt)
     {
         var timer = 0f;
-        var defAnchPos = rt.pivot;
+        var startPivot = rt.pivot;
         while (timer <= 0.1f)
         {
             timer += Time.deltaTime;
-            rt.pivot = Vector2.Lerp(defAnchPos, tarPos, timer / 0.1f);
+            rt.pivot = Vector2.Lerp(startPivot, targetPivot, timer / 0.1f);
             yield return null;
         }
     }
