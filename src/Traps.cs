@@ -19,14 +19,13 @@ public class ActiveTrap : UnityEngine.MonoBehaviour
         if (!other.CompareTag("Player"))
             return;
         base.GetComponent<UnityEngine.BoxCollider2D>().enabled = false;
-        UnityEngine.GameObject gameObject = base.gameObject;
         // The activator drops 1 unit, or rises 1 unit for ActivatorMoveDirection.up, to show it
         // was pressed. The collider was disabled just above, so this runs once per activator.
-        gameObject.transform.position += new UnityEngine.Vector3(0f, (activatorMoveTo != ActivatorMoveDirection.up) ? (-1f) : 1f, 0f);
+        base.gameObject.transform.position += new UnityEngine.Vector3(0f, (activatorMoveTo != ActivatorMoveDirection.up) ? (-1f) : 1f, 0f);
         base.gameObject.GetComponent<UnityEngine.SpriteRenderer>().color = UnityEngine.Color.green;
-        CharacterMover component = other.GetComponent<CharacterMover>();
+        CharacterMover mover = other.GetComponent<CharacterMover>();
         // Any player presses the activator, but only the leading player sets the trap in motion.
-        if (component == CharacterHandler.Instance.leadingPlayer)
+        if (mover == CharacterHandler.Instance.leadingPlayer)
         {
             ActivateTrap();
         }
@@ -150,9 +149,9 @@ public class ArcKillCollider : UnityEngine.MonoBehaviour
         if (other.CompareTag("Player"))
         {
             other.GetComponent<CharacterMover>().Die(true, false, false, false, true);
-            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(killParticle, base.transform, worldPositionStays: true);
-            gameObject.transform.position = other.bounds.center;
-            gameObject.gameObject.SetActive(value: true);
+            UnityEngine.GameObject killEffect = UnityEngine.Object.Instantiate(killParticle, base.transform, worldPositionStays: true);
+            killEffect.transform.position = other.bounds.center;
+            killEffect.SetActive(value: true);
             // A kill overheats only this arc's kill box. Other arcs of the same trap stay lethal.
             StartCoroutine(Overheated());
         }
@@ -305,14 +304,14 @@ public class LaserTrap : UnityEngine.MonoBehaviour
                 traps.Add(parent.GetChild(i).gameObject);
             }
         }
-        for (int j = 0; j < traps.Count; j++)
+        for (int i = 0; i < traps.Count; i++)
         {
             // Trap bodies are retagged Ground, so players can stand on them.
-            traps[j].gameObject.tag = "Ground";
+            traps[i].gameObject.tag = "Ground";
         }
-        for (int k = 0; k < traps.Count; k++)
+        for (int i = 0; i < traps.Count; i++)
         {
-            UnityEngine.GameObject trapEffect = UnityEngine.Object.Instantiate(switchElectricEffect, traps[k].transform, worldPositionStays: false);
+            UnityEngine.GameObject trapEffect = UnityEngine.Object.Instantiate(switchElectricEffect, traps[i].transform, worldPositionStays: false);
             trapEffect.transform.localPosition = default(UnityEngine.Vector3);
             switchElectricEffectList.Add(trapEffect);
         }
@@ -320,56 +319,56 @@ public class LaserTrap : UnityEngine.MonoBehaviour
         // Arcs are interleaved per trap: red at even indices and blue at odd indices. killBoxList
         // and endList use the same indices, and SwitchLaserTrap relies on j % 2 to tell red from
         // blue.
-        for (int l = 0; l < traps.Count; l++)
+        for (int i = 0; i < traps.Count; i++)
         {
-            electricArcList.Add(traps[l].transform.Find("electricArcRed"));
+            electricArcList.Add(traps[i].transform.Find("electricArcRed"));
             killBoxList.Add(electricArcList[arcIndex].Find("RedKillBox"));
             endList.Add(electricArcList[arcIndex].Find("RedLightningEnd"));
             arcIndex++;
-            electricArcList.Add(traps[l].transform.Find("electricArcBlue"));
+            electricArcList.Add(traps[i].transform.Find("electricArcBlue"));
             killBoxList.Add(electricArcList[arcIndex].Find("BlueKillBox"));
             endList.Add(electricArcList[arcIndex].Find("BlueLightningEnd"));
             arcIndex++;
         }
-        for (int m = 0; m < traps.Count; m++)
+        for (int i = 0; i < traps.Count; i++)
         {
-            LightningVisibilityTester lightningVisibilityTester = traps[m].AddComponent<LightningVisibilityTester>();
-            lightningVisibilityTester.lBoltScripts = traps[m].GetComponentsInChildren<DigitalRuby.LightningBolt.LightningBoltScript>();
+            LightningVisibilityTester lightningVisibilityTester = traps[i].AddComponent<LightningVisibilityTester>();
+            lightningVisibilityTester.lBoltScripts = traps[i].GetComponentsInChildren<DigitalRuby.LightningBolt.LightningBoltScript>();
         }
-        for (int n = 0; n < endList.Count; n++)
+        for (int i = 0; i < endList.Count; i++)
         {
-            endList[n].transform.localScale = new UnityEngine.Vector3(2f, 2f, 1f);
+            endList[i].transform.localScale = new UnityEngine.Vector3(2f, 2f, 1f);
             // The end's parent is the arc and the arc's parent is the trap, so each spark renderer
             // registers with its own trap's tester. ArcKillCollider fades these renderers during
             // an overheat.
-            endList[n].gameObject.transform.parent.parent.GetComponent<LightningVisibilityTester>().ownSparkSpriteRendereres.Add(endList[n].gameObject.AddComponent<UnityEngine.SpriteRenderer>());
-            endList[n].gameObject.AddComponent<SpriteAnimator>();
-            spriteAnimator = endList[n].gameObject.GetComponent<SpriteAnimator>();
+            endList[i].gameObject.transform.parent.parent.GetComponent<LightningVisibilityTester>().ownSparkSpriteRendereres.Add(endList[i].gameObject.AddComponent<UnityEngine.SpriteRenderer>());
+            endList[i].gameObject.AddComponent<SpriteAnimator>();
+            spriteAnimator = endList[i].gameObject.GetComponent<SpriteAnimator>();
             spriteAnimators.Add(spriteAnimator);
             spriteAnimator.sprites = new System.Collections.Generic.List<UnityEngine.Sprite>();
-            for (int s = 0; s < electricSpark.Count; s++)
+            for (int j = 0; j < electricSpark.Count; j++)
             {
-                spriteAnimator.sprites.Add(electricSpark[s]);
+                spriteAnimator.sprites.Add(electricSpark[j]);
             }
             // Spark frames advance every 0.045 s.
             spriteAnimator.nextStateTime = 0.045f;
             spriteAnimator.StartPlaying();
         }
-        for (int v = 0; v < electricArcList.Count; v++)
+        for (int i = 0; i < electricArcList.Count; i++)
         {
-            distance = UnityEngine.Vector2.Distance(electricArcList[v].position, endList[v].position);
+            distance = UnityEngine.Vector2.Distance(electricArcList[i].position, endList[i].position);
             // t is the arc length mapped onto 0..100 and clamped, so arcs of 100 units or more get
             // the full adjustment.
             float t = UnityEngine.Mathf.InverseLerp(0f, 100f, distance);
             // Longer arcs get a proportionally longer kill box. For example, a distance of 20
             // gives t = 0.2 and a box height of 22.
             distance *= 1f + t / 2f;
-            killBoxList[v].gameObject.GetComponent<UnityEngine.BoxCollider2D>().size = new UnityEngine.Vector2(1f, distance);
+            killBoxList[i].gameObject.GetComponent<UnityEngine.BoxCollider2D>().size = new UnityEngine.Vector2(1f, distance);
             // The box centre slides from 60% toward 40% of the way along the arc as it lengthens.
             // For example, t = 0.2 puts it at 56%.
-            killBoxList[v].position = UnityEngine.Vector2.Lerp(electricArcList[v].position, endList[v].position, 0.6f - t * 0.2f);
-            DigitalRuby.LightningBolt.LightningBoltScript leftBolt = electricArcList[v].transform.Find("SimpleLightningBoltPrefabLeft").gameObject.GetComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
-            DigitalRuby.LightningBolt.LightningBoltScript rightBolt = electricArcList[v].transform.Find("SimpleLightningBoltPrefabRight").gameObject.GetComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
+            killBoxList[i].position = UnityEngine.Vector2.Lerp(electricArcList[i].position, endList[i].position, 0.6f - t * 0.2f);
+            DigitalRuby.LightningBolt.LightningBoltScript leftBolt = electricArcList[i].transform.Find("SimpleLightningBoltPrefabLeft").gameObject.GetComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
+            DigitalRuby.LightningBolt.LightningBoltScript rightBolt = electricArcList[i].transform.Find("SimpleLightningBoltPrefabRight").gameObject.GetComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
             // Longer arcs get less jitter. For example, t = 0.2 gives a chaos factor of 0.04, and
             // 100 units or more gives 0.
             leftBolt.ChaosFactor = 0.05f - t / 20f;
@@ -442,14 +441,14 @@ public class LaserTrap : UnityEngine.MonoBehaviour
             StartCoroutine(SwitchTurn());
             // The trap is identified by its index in MapContainer.laserTraps. Membership toggles,
             // so switching twice removes the entry again.
-            int item = MapContainer.Instance.laserTraps.IndexOf(this);
-            if (GameStateController.Instance.laserTrapsNeedsToSwitched.Contains(item))
+            int trapIndex = MapContainer.Instance.laserTraps.IndexOf(this);
+            if (GameStateController.Instance.laserTrapsNeedsToSwitched.Contains(trapIndex))
             {
-                GameStateController.Instance.laserTrapsNeedsToSwitched.Remove(item);
+                GameStateController.Instance.laserTrapsNeedsToSwitched.Remove(trapIndex);
             }
             else
             {
-                GameStateController.Instance.laserTrapsNeedsToSwitched.Add(item);
+                GameStateController.Instance.laserTrapsNeedsToSwitched.Add(trapIndex);
             }
             shouldBeSwitched = true;
         }
@@ -631,7 +630,7 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
 {
     private bool playing;
 
-    private string uniqueLaserTrapkSoundID = string.Empty;
+    private string uniqueLaserTrapSoundID = string.Empty;
 
     private UnityEngine.Camera mainCam;
 
@@ -658,7 +657,7 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
             if (playing)
             {
                 playing = false;
-                SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapkSoundID);
+                SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapSoundID);
             }
         }
     }
@@ -676,14 +675,14 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
                     playing = true;
                     // A fresh ID per start keeps traps' looped sounds apart in SoundManager, which
                     // starts and stops them by name.
-                    uniqueLaserTrapkSoundID = System.DateTime.Now.Second.ToString() + System.DateTime.Now.Millisecond + base.transform.position;
-                    SoundManager.Instance.LoopUntilStopped(AudioConfigDatabase.Instance.laserLoopSound, "LaserSound" + uniqueLaserTrapkSoundID);
+                    uniqueLaserTrapSoundID = System.DateTime.Now.Second.ToString() + System.DateTime.Now.Millisecond + base.transform.position;
+                    SoundManager.Instance.LoopUntilStopped(AudioConfigDatabase.Instance.laserLoopSound, "LaserSound" + uniqueLaserTrapSoundID);
                 }
             }
             else if (playing)
             {
                 playing = false;
-                SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapkSoundID);
+                SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapSoundID);
             }
             yield return new UnityEngine.WaitForSeconds(0.5f);
         }
@@ -696,7 +695,7 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
         if (playing)
         {
             playing = false;
-            SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapkSoundID);
+            SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapSoundID);
         }
     }
 
@@ -723,7 +722,7 @@ public class LaserTrapSound : UnityEngine.MonoBehaviour
         if (pause && playing)
         {
             playing = false;
-            SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapkSoundID);
+            SoundManager.Instance.StopLoopedSound("LaserSound" + uniqueLaserTrapSoundID);
         }
     }
 }
@@ -773,10 +772,9 @@ public class MineTrap : UnityEngine.MonoBehaviour
         // Backwards, because Die removes the character from the list.
         for (int i = CharacterHandler.Instance.characters.Count - 1; i >= 0; i--)
         {
-            UnityEngine.Bounds bounds = boxColl.bounds;
             // Every character within 3 units of the mine centre dies, not only the one who stepped
             // on it.
-            if (UnityEngine.Vector2.Distance(bounds.center, CharacterHandler.Instance.characters[i].physicalCollider.bounds.center) <= 3f)
+            if (UnityEngine.Vector2.Distance(boxColl.bounds.center, CharacterHandler.Instance.characters[i].physicalCollider.bounds.center) <= 3f)
             {
                 CharacterHandler.Instance.characters[i].Die(true, false, true, true, false);
             }
