@@ -32,7 +32,7 @@ public class CameraTransitioner : MonoBehaviour {
 			StopAllCoroutines ();
 		}
 		if (!instancedTransMat) {
-			instancedTransMat = Instantiate (transitionMaterial) as Material;
+			instancedTransMat = Instantiate (transitionMaterial);
 		}
 		StartCoroutine (Transition (transitionTime, instancedTransMat, startValue: 1f, destValue: 0f));
 	}
@@ -42,7 +42,7 @@ public class CameraTransitioner : MonoBehaviour {
 			StopAllCoroutines ();
 		}
 		if (!instancedTransMat) {
-			instancedTransMat = Instantiate (transitionMaterial) as Material;
+			instancedTransMat = Instantiate (transitionMaterial);
 		}
 		StartCoroutine (Transition (transitionTime, instancedTransMat, startValue: 0f, destValue: 1f));
 	}
@@ -68,7 +68,7 @@ public class CameraTransitioner : MonoBehaviour {
 	public void GoFullBlack () {
 		inTransition = true;
 		if (!instancedTransMat) {
-			instancedTransMat = Instantiate (transitionMaterial) as Material;
+			instancedTransMat = Instantiate (transitionMaterial);
 		}
 		imgEffectScript.enabled = true;
 
@@ -77,7 +77,7 @@ public class CameraTransitioner : MonoBehaviour {
 
 	void Awake () {
 		if (!instancedTransMat) {
-			instancedTransMat = Instantiate (transitionMaterial) as Material;
+			instancedTransMat = Instantiate (transitionMaterial);
 		}
 
 		if (!imgEffectScript) {

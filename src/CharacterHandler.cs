@@ -262,7 +262,7 @@ public class CharacterHandler : MonoBehaviour
 
                 // Stargate
                 GameObject instantiatedEffect;
-                instantiatedEffect = Instantiate(starGateEffect, new Vector3(spawnPosition.transform.position.x + i, spawnPosition.transform.position.y, spawnPosition.transform.position.z - distanceBetweenCharacters), spawnedChar.transform.rotation) as GameObject;
+                instantiatedEffect = Instantiate(starGateEffect, new Vector3(spawnPosition.transform.position.x + i, spawnPosition.transform.position.y, spawnPosition.transform.position.z - distanceBetweenCharacters), spawnedChar.transform.rotation);
                 if (PluginManager.endlessModeOn)
                 {
                     GameStateController.Instance.endlessShouldBeDestroyed.Add(instantiatedEffect);
@@ -403,7 +403,7 @@ public class CharacterHandler : MonoBehaviour
 
         } else
         {
-            go = Instantiate(character, new Vector3 (pos.x, pos.y, zDistance), Quaternion.identity) as GameObject;
+            go = Instantiate(character, new Vector3 (pos.x, pos.y, zDistance), Quaternion.identity);
         }
 
         CharacterMover mover = go.GetComponent<CharacterMover>();

@@ -88,7 +88,7 @@ public class GameStateController : MonoBehaviour {
 				}
 				else {
 					Vector3 minePos = releasableCharacters[i].transform.Find("MinePosition").transform.position;
-					GameObject mineAnim = Instantiate(mineTrapPrefab, minePos, releasableCharacters[i].transform.rotation, releasableCharacters[i].transform.parent) as GameObject;
+					GameObject mineAnim = Instantiate(mineTrapPrefab, minePos, releasableCharacters[i].transform.rotation, releasableCharacters[i].transform.parent);
 					// Only the Y scale is multiplied, carrying a vertically flipped character over
 					// to its mine.
 					mineAnim.transform.localScale = new Vector3(mineAnim.transform.localScale.x, mineAnim.transform.localScale.y * releasableCharacters[i].transform.localScale.y, mineAnim.transform.localScale.z);
@@ -293,7 +293,7 @@ public class GameStateController : MonoBehaviour {
 				// Scales total stars from 0..189 to 0..81; for example 94 stars give 40.29, stored
 				// as 40. The reported value is the growth since the last stored amount.
 				float calculateSc = (Convert.ToSingle(SaveManager.Instance.GetPlayerData().totalStars) / 189.000f) * 81.000f;
-				float possibleScStars = (calculateSc - (float)SaveManager.Instance.GetPlayerData().achievementStars);
+				float possibleScStars = (calculateSc - SaveManager.Instance.GetPlayerData().achievementStars);
 				SaveManager.Instance.GetPlayerData().achievementStars = (int)calculateSc;
                 PluginManager.social.ReportAchievement(eAchievement.complete, possibleScStars, true);
 
