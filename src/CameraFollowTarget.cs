@@ -120,11 +120,10 @@ public class CameraFollowTarget : MonoBehaviour
             }
             else
             {
-                var tempSelf = transform.position;
                 // When within stoppingDistance of FinalPoint, following ends once: the state
                 // becomes Stop, input is turned off, and a jump is queued jumpBeforeGate units
                 // before the gate.
-                if (Vector2.Distance(new Vector2(tempSelf.x, transform.position.y), new Vector2(finalPoint.transform.position.x, finalPoint.transform.position.y)) > stoppingDistance)
+                if (Vector2.Distance(new Vector2(transform.position.x, transform.position.y), new Vector2(finalPoint.transform.position.x, finalPoint.transform.position.y)) > stoppingDistance)
                 {
                     CharacterMover mover = FindTarget();
                     if (mover != null)

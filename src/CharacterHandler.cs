@@ -156,7 +156,7 @@ public class CharacterHandler : MonoBehaviour
         for (int i = 0; i < amountOfCharacterToPool; i++)
         {
             GameObject go = Instantiate(character, Vector3.zero, Quaternion.identity);
-            go.gameObject.SetActive(false);
+            go.SetActive(false);
             characterPool.Add(go);
         }
 
@@ -397,7 +397,7 @@ public class CharacterHandler : MonoBehaviour
         {
             go = characterPool[0];
             characterPool.Remove(go);
-            go.gameObject.SetActive(true);
+            go.SetActive(true);
             go.transform.position = new Vector3(pos.x, pos.y, zDistance);
             go.transform.rotation = Quaternion.identity;
 

@@ -14,7 +14,7 @@ public class EnvironmentObject : MonoBehaviour
 			// Positive y scale gives (1+1)/2 = 1, which is true; negative gives 0, which is false.
 			// A flipped platform turns its effector 180 degrees so the one-way side follows the
 			// flip.
-			bool reflect = System.Convert.ToBoolean ( Mathf.RoundToInt ( ( Mathf.Sign ( transform.transform.localScale.y ) + 1f ) / 2f ) ); 
+			bool reflect = System.Convert.ToBoolean ( Mathf.RoundToInt ( ( Mathf.Sign ( transform.localScale.y ) + 1f ) / 2f ) ); 
 			if ( reflect ) {
 				platformEffector.rotationalOffset = 0;
 			}

@@ -211,19 +211,18 @@ public class GameStateController : MonoBehaviour {
 		CharacterHandler.Instance.Coins = SaveManager.Instance.GetPlayerData().totalCandies;
 		OnCandyChange(CharacterHandler.Instance.Coins);
 
-		CheckPointData data = cpDat;
 		// Moves the start time back so the elapsed level time includes the time before the
 		// checkpoint.
-		levelStartTime -= data.levelTimeWhenDiscovered;
+		levelStartTime -= cpDat.levelTimeWhenDiscovered;
 
 		//Checkponton belüli szükséges dolgok visszatöltése
-		CheckPoint cp = CheckPointContainer.Instance.checkPoints[data.checkPointID];
+		CheckPoint cp = CheckPointContainer.Instance.checkPoints[cpDat.checkPointID];
 		Camera.main.transform.position = new Vector3(cp.spawnPoint.transform.position.x, cp.spawnPoint.transform.position.y, Camera.main.transform.position.z);
 		CharacterHandler.Instance.spawnPosition.transform.position = cp.spawnPoint.transform.position;
-		CharacterHandler.Instance.numberOfCharacters = data.numberOfCharacters;
+		CharacterHandler.Instance.numberOfCharacters = cpDat.numberOfCharacters;
 		// Overrides the coin total set just above with the count stored at the checkpoint.
-		CharacterHandler.Instance.Coins = data.numberOfCandies;
-		CharacterHandler.Instance.startWithInversedDirection = data.isInversedCheckPoint;
+		CharacterHandler.Instance.Coins = cpDat.numberOfCandies;
+		CharacterHandler.Instance.startWithInversedDirection = cpDat.isInversedCheckPoint;
 
 		//5 kocka behúzó lezáró cuccok kapcsolása
 		for (int i = 0; i < cpDat.switchedLaserTraps.Count; i++) {

@@ -15,8 +15,7 @@ public class SetAlphaLines : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		Material[] array = mats;
-		foreach (Material material in array)
+		foreach (Material material in mats)
 		{
 			material.SetFloat("_LeftXCutoff", leftLine.transform.position.x);
 			material.SetFloat("_RightXCutoff", rightLine.transform.position.x);
