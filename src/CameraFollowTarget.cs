@@ -27,7 +27,7 @@ public class CameraFollowTarget : MonoBehaviour
     private float                     targetY;
     private float                     targetX;
     private float                     tarSize;
-    private List<WayPoint>            waypointsTemp = new List<WayPoint>();
+    private List<WayPoint>            waypoints = new List<WayPoint>();
     public  CameraStates              cameraState;
     public  float                     stoppingDistance;
     private TwoClosestWayPoints       closestWayPoints = new TwoClosestWayPoints();
@@ -63,7 +63,7 @@ public class CameraFollowTarget : MonoBehaviour
         if (!(PluginManager.hardCoreModeOn || PluginManager.endlessModeOn))
             tarSize = ConfigDatabase.Instance.cameraDefaultSize * (16 / 9f / (width / height));
         if (!PluginManager.endlessModeOn)
-            waypointsTemp = FindObjectsOfType<WayPoint>().ToList();
+            waypoints = FindObjectsOfType<WayPoint>().ToList();
     }
 
     private void OnEnable()
@@ -134,8 +134,8 @@ public class CameraFollowTarget : MonoBehaviour
                     cameraState = CameraStates.Stop;
                     target = null;
                     InputManager.Instance.enabled = false;
-                    TapPoints finalPoolPoint = new TapPoints(finalPoint.transform.position.x - jumpBeforeGate, 1);
-                    CharacterHandler.Instance.JumpingPointAdded(finalPoolPoint);
+                    TapPoints finalJumpPoint = new TapPoints(finalPoint.transform.position.x - jumpBeforeGate, 1);
+                    CharacterHandler.Instance.JumpingPointAdded(finalJumpPoint);
                     StartCoroutine(SetCameraToFinalPosAndDefaultSize());
                 }
             }
@@ -167,7 +167,7 @@ public class CameraFollowTarget : MonoBehaviour
                 switch (cameraState)
                 {
                     case CameraStates.Following:
-                        if (waypointsTemp.Count > 1)
+                        if (waypoints.Count > 1)
                         {
                             TwoClosestWayPoints closestPoint = FindTwoClosestWaypoint(new Vector3(currentTargetMover.transform.position.x, currentTargetMover.transform.position.y, 0f));
                             targetY = Mathf.Lerp(closestPoint.closestWayPoint.transform.position.y, closestPoint.secondClosestWayPoint.transform.position.y, closestPoint.ratio);
@@ -179,7 +179,7 @@ public class CameraFollowTarget : MonoBehaviour
                         nextYPosition = Mathf.Lerp(transform.position.y, targetY, Time.deltaTime * vertDamp * (mainCam.WorldToViewportPoint(currentTarget.transform.position).y < 0 ? 5 : 1));
                         break;
                     case CameraStates.Spring:
-                        if (waypointsTemp.Count > 1)
+                        if (waypoints.Count > 1)
                         {
                             TwoClosestWayPoints closestPoint = FindTwoClosestWaypoint(new Vector3(currentTargetMover.transform.position.x, currentTargetMover.transform.position.y, 0f));
                             targetY = Mathf.Lerp(closestPoint.closestWayPoint.transform.position.y, closestPoint.secondClosestWayPoint.transform.position.y, closestPoint.ratio);
@@ -245,7 +245,7 @@ public class CameraFollowTarget : MonoBehaviour
     /// </summary>
     public TwoClosestWayPoints FindTwoClosestWaypoint(Vector3 position)
     {
-        WayPoint closestWayPoint = waypointsTemp[0];
+        WayPoint closestWayPoint = waypoints[0];
         WayPoint secondClosestWayPoint;
 
         float sqrDistanceClosest;
@@ -253,22 +253,22 @@ public class CameraFollowTarget : MonoBehaviour
 
         sqrDistanceClosest = (position - closestWayPoint.transform.position).sqrMagnitude;
 
-        secondClosestWayPoint = waypointsTemp[1];
+        secondClosestWayPoint = waypoints[1];
         sqrDistanceSecond = (position - secondClosestWayPoint.transform.position).sqrMagnitude;
 
-        for (int i = 1; i < waypointsTemp.Count; i++)
+        for (int i = 1; i < waypoints.Count; i++)
         {
-            float sqrDistance = (position - waypointsTemp[i].transform.position).sqrMagnitude;
+            float sqrDistance = (position - waypoints[i].transform.position).sqrMagnitude;
             if (sqrDistance < sqrDistanceClosest)
             {
                 secondClosestWayPoint = closestWayPoint;
                 sqrDistanceSecond = sqrDistanceClosest;
-                closestWayPoint = waypointsTemp[i];
+                closestWayPoint = waypoints[i];
                 sqrDistanceClosest = sqrDistance;
             }
             else if (sqrDistance < sqrDistanceSecond)
             {
-                secondClosestWayPoint = waypointsTemp[i];
+                secondClosestWayPoint = waypoints[i];
                 sqrDistanceSecond = sqrDistance;
             }
         }
@@ -288,13 +288,13 @@ public class CameraFollowTarget : MonoBehaviour
     /// </summary>
     public void SetWaypoints(List<WayPoint> waypointsToAdd, int numberOfPreviousWaypoints)
     {
-        waypointsTemp.AddRange(waypointsToAdd);
-        waypointsTemp.RemoveRange(0,numberOfPreviousWaypoints);
+        waypoints.AddRange(waypointsToAdd);
+        waypoints.RemoveRange(0,numberOfPreviousWaypoints);
     }
 
     public void ResetCamera()
     {
-        waypointsTemp = new List<WayPoint>();
+        waypoints = new List<WayPoint>();
         transform.localPosition = new Vector3(0f, -6f, -100f);
     }
 

@@ -307,9 +307,9 @@ public class CharacterHandler : MonoBehaviour
 
             if (!tutorialBlockingJump)
             {
-                TapPoints curjumpingPoint = new TapPoints(leadingPlayer.physicalCollider.bounds.center.x, leadingPlayer.GetComponent<CharacterMover>().runningDirection);
+                TapPoints curReleasePoint = new TapPoints(leadingPlayer.physicalCollider.bounds.center.x, leadingPlayer.GetComponent<CharacterMover>().runningDirection);
 
-                ReleasePointAdded(curjumpingPoint);
+                ReleasePointAdded(curReleasePoint);
             }
         }
     }

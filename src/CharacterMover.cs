@@ -246,14 +246,14 @@ public class CharacterMover : MonoBehaviour {
             Die (false, true, true, false);
         }
 
-        RaycastHit2D raycastGound;
+        RaycastHit2D groundHit;
         if (gravityInversed) {
-            raycastGound = Physics2D.Raycast (new Vector2 (physicalCollider.bounds.center.x, physicalCollider.bounds.center.y), Vector2.up, 1f);
+            groundHit = Physics2D.Raycast (new Vector2 (physicalCollider.bounds.center.x, physicalCollider.bounds.center.y), Vector2.up, 1f);
         } else {
-            raycastGound = Physics2D.Raycast (new Vector2 (physicalCollider.bounds.center.x, physicalCollider.bounds.center.y), -Vector2.up, 1f);
+            groundHit = Physics2D.Raycast (new Vector2 (physicalCollider.bounds.center.x, physicalCollider.bounds.center.y), -Vector2.up, 1f);
         }
-        if (raycastGound.collider != null) {
-            if (raycastGound.collider.CompareTag ("Ground") || raycastGound.collider.CompareTag ("FinalPoint")) {
+        if (groundHit.collider != null) {
+            if (groundHit.collider.CompareTag ("Ground") || groundHit.collider.CompareTag ("FinalPoint")) {
                 if (!isGrounded) {
                     BeginJumpAnim ();
                 }
@@ -523,21 +523,21 @@ public class CharacterMover : MonoBehaviour {
                     }
                     RaycastHit2D hit = Physics2D.Raycast (physicalCollider.bounds.center, Rotate (Vector2.left, -theta), 30, splatterTrailLMask);
                     if (hit) {
-                        GameObject tempGo = Instantiate (splatterTrailObject, transform.position, Quaternion.identity);
+                        GameObject droplet = Instantiate (splatterTrailObject, transform.position, Quaternion.identity);
                         if (PluginManager.endlessModeOn) {
-                            GameStateController.Instance.endlessShouldBeDestroyed.Add (tempGo);
+                            GameStateController.Instance.endlessShouldBeDestroyed.Add (droplet);
                         }
-                        Color tempCol = Color.white;
+                        Color dropletColor = Color.white;
                         CharacterSyleData data = SaveManager.Instance.GetGraphicsCollection ().characterStyles [SaveManager.Instance.GetPlayerData ().selectedCharacterStyleIndex];
                         if (!data.overrideSplatterColor) {
-                            tempCol = parts.head.color;
+                            dropletColor = parts.head.color;
                         } else {
-                            tempCol = data.splatterColor;
+                            dropletColor = data.splatterColor;
                         }
 
                         // The droplet angle is the signed angle from up to the hit direction,
                         // negative when the hit lies clockwise of up.
-                        tempGo.GetComponent<SplashDroplet> ().Initalize (hit.point, Vector2.Angle (Vector3.up, new Vector3 (hit.point.x, hit.point.y, 0) - physicalCollider.bounds.center) * Mathf.Sign (Vector3.Cross (Vector3.up, new Vector3 (hit.point.x, hit.point.y, 0) - physicalCollider.bounds.center).z), tempCol);
+                        droplet.GetComponent<SplashDroplet> ().Initalize (hit.point, Vector2.Angle (Vector3.up, new Vector3 (hit.point.x, hit.point.y, 0) - physicalCollider.bounds.center) * Mathf.Sign (Vector3.Cross (Vector3.up, new Vector3 (hit.point.x, hit.point.y, 0) - physicalCollider.bounds.center).z), dropletColor);
                     }
                 }
             }

@@ -68,7 +68,7 @@ public class EndlessController : MonoBehaviour
     float totalWeight;
     float randomWeight;
     float totalRandom;
-    int randomedTyleDifficulty;
+    int randomedTileDifficulty;
 
     List<EndlessPrefab> easyTiles = new List<EndlessPrefab>();
     List<EndlessPrefab> mediumTiles = new List<EndlessPrefab>();
@@ -198,8 +198,8 @@ public class EndlessController : MonoBehaviour
         uiHandler.levelText.text = LanguageManager.Instance.GetTextValue("Text.Endless") + "\n" + LanguageManager.Instance.GetTextValue("Text.BestDistance") + ":\n" + SaveManager.Instance.GetPlayerData().endlessBestDistance;
 
         // The count is taken first because RemoveAt(0) shrinks the list on every pass.
-        int a = previouslyRandomedList.Count;
-        for (int i=0;i<a;i++)
+        int tileCount = previouslyRandomedList.Count;
+        for (int i=0;i<tileCount;i++)
         {
             if (previouslyRandomedList[0].hasHelmet)
             {
@@ -390,7 +390,7 @@ public class EndlessController : MonoBehaviour
             totalRandom += weights[i, (int)difficultyNow];
             if (totalRandom >= randomWeight)
             {
-                randomedTyleDifficulty = i;
+                randomedTileDifficulty = i;
                 break;
             }
         }
@@ -427,7 +427,7 @@ public class EndlessController : MonoBehaviour
                 break;
             }
 
-            switch (randomedTyleDifficulty)
+            switch (randomedTileDifficulty)
             {
                 case 0:
                     randomIndex = Random.Range(0, easyTiles.Count);

@@ -92,7 +92,7 @@ public class EndlessPrefab : MonoBehaviour
     [HideInInspector]
     public float actualWidth { get { return drawWidth[(int)areaWidth]; } }
     /// <summary>
-    /// Order must match drawHeigth; h14 gives 14.
+    /// Order must match drawHeight; h14 gives 14.
     /// </summary>
     public enum height
     {
@@ -108,9 +108,9 @@ public class EndlessPrefab : MonoBehaviour
     }
 
     float[] drawWidth = new float[7] {40, 50, 60, 70, 100, 150, 200 };
-    float[] drawHeigth = new float[9] {8, 10, 14, 16, 18, 20, 24, 26, 30 };
+    float[] drawHeight = new float[9] {8, 10, 14, 16, 18, 20, 24, 26, 30 };
     [HideInInspector]
-    public float actualHeight { get { return drawHeigth[(int)areaHight]; } }
+    public float actualHeight { get { return drawHeight[(int)areaHight]; } }
 
     public height areaHight = height.h10;
 

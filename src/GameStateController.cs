@@ -42,7 +42,7 @@ public class GameStateController : MonoBehaviour {
 	public List<int> laserTrapsNeedsToSwitched = new List<int>();
 	public static int savedPeople;
 	public bool startedFromCheckPoint;
-	Vector3[] drawnCoordiantes = new Vector3[] { };
+	Vector3[] drawnCoordinates = new Vector3[] { };
 	public float levelStartTime;
 	private bool reported;
 	public Material lineRouteMaterial;
@@ -88,10 +88,10 @@ public class GameStateController : MonoBehaviour {
 				}
 				else {
 					Vector3 minePos = releasableCharacters[i].transform.Find("MinePosition").transform.position;
-					GameObject mineAnim = Instantiate(mineTrapPrefab, minePos, releasableCharacters[i].transform.rotation, releasableCharacters[i].transform.parent);
+					GameObject mine = Instantiate(mineTrapPrefab, minePos, releasableCharacters[i].transform.rotation, releasableCharacters[i].transform.parent);
 					// Only the Y scale is multiplied, carrying a vertically flipped character over
 					// to its mine.
-					mineAnim.transform.localScale = new Vector3(mineAnim.transform.localScale.x, mineAnim.transform.localScale.y * releasableCharacters[i].transform.localScale.y, mineAnim.transform.localScale.z);
+					mine.transform.localScale = new Vector3(mine.transform.localScale.x, mine.transform.localScale.y * releasableCharacters[i].transform.localScale.y, mine.transform.localScale.z);
 					Destroy(releasableCharacters[i].gameObject);
 				}
 			}
@@ -140,17 +140,17 @@ public class GameStateController : MonoBehaviour {
 		}
 		// Draws the stored route only when it was recorded on this same level.
 		if (PluginManager.mapIDForSavedCoordinates.Equals(SaveManager.Instance.GetLevelData(SceneManager.GetActiveScene().name).id)) {
-			drawnCoordiantes = PluginManager.leadingCoordinates.ToArray();
-			if (drawnCoordiantes.Length != 0) {
-				LineRenderer li = gameObject.AddComponent<LineRenderer>();
-				li.material = lineRouteMaterial;
+			drawnCoordinates = PluginManager.leadingCoordinates.ToArray();
+			if (drawnCoordinates.Length != 0) {
+				LineRenderer routeLine = gameObject.AddComponent<LineRenderer>();
+				routeLine.material = lineRouteMaterial;
 				// Shader settings grow with point count; for example 100 points give a fade
 				// shortness of 13.69 and an X tiling of 11.8.
-				li.material.SetFloat("_AlphaFadeShortness", drawnCoordiantes.Length * 0.1369f);
-				li.material.SetFloat("_XTiling", drawnCoordiantes.Length * 0.118f);
-				li.SetWidth(1.2f, 1.2f);
-				li.SetVertexCount(drawnCoordiantes.Length);
-				li.SetPositions(drawnCoordiantes);
+				routeLine.material.SetFloat("_AlphaFadeShortness", drawnCoordinates.Length * 0.1369f);
+				routeLine.material.SetFloat("_XTiling", drawnCoordinates.Length * 0.118f);
+				routeLine.SetWidth(1.2f, 1.2f);
+				routeLine.SetVertexCount(drawnCoordinates.Length);
+				routeLine.SetPositions(drawnCoordinates);
 			}
 		}
 		yield break;

@@ -31,14 +31,14 @@ public class GateClosingOnGameStart : MonoBehaviour
         StartCoroutine(CloseTheGate(secondsToClose));
     }
 
-    IEnumerator CloseTheGate(float under)
+    IEnumerator CloseTheGate(float seconds)
     {
         float timer = 0;
         // secondsToClose must be above zero. The last frame may sample the curve slightly past 1.
-        while(timer <= under)
+        while(timer <= seconds)
         {
             timer += Time.deltaTime;
-            mat.SetFloat("_Cutoff", closingCurve.Evaluate(timer/under));
+            mat.SetFloat("_Cutoff", closingCurve.Evaluate(timer/seconds));
             yield return null;
         }
     }

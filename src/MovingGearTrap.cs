@@ -123,10 +123,10 @@ public class MovingGearTrap : MonoBehaviour
         var z = transform.eulerAngles.z;
         // topRight follows the object's z rotation, e.g. z = 90 and lineLenght 5 puts it 5 units
         // straight above topLeft.
-        float f = Mathf.Cos((z * Mathf.Deg2Rad));
-        float s = Mathf.Sin((z * Mathf.Deg2Rad));
+        float cos = Mathf.Cos((z * Mathf.Deg2Rad));
+        float sin = Mathf.Sin((z * Mathf.Deg2Rad));
 
-        topRight = new Vector3(f, s, 0f) * lineLenght;
+        topRight = new Vector3(cos, sin, 0f) * lineLenght;
         topRight = topLeft + topRight;
         // The bottom corners ignore the rotation and lie on a world-axis rectangle below topLeft.
         bottomLeft = new Vector3(transform.position.x, transform.position.y - squareHeight, 0f);

@@ -29,21 +29,21 @@ public class ReleasableChar : MonoBehaviour {
         randomCharacter = CharacterHandler.Instance.GetRandomCharacter();
 
         // Assign custom graphics to prisoner
-        CharacterSyleData checkData =  SaveManager.Instance.GetGraphicsCollection().characterStyles[SaveManager.Instance.GetPlayerData().selectedCharacterStyleIndex];
+        CharacterSyleData styleData =  SaveManager.Instance.GetGraphicsCollection().characterStyles[SaveManager.Instance.GetPlayerData().selectedCharacterStyleIndex];
         // A default texture modification type means the style leaves that part alone, so the
         // prefab's sprite is kept.
-        prisonerHead.sprite = checkData.releasableHead.textureModType != default(TextureModificationType) ? checkData.releasableHead.sprite : prisonerHead.sprite;
-        eyes.sprite = checkData.eyes.textureModType != default(TextureModificationType) ? checkData.eyes.sprite : eyes.sprite;
-        mouth.sprite = checkData.mouth.textureModType != default(TextureModificationType) ? checkData.mouth.sprite : mouth.sprite;
+        prisonerHead.sprite = styleData.releasableHead.textureModType != default(TextureModificationType) ? styleData.releasableHead.sprite : prisonerHead.sprite;
+        eyes.sprite = styleData.eyes.textureModType != default(TextureModificationType) ? styleData.eyes.sprite : eyes.sprite;
+        mouth.sprite = styleData.mouth.textureModType != default(TextureModificationType) ? styleData.mouth.sprite : mouth.sprite;
 
-        if (checkData.allowColorDifference) {
-            prisonerHead.color = checkData.colorAffectsHead ? randomCharacter.color : checkData.tintColor;
-            eyes.color = checkData.colorAffectsEyes ? randomCharacter.color : checkData.tintColor;
-            mouth.color = checkData.colorAffectsMouth ? randomCharacter.color : checkData.tintColor;
+        if (styleData.allowColorDifference) {
+            prisonerHead.color = styleData.colorAffectsHead ? randomCharacter.color : styleData.tintColor;
+            eyes.color = styleData.colorAffectsEyes ? randomCharacter.color : styleData.tintColor;
+            mouth.color = styleData.colorAffectsMouth ? randomCharacter.color : styleData.tintColor;
         } else {
             // Without colour difference only the head is tinted; eyes and mouth keep their prefab
             // colours.
-            prisonerHead.color = checkData.tintColor;
+            prisonerHead.color = styleData.tintColor;
         }
             
 
@@ -56,9 +56,9 @@ public class ReleasableChar : MonoBehaviour {
             // 0.5, 0, 0.25).
             Color colorToSet = new Color(prisonerHead.color.r, prisonerHead.color.g, prisonerHead.color.b, 0.25f);
 
-            if (checkData.overrideSplatterColor) {
+            if (styleData.overrideSplatterColor) {
                 // The override replaces only RGB; the 0.25 alpha is kept.
-                colorToSet = new Color(checkData.splatterColor.r, checkData.splatterColor.g, checkData.splatterColor.b, colorToSet.a);
+                colorToSet = new Color(styleData.splatterColor.r, styleData.splatterColor.g, styleData.splatterColor.b, colorToSet.a);
             }
 
             // Reading .material gives this renderer its own material instance, so tinting one
@@ -102,7 +102,7 @@ public class ReleasableChar : MonoBehaviour {
                 GameStateController.Instance.alreadyReleasedCharIDs.Add(MapContainer.Instance.releasableCharacters.IndexOf(this));
 
                 // Particle effect
-                CharacterSyleData checkData = SaveManager.Instance.GetGraphicsCollection().characterStyles[SaveManager.Instance.GetPlayerData().selectedCharacterStyleIndex];
+                CharacterSyleData styleData = SaveManager.Instance.GetGraphicsCollection().characterStyles[SaveManager.Instance.GetPlayerData().selectedCharacterStyleIndex];
 
                 foreach (ParticleSystem pSys in pSystems) {
                     pSys.Play();
