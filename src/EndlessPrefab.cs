@@ -154,7 +154,7 @@ public class EndlessPrefab : MonoBehaviour
             case tileType.mirror:
                 mirror = GetComponentInChildren<Mirror>();
                 isMirror = true;
-                endPoint.localPosition = new Vector3(0, 0, 0);
+                endPoint.localPosition = Vector3.zero;
                 break;
         }
 

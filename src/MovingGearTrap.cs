@@ -44,7 +44,7 @@ public class MovingGearTrap : MonoBehaviour
     /// Local-space origin of the gear; the curves animate localPosition, so every path point is
     /// stored relative to this object.
     /// </summary>
-    Vector3 starting = new Vector3(0f, 0f, 0f);
+    Vector3 starting = Vector3.zero;
     private Vector3 topLeft;
     private Vector3 bottomLeft;
     private Vector3 topRight;

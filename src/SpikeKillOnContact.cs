@@ -46,7 +46,7 @@ public class SpikeKillOnContact : MonoBehaviour
         float timer = 0f;
         // Target is drawBackAmount units below the current local position; the motion lasts 1 /
         // drawBackSpeed seconds, e.g. speed 2 gives 0.5 s.
-        tarPosition = graphicChild.transform.localPosition - (new Vector3(0f, 1f, 0f) * drawBackAmount);
+        tarPosition = graphicChild.transform.localPosition - (Vector3.up * drawBackAmount);
         oldPos = graphicChild.transform.localPosition;
         //while drawback backTime
         while (timer <= 1f / drawBackSpeed)

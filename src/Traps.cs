@@ -312,7 +312,7 @@ public class LaserTrap : UnityEngine.MonoBehaviour
         for (int i = 0; i < traps.Count; i++)
         {
             UnityEngine.GameObject trapEffect = UnityEngine.Object.Instantiate(switchElectricEffect, traps[i].transform, worldPositionStays: false);
-            trapEffect.transform.localPosition = default(UnityEngine.Vector3);
+            trapEffect.transform.localPosition = UnityEngine.Vector3.zero;
             switchElectricEffectList.Add(trapEffect);
         }
         int arcIndex = 0;
