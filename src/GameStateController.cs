@@ -301,9 +301,9 @@ public class GameStateController : MonoBehaviour {
 				// Totals are rounded down to buckets of 10, or 50 for candies, before logging.
 				charsSaved.Add("characters", AnalyticsManager.RoundDown(SaveManager.Instance.GetPlayerData().totalCharactersRescued, 10).ToString());
 				AnalyticsManager.LogEvent("CharactersRescuedTotal", charsSaved);	
-				Dictionary<string, string> stars2Saved = new Dictionary<string, string>();
-				stars2Saved.Add("stars", AnalyticsManager.RoundDown(SaveManager.Instance.GetPlayerData().totalStars, 10).ToString());
-				AnalyticsManager.LogEvent("StarsCollectedTotal", stars2Saved);	
+				Dictionary<string, string> starsSaved = new Dictionary<string, string>();
+				starsSaved.Add("stars", AnalyticsManager.RoundDown(SaveManager.Instance.GetPlayerData().totalStars, 10).ToString());
+				AnalyticsManager.LogEvent("StarsCollectedTotal", starsSaved);	
 
 			}
 
