@@ -156,7 +156,7 @@ public class CharacterHandler : MonoBehaviour
         for (int i = 0; i < amountOfCharacterToPool; i++)
         {
             GameObject go = Instantiate(character, Vector3.zero, Quaternion.identity);
-            go.gameObject.SetActive(false);
+            go.SetActive(false);
             characterPool.Add(go);
         }
 
@@ -262,7 +262,7 @@ public class CharacterHandler : MonoBehaviour
 
                 // Stargate
                 GameObject instantiatedEffect;
-                instantiatedEffect = Instantiate(starGateEffect, new Vector3(spawnPosition.transform.position.x + i, spawnPosition.transform.position.y, spawnPosition.transform.position.z - distanceBetweenCharacters), spawnedChar.transform.rotation) as GameObject;
+                instantiatedEffect = Instantiate(starGateEffect, new Vector3(spawnPosition.transform.position.x + i, spawnPosition.transform.position.y, spawnPosition.transform.position.z - distanceBetweenCharacters), spawnedChar.transform.rotation);
                 if (PluginManager.endlessModeOn)
                 {
                     GameStateController.Instance.endlessShouldBeDestroyed.Add(instantiatedEffect);
@@ -307,9 +307,9 @@ public class CharacterHandler : MonoBehaviour
 
             if (!tutorialBlockingJump)
             {
-                TapPoints curjumpingPoint = new TapPoints(leadingPlayer.physicalCollider.bounds.center.x, leadingPlayer.GetComponent<CharacterMover>().runningDirection);
+                TapPoints curReleasePoint = new TapPoints(leadingPlayer.physicalCollider.bounds.center.x, leadingPlayer.GetComponent<CharacterMover>().runningDirection);
 
-                ReleasePointAdded(curjumpingPoint);
+                ReleasePointAdded(curReleasePoint);
             }
         }
     }
@@ -397,13 +397,13 @@ public class CharacterHandler : MonoBehaviour
         {
             go = characterPool[0];
             characterPool.Remove(go);
-            go.gameObject.SetActive(true);
+            go.SetActive(true);
             go.transform.position = new Vector3(pos.x, pos.y, zDistance);
             go.transform.rotation = Quaternion.identity;
 
         } else
         {
-            go = Instantiate(character, new Vector3 (pos.x, pos.y, zDistance), Quaternion.identity) as GameObject;
+            go = Instantiate(character, new Vector3 (pos.x, pos.y, zDistance), Quaternion.identity);
         }
 
         CharacterMover mover = go.GetComponent<CharacterMover>();

@@ -42,7 +42,7 @@ public class GameStateController : MonoBehaviour {
 	public List<int> laserTrapsNeedsToSwitched = new List<int>();
 	public static int savedPeople;
 	public bool startedFromCheckPoint;
-	Vector3[] drawnCoordiantes = new Vector3[] { };
+	Vector3[] drawnCoordinates = new Vector3[] { };
 	public float levelStartTime;
 	private bool reported;
 	public Material lineRouteMaterial;
@@ -88,10 +88,10 @@ public class GameStateController : MonoBehaviour {
 				}
 				else {
 					Vector3 minePos = releasableCharacters[i].transform.Find("MinePosition").transform.position;
-					GameObject mineAnim = Instantiate(mineTrapPrefab, minePos, releasableCharacters[i].transform.rotation, releasableCharacters[i].transform.parent) as GameObject;
+					GameObject mine = Instantiate(mineTrapPrefab, minePos, releasableCharacters[i].transform.rotation, releasableCharacters[i].transform.parent);
 					// Only the Y scale is multiplied, carrying a vertically flipped character over
 					// to its mine.
-					mineAnim.transform.localScale = new Vector3(mineAnim.transform.localScale.x, mineAnim.transform.localScale.y * releasableCharacters[i].transform.localScale.y, mineAnim.transform.localScale.z);
+					mine.transform.localScale = new Vector3(mine.transform.localScale.x, mine.transform.localScale.y * releasableCharacters[i].transform.localScale.y, mine.transform.localScale.z);
 					Destroy(releasableCharacters[i].gameObject);
 				}
 			}
@@ -140,17 +140,17 @@ public class GameStateController : MonoBehaviour {
 		}
 		// Draws the stored route only when it was recorded on this same level.
 		if (PluginManager.mapIDForSavedCoordinates.Equals(SaveManager.Instance.GetLevelData(SceneManager.GetActiveScene().name).id)) {
-			drawnCoordiantes = PluginManager.leadingCoordinates.ToArray();
-			if (drawnCoordiantes.Length != 0) {
-				LineRenderer li = gameObject.AddComponent<LineRenderer>();
-				li.material = lineRouteMaterial;
+			drawnCoordinates = PluginManager.leadingCoordinates.ToArray();
+			if (drawnCoordinates.Length != 0) {
+				LineRenderer routeLine = gameObject.AddComponent<LineRenderer>();
+				routeLine.material = lineRouteMaterial;
 				// Shader settings grow with point count; for example 100 points give a fade
 				// shortness of 13.69 and an X tiling of 11.8.
-				li.material.SetFloat("_AlphaFadeShortness", drawnCoordiantes.Length * 0.1369f);
-				li.material.SetFloat("_XTiling", drawnCoordiantes.Length * 0.118f);
-				li.SetWidth(1.2f, 1.2f);
-				li.SetVertexCount(drawnCoordiantes.Length);
-				li.SetPositions(drawnCoordiantes);
+				routeLine.material.SetFloat("_AlphaFadeShortness", drawnCoordinates.Length * 0.1369f);
+				routeLine.material.SetFloat("_XTiling", drawnCoordinates.Length * 0.118f);
+				routeLine.SetWidth(1.2f, 1.2f);
+				routeLine.SetVertexCount(drawnCoordinates.Length);
+				routeLine.SetPositions(drawnCoordinates);
 			}
 		}
 		yield break;
@@ -211,19 +211,18 @@ public class GameStateController : MonoBehaviour {
 		CharacterHandler.Instance.Coins = SaveManager.Instance.GetPlayerData().totalCandies;
 		OnCandyChange(CharacterHandler.Instance.Coins);
 
-		CheckPointData data = cpDat;
 		// Moves the start time back so the elapsed level time includes the time before the
 		// checkpoint.
-		levelStartTime -= data.levelTimeWhenDiscovered;
+		levelStartTime -= cpDat.levelTimeWhenDiscovered;
 
 		//Checkponton belüli szükséges dolgok visszatöltése
-		CheckPoint cp = CheckPointContainer.Instance.checkPoints[data.checkPointID];
+		CheckPoint cp = CheckPointContainer.Instance.checkPoints[cpDat.checkPointID];
 		Camera.main.transform.position = new Vector3(cp.spawnPoint.transform.position.x, cp.spawnPoint.transform.position.y, Camera.main.transform.position.z);
 		CharacterHandler.Instance.spawnPosition.transform.position = cp.spawnPoint.transform.position;
-		CharacterHandler.Instance.numberOfCharacters = data.numberOfCharacters;
+		CharacterHandler.Instance.numberOfCharacters = cpDat.numberOfCharacters;
 		// Overrides the coin total set just above with the count stored at the checkpoint.
-		CharacterHandler.Instance.Coins = data.numberOfCandies;
-		CharacterHandler.Instance.startWithInversedDirection = data.isInversedCheckPoint;
+		CharacterHandler.Instance.Coins = cpDat.numberOfCandies;
+		CharacterHandler.Instance.startWithInversedDirection = cpDat.isInversedCheckPoint;
 
 		//5 kocka behúzó lezáró cuccok kapcsolása
 		for (int i = 0; i < cpDat.switchedLaserTraps.Count; i++) {
@@ -293,7 +292,7 @@ public class GameStateController : MonoBehaviour {
 				// Scales total stars from 0..189 to 0..81; for example 94 stars give 40.29, stored
 				// as 40. The reported value is the growth since the last stored amount.
 				float calculateSc = (Convert.ToSingle(SaveManager.Instance.GetPlayerData().totalStars) / 189.000f) * 81.000f;
-				float possibleScStars = (calculateSc - (float)SaveManager.Instance.GetPlayerData().achievementStars);
+				float possibleScStars = (calculateSc - SaveManager.Instance.GetPlayerData().achievementStars);
 				SaveManager.Instance.GetPlayerData().achievementStars = (int)calculateSc;
                 PluginManager.social.ReportAchievement(eAchievement.complete, possibleScStars, true);
 
@@ -302,9 +301,9 @@ public class GameStateController : MonoBehaviour {
 				// Totals are rounded down to buckets of 10, or 50 for candies, before logging.
 				charsSaved.Add("characters", AnalyticsManager.RoundDown(SaveManager.Instance.GetPlayerData().totalCharactersRescued, 10).ToString());
 				AnalyticsManager.LogEvent("CharactersRescuedTotal", charsSaved);	
-				Dictionary<string, string> stars2Saved = new Dictionary<string, string>();
-				stars2Saved.Add("stars", AnalyticsManager.RoundDown(SaveManager.Instance.GetPlayerData().totalStars, 10).ToString());
-				AnalyticsManager.LogEvent("StarsCollectedTotal", stars2Saved);	
+				Dictionary<string, string> starsSaved = new Dictionary<string, string>();
+				starsSaved.Add("stars", AnalyticsManager.RoundDown(SaveManager.Instance.GetPlayerData().totalStars, 10).ToString());
+				AnalyticsManager.LogEvent("StarsCollectedTotal", starsSaved);	
 
 			}
 
